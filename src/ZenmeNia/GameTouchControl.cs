@@ -74,7 +74,7 @@ namespace ZenmeNia
         /// gestureType is not enabled. Listed types that are not enabled yet get no back-link, so
         /// enable every gesture before adding priorities.
         /// </summary>
-        public void AddGesturePrioritySettings(TallenorGestureType gestureType, TallenorGestureType[] lowPriorityGestureTypes)
+        public void AddGesturePrioritySettings(TallenorGestureType gestureType, params TallenorGestureType[] lowPriorityGestureTypes)
         {
             var gestureConfigData = m_GestureConfigDataDic.GetValue(gestureType);
             if (gestureConfigData == null)
