@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ZenmeNia;
 using UnityEngine;
-using strange.extensions.mediation.impl;
 using UnityEngine.UI;
 using Game;
 

@@ -15,6 +15,9 @@ public class GoldAddStarControl : TabTale.GameView {
     [Inject]
     public GoldCreateAddStarSignal crateStarSignal { get; set; }
 
+    [Inject]
+    public GameCollectStarSignal collectStarSignal { get; set; }
+
     [SerializeField]
     GameObject Title_Star;
 
@@ -49,6 +52,7 @@ public class GoldAddStarControl : TabTale.GameView {
     protected override void AddListeners() {
         TallenorMainController.FingerControl.ForceEnable = true;
         crateStarSignal.AddListener(CreateStar);
+        collectStarSignal.AddListener(CollectAllStars);
         dragGestureSignal.AddListener( OnSceneDrag );
         base.AddListeners();
     }
@@ -56,6 +60,7 @@ public class GoldAddStarControl : TabTale.GameView {
     protected override void RemoveListeners() {
         base.RemoveListeners();
         crateStarSignal.RemoveListener(CreateStar);
+        collectStarSignal.RemoveListener(CollectAllStars);
         dragGestureSignal.RemoveListener(OnSceneDrag);
         TallenorMainController.FingerControl.ForceEnable = false;
     }
@@ -151,6 +156,15 @@ public class GoldAddStarControl : TabTale.GameView {
     public void RemoveStar(GameMoveStar pStar) {
         if( mListStars.Contains( pStar ) ) {
             mListStars.Remove( pStar );
+        }
+    }
+
+    /// <summary>
+    /// Sends every star still waiting in its slot to the title.
+    /// </summary>
+    void CollectAllStars() {
+        foreach( GameMoveStar star in mListStars.ToArray() ) {
+            star.MoveToEnd();
         }
     }
 

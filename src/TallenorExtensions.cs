@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
-/// Extension methods the game's scripts call on collections.
+/// Extension methods the game's scripts call on collections, transforms and objects.
 /// </summary>
 public static class TallenorExtensions
 {
@@ -22,5 +23,23 @@ public static class TallenorExtensions
         TValue value;
         dictionary.TryGetValue(key, out value);
         return value;
+    }
+
+    public static void SetLocal_X(this Transform transform, float x)
+    {
+        var position = transform.localPosition;
+        transform.localPosition = new Vector3(x, position.y, position.z);
+    }
+
+    public static void SetLocal_Y(this Transform transform, float y)
+    {
+        var position = transform.localPosition;
+        transform.localPosition = new Vector3(position.x, y, position.z);
+    }
+
+    public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
+    {
+        var component = gameObject.GetComponent<T>();
+        return component != null ? component : gameObject.AddComponent<T>();
     }
 }

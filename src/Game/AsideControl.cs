@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using ZenmeNia;
 using TabTale;
-using strange.extensions.mediation.impl;
 using strange.extensions.command.impl;
 using strange.extensions.injector.api;
 using UnityEngine.UI;
@@ -66,6 +65,8 @@ namespace Game
         private bool isCanClick;
 
         private AsideType m_CurType;
+
+        private Coroutine m_ShowCoroutine;
 
         protected override void Awake()
         {
@@ -132,9 +133,8 @@ namespace Game
             // coroutine destroys the object itself after the scene switch.
             m_isAsideShowing = false;
             m_isDestory = false;
-            // StopCoroutine with a fresh ShowAside() enumerator does not match the running
-            // instance, so a show in progress keeps running.
-            StopCoroutine(ShowAside());
+            // Stops the running show, so it cannot scale the dialog back in after the hide.
+            StopCoroutine(m_ShowCoroutine);
             yield return OnHideAside();
             ContestData.InDirectResult = true;
             TallenorMainController.EnterScene(TallenorSceneID.Contest);
@@ -181,7 +181,7 @@ namespace Game
                 }
                 txtDialog.text = m_AsideLanguage[type];
 
-                StartCoroutine(ShowAside());
+                m_ShowCoroutine = StartCoroutine(ShowAside());
             }
         }
 
@@ -194,7 +194,7 @@ namespace Game
             if (m_isAsideShowing)
             {
                 m_isAsideShowing = false;
-                StopCoroutine(ShowAside());
+                StopCoroutine(m_ShowCoroutine);
                 StartCoroutine(OnHideAside());
             }
             else

@@ -8,6 +8,7 @@ namespace Game
         {
             base.InitSignals();
             Bind<GameGLDTimerTargetReachedSignal>();
+            BindCommand<RequestGeneralLocalNotificationSignal, GameGLDNotificationCommand>();
         }
 
         /// <summary>

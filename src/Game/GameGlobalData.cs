@@ -4,7 +4,6 @@ namespace Game
 	using System.Collections.Generic;
 	using TabTale;
 	using UnityEngine;
-	using GamePlay_24h;
 
     public class GameGlobalData : TallenorGlobalData
 	{

@@ -16,16 +16,26 @@ namespace ZenmeNia
     public class TallenorMainController : MonoBehaviour
     {
         /// <summary>
-        /// The scene module added for each scene id when the scene is entered.
+        /// The scene module added for each scene id when the scene is entered; a scene not listed
+        /// gets the plain scene module.
         /// </summary>
         private static readonly Dictionary<TallenorSceneID, Type> s_SceneModuleTypes = new Dictionary<TallenorSceneID, Type>();
+
+        /// <summary>
+        /// The scene entered first.
+        /// </summary>
+        private const TallenorSceneID FirstSceneID = TallenorSceneID.Map;
 
         public static TallenorMainController Instance { get; private set; }
         public static Camera UICamera { get; private set; }
         public static TallenorFingerControl FingerControl { get; private set; }
+        public static TallenorAdsControl AdsControl { get; private set; }
+        public static TallenorPluginManager PluginManager { get; private set; }
 
         public IModalityManager popManager { get; private set; }
         public bool TouchEnable { get; set; }
+
+        private GameGlobalData m_GlobalData;
 
         private readonly Dictionary<Type, TallenorModuleBase> m_Modules = new Dictionary<Type, TallenorModuleBase>();
         private TallenorSceneModuleBase m_SceneModule;
@@ -49,21 +59,55 @@ namespace ZenmeNia
             var cameraObject = new GameObject("UICamera");
             cameraObject.transform.SetParent(m_UIRoot, false);
             cameraObject.transform.localPosition = new Vector3(0f, 0f, -10f);
+            // One UI unit is one screen pixel, with the origin at the centre of the screen.
             UICamera = cameraObject.AddComponent<Camera>();
             UICamera.orthographic = true;
+            UICamera.orthographicSize = Screen.height * 0.5f;
             UICamera.depth = 10f;
             popManager = new ModalityManager(() => m_UIRoot);
+            var rewardedVideoService = new RewardedVideoService();
+            AdsControl = new TallenorAdsControl(rewardedVideoService);
+            PluginManager = new TallenorPluginManager();
 
             var binder = context.injectionBinder;
             binder.Bind<TallenorMainController>().ToValue(this);
             binder.Bind<IModalityManager>().ToValue(popManager);
+            binder.Bind<IRewardedVideoService>().ToValue(rewardedVideoService);
+            binder.Bind<IBillingService>().ToValue(new BillingService());
+            binder.Bind<ISocialService>().ToValue(new SocialService());
+            binder.Bind<NetworkCheck>().ToValue(new NetworkCheck(popManager));
+            binder.Bind<LocalNotificationService>().ToSingleton();
+            binder.Bind<LeaderboardConfigModel>().ToSingleton();
+            binder.Bind<AchievementsConfigModel>().ToSingleton();
+            binder.Bind<RequestShowLeaderboardSignal>().ToSingleton();
+            binder.Bind<RequestShowAchievementsSignal>().ToSingleton();
             binder.Bind<DownEventSignal>().ToSingleton();
             binder.Bind<UpEventSignal>().ToSingleton();
             binder.Bind<TapGestureSignal>().ToSingleton();
             binder.Bind<DragGestureSignal>().ToSingleton();
             binder.Bind<PinchGestureSignal>().ToSingleton();
+            binder.Bind<TallenorUIButtonClickSignal>().ToSingleton();
+            binder.Bind<RequestGeneralLocalNotificationSignal>().ToSingleton();
+            binder.Bind<TallenorGlobalRecordModel>().ToSingleton();
+            binder.Bind<GameRecordStateModel>().ToSingleton();
+            binder.Bind<TallenorDressStateModel>().ToSingleton();
+            binder.Bind<TallenorStoreControl>().ToSingleton();
+            binder.Bind<TallenorRoleControl>().ToSingleton();
 
             FingerControl = gameObject.AddComponent<TallenorFingerControl>();
+
+            AddModule<GameGLDModule>();
+            AddModule<GameGoldModule>();
+            AddModule<AsideMudule>();
+
+            binder.Bind<GameGlobalData>().ToSingleton();
+            m_GlobalData = binder.GetInstance<GameGlobalData>();
+            binder.Bind<TallenorGlobalData>().ToValue(m_GlobalData);
+        }
+
+        private void Start()
+        {
+            EnterScene(FirstSceneID);
         }
 
         public T AddModule<T>() where T : TallenorModuleBase
@@ -112,19 +156,28 @@ namespace ZenmeNia
 
         private void SwitchScene(TallenorSceneID id)
         {
+            m_GlobalData.BackToSceneID = m_GlobalData.CurSceneID;
+            m_GlobalData.CurSceneID = id;
+            m_GlobalData.ClearRvRelease();
             if (m_SceneModule != null)
             {
                 DestroyModule(m_SceneModule);
                 m_SceneModule = null;
             }
-            Type moduleType;
-            if (s_SceneModuleTypes.TryGetValue(id, out moduleType))
-            {
-                m_SceneModule = (TallenorSceneModuleBase)CreateModule(moduleType);
-                m_SceneModule.Data.sceneId = id;
-                m_SceneModule.Init();
-            }
+            var moduleType = s_SceneModuleTypes.GetValue(id) ?? typeof(TallenorSceneModuleBase);
+            m_SceneModule = (TallenorSceneModuleBase)CreateModule(moduleType);
+            m_SceneModule.Data.sceneId = id;
+            m_SceneModule.Init();
             SceneManager.LoadScene(id.ToString());
+        }
+
+        /// <summary>
+        /// Opens the popup prefab at the path through the popup manager, with its sound.
+        /// </summary>
+        public static IModalHandle ShowPopup(string path, IModalMaskType maskType = IModalMaskType.NonMasked, TallenorAudioID sound = TallenorAudioID.None)
+        {
+            TallenorAudio.PlaySound(sound);
+            return Instance.popManager.Add(new AppModalHandle(path, maskType));
         }
 
         public void PauseGame()

@@ -131,6 +131,22 @@ namespace UnityEngine
 
         public static string Folder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
+        // Blank art for a path with no asset: a 4x4 transparent texture, a sprite over one, a plain
+        // material, a 1 s audio clip, a 1 s animation clip, a controller without clips.
+        static Resources()
+        {
+            s_Placeholders[typeof(Texture2D)] = path => new Texture2D(4, 4, TextureFormat.RGBA32, false) { name = Path.GetFileName(path) };
+            s_Placeholders[typeof(Sprite)] = path =>
+            {
+                var texture = new Texture2D(4, 4, TextureFormat.RGBA32, false) { name = Path.GetFileName(path) };
+                return Sprite.Create(texture, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
+            };
+            s_Placeholders[typeof(Material)] = path => new Material(Shader.Find("Standard"));
+            s_Placeholders[typeof(AudioClip)] = path => AudioClip.Create(Path.GetFileName(path), 44100, 1, 44100, false);
+            s_Placeholders[typeof(AnimationClip)] = path => new AnimationClip(1f) { legacy = true };
+            s_Placeholders[typeof(RuntimeAnimatorController)] = path => new RuntimeAnimatorController();
+        }
+
         public static void Register(string path, Object asset)
         {
             if (asset is GameObject go && !go.m_IsAsset) EngineLoop.MarkAsset(go);

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Random helpers.
+/// </summary>
+public static class CCRandom
+{
+    /// <summary>
+    /// An int from min (included) to max (excluded).
+    /// </summary>
+    public static int Range(int min, int max)
+    {
+        return Random.Range(min, max);
+    }
+}
+
+/// <summary>
+/// Finds the colliders under a screen position.
+/// </summary>
+public static class CCCollider
+{
+    /// <summary>
+    /// The components of type T on the objects whose colliders the camera's ray through the screen
+    /// position hits, nearest first.
+    /// </summary>
+    public static List<T> GetComponents<T>(Camera camera, Vector3 screenPos)
+    {
+        var result = new List<T>();
+        if (camera == null)
+        {
+            return result;
+        }
+        var hits = Physics.RaycastAll(camera.ScreenPointToRay(screenPos));
+        System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+        foreach (var hit in hits)
+        {
+            var component = hit.collider.GetComponent<T>();
+            if (component != null)
+            {
+                result.Add(component);
+            }
+        }
+        return result;
+    }
+}

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using UnityEngine;
+
+namespace Game
+{
+    /// <summary>
+    /// The persisted state of one timer.
+    /// </summary>
+    public class GameGLDTimerState
+    {
+        /// <summary>
+        /// DateTime.MinValue for a timer never started, so that it is reached.
+        /// </summary>
+        public DateTime TargetTime { get; set; } = DateTime.MinValue;
+        public bool IsTiming { get; set; }
+        public int FinishCount { get; set; }
+    }
+
+    /// <summary>
+    /// The persisted state of the game logic data: timers, the main role's gold, scene finish
+    /// counts and the last active time. It is read from gld_state.json under the persistent data
+    /// path on first access (a missing or unreadable file gives a new game) and written by Save.
+    /// </summary>
+    public class GameGLDStateModel
+    {
+        public const string FileName = "gld_state.json";
+
+        /// <summary>
+        /// The gold a new game starts with.
+        /// </summary>
+        public const int NewGameGold = 500;
+
+        private static readonly JsonSerializerOptions s_JsonOptions = new JsonSerializerOptions
+        {
+            WriteIndented = true,
+            Converters = { new JsonStringEnumConverter() },
+        };
+
+        private class StateData
+        {
+            public Dictionary<string, GameGLDTimerState> Timers { get; set; } = new Dictionary<string, GameGLDTimerState>();
+            public int MainRoleGold { get; set; } = NewGameGold;
+            public Dictionary<GameGLDSceneType, int> SceneFinishCounts { get; set; } = new Dictionary<GameGLDSceneType, int>();
+            public DateTime LastActiveTime { get; set; } = DateTime.MinValue;
+        }
+
+        private StateData m_Data;
+
+        public static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, FileName); }
+        }
+
+        private StateData Data
+        {
+            get
+            {
+                if (m_Data == null)
+                {
+                    m_Data = Load();
+                }
+                return m_Data;
+            }
+        }
+
+        /// <summary>
+        /// The timers by key; GameGLDTimerUnit adds an entry the first time a timer is used.
+        /// </summary>
+        public Dictionary<string, GameGLDTimerState> Timers
+        {
+            get { return Data.Timers; }
+        }
+
+        public int MainRoleGold
+        {
+            get { return Data.MainRoleGold; }
+            set { Data.MainRoleGold = value; }
+        }
+
+        /// <summary>
+        /// Completions per scene type; a type not in the table has none.
+        /// </summary>
+        public Dictionary<GameGLDSceneType, int> SceneFinishCounts
+        {
+            get { return Data.SceneFinishCounts; }
+        }
+
+        /// <summary>
+        /// When the game was last paused or quit; DateTime.MinValue if it never was.
+        /// </summary>
+        public DateTime LastActiveTime
+        {
+            get { return Data.LastActiveTime; }
+            set { Data.LastActiveTime = value; }
+        }
+
+        public void Save()
+        {
+            var path = FilePath;
+            try
+            {
+                File.WriteAllText(path, JsonSerializer.Serialize(Data, s_JsonOptions));
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(string.Format("GameGLDStateModel: cannot save {0}: {1}", path, e.Message));
+            }
+        }
+
+        private static StateData Load()
+        {
+            var path = FilePath;
+            if (!File.Exists(path))
+            {
+                return new StateData();
+            }
+            try
+            {
+                var data = JsonSerializer.Deserialize<StateData>(File.ReadAllText(path), s_JsonOptions);
+                if (data == null)
+                {
+                    return new StateData();
+                }
+                // A file written by hand may lack a table; the units expect both.
+                if (data.Timers == null)
+                {
+                    data.Timers = new Dictionary<string, GameGLDTimerState>();
+                }
+                if (data.SceneFinishCounts == null)
+                {
+                    data.SceneFinishCounts = new Dictionary<GameGLDSceneType, int>();
+                }
+                return data;
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning(string.Format("GameGLDStateModel: cannot read {0}, starting a new game: {1}", path, e.Message));
+                return new StateData();
+            }
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using Game;
+using UnityEngine;
+
+namespace ZenmeNia
+{
+    /// <summary>
+    /// The global record of the player: the test group and whether the first-time flow is over.
+    /// It is read from global_record.json under the persistent data path on first access (a
+    /// missing or unreadable file gives the defaults) and saved on each set.
+    /// </summary>
+    public class TallenorGlobalRecordModel
+    {
+        public const string FileName = "global_record.json";
+
+        private static readonly JsonSerializerOptions s_JsonOptions = new JsonSerializerOptions
+        {
+            WriteIndented = true,
+            Converters = { new JsonStringEnumConverter() },
+        };
+
+        private class RecordData
+        {
+            public GPType CurGPType { get; set; } = GPType.Normal;
+            public bool FirstTimeFlowOver { get; set; }
+        }
+
+        private RecordData m_Data;
+
+        public static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, FileName); }
+        }
+
+        private RecordData Data
+        {
+            get
+            {
+                if (m_Data == null)
+                {
+                    m_Data = Load();
+                }
+                return m_Data;
+            }
+        }
+
+        /// <summary>
+        /// The player's test group; Normal unless set.
+        /// </summary>
+        public GPType CurGPType
+        {
+            get { return Data.CurGPType; }
+            set
+            {
+                Data.CurGPType = value;
+                Save();
+            }
+        }
+
+        public bool FirstTimeFlowOver
+        {
+            get { return Data.FirstTimeFlowOver; }
+            set
+            {
+                Data.FirstTimeFlowOver = value;
+                Save();
+            }
+        }
+
+        private void Save()
+        {
+            var path = FilePath;
+            try
+            {
+                File.WriteAllText(path, JsonSerializer.Serialize(Data, s_JsonOptions));
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(string.Format("TallenorGlobalRecordModel: cannot save {0}: {1}", path, e.Message));
+            }
+        }
+
+        private static RecordData Load()
+        {
+            var path = FilePath;
+            if (!File.Exists(path))
+            {
+                return new RecordData();
+            }
+            try
+            {
+                return JsonSerializer.Deserialize<RecordData>(File.ReadAllText(path), s_JsonOptions) ?? new RecordData();
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning(string.Format("TallenorGlobalRecordModel: cannot read {0}, using the defaults: {1}", path, e.Message));
+                return new RecordData();
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+// Stand-in for UnityEngine.UI's InputField (Unity does not run here): the text and whether the field
+// has the focus; selecting the field (OnSelect) focuses it and deselecting it (OnDeselect) blurs it.
+using System;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class InputField : Selectable, ISelectHandler, IDeselectHandler
+    {
+        [SerializeField] private string m_Text = "";
+        [NonSerialized] private bool m_Focused;
+
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+        public bool isFocused { get { return m_Focused; } }
+
+        public void OnSelect(BaseEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) m_Focused = true;
+        }
+
+        public void OnDeselect(BaseEventData eventData) { m_Focused = false; }
+
+        // Stand-in only: a test gives or takes the focus as a tap on the field or elsewhere would.
+        public void SetFocused(bool focused)
+        {
+            if (focused) OnSelect(null);
+            else OnDeselect(null);
+        }
+
+        protected override void OnDisable()
+        {
+            m_Focused = false;
+            base.OnDisable();
+        }
+    }
+}

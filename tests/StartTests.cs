@@ -1,0 +1,79 @@
+using System;
+using strange.extensions.context.impl;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using ZenmeNia;
+
+namespace Game.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void StartBindsGlobalModulesAndEntersTheFirstScene()
+        {
+            World.Start();
+            var globalData = World.Get<GameGlobalData>();
+            Assert.Same(globalData, World.Get<TallenorGlobalData>());
+            Assert.Equal("contest_guide", globalData.GetRoleConfigID(GameRoleID.Contest_guide));
+            Assert.NotNull(World.Get<GameGLDControl>());
+            Assert.NotNull(World.Get<GoldBuyItemSignal>());
+            Assert.NotNull(World.Get<AsideShowSignal>());
+            Assert.Equal(TallenorSceneID.Map, globalData.CurSceneID);
+            Assert.Equal("Map", SceneManager.GetActiveScene().name);
+            Assert.Equal(TallenorSceneID.Map, World.Get<TallenorSceneModuleBase>().Data.sceneId);
+            Assert.Empty(EngineLoop.ErrorLog);
+        }
+
+        [Fact]
+        public void EnterSceneSwitchesTheSceneModuleAndClearsRewardedUnlocks()
+        {
+            World.Start();
+            var globalData = World.Get<GameGlobalData>();
+            var oldModule = World.Get<TallenorSceneModuleBase>();
+            var dressState = World.Get<TallenorDressStateModel>();
+            dressState.TempUnlockItem("dress_01");
+            ButtonStateData.Instance.TempUnlockItem("button_01");
+
+            TallenorMainController.EnterScene(TallenorSceneID.Hairsalon);
+            EngineLoop.Step();
+
+            Assert.Equal(TallenorSceneID.Hairsalon, globalData.CurSceneID);
+            Assert.Equal(TallenorSceneID.Map, globalData.BackToSceneID);
+            Assert.Equal("Hairsalon", SceneManager.GetActiveScene().name);
+            Assert.True(oldModule == null);
+            Assert.Equal(TallenorSceneID.Hairsalon, World.Get<TallenorSceneModuleBase>().Data.sceneId);
+            Assert.False(dressState.IsItemTempUnlocked("dress_01"));
+            Assert.False(ButtonStateData.Instance.IsItemTempUnlocked("button_01"));
+        }
+
+        [Theory]
+        [InlineData(GPType.Normal, TallenorSceneID.Hairsalon, true)]
+        [InlineData(GPType.Test_A, TallenorSceneID.DressupMove, true)]
+        [InlineData(GPType.Test_B, TallenorSceneID.Hairsalon, false)]
+        [InlineData(GPType.Normal, TallenorSceneID.DressupUrban, false)]
+        public void SceneLockFollowsTheGroupsProducts(GPType group, TallenorSceneID scene, bool locked)
+        {
+            World.Start();
+            World.Get<TallenorGlobalRecordModel>().CurGPType = group;
+            Assert.Equal(locked, World.Get<GameGlobalData>().IsSceneLock(scene));
+        }
+
+        [Fact]
+        public void SceneUnlocksWhenItsProductIsBoughtAndStylistWhenItsTimerIsReached()
+        {
+            World.Start();
+            World.Get<TallenorGlobalRecordModel>().CurGPType = GPType.Test_A;
+            var globalData = World.Get<GameGlobalData>();
+            ((TabTale.BillingService)World.Get<TabTale.IBillingService>()).TestSetPurchased("HairSalon_A");
+            Assert.False(globalData.IsSceneLock(TallenorSceneID.Hairsalon));
+            Assert.Equal(TallenorStoreID.Stylist_A, globalData.GetSceneStoreID(TallenorSceneID.PersonalStylist));
+
+            var timers = World.Get<GameGLDControl>().TimerUnit;
+            timers.StartTimer(GameGLDTimerID.PersonalStylist, true);
+            Assert.True(globalData.IsSceneLock(TallenorSceneID.PersonalStylist));
+            timers.ReachTargetNow(GameGLDTimerID.PersonalStylist, true);
+            Assert.False(globalData.IsSceneLock(TallenorSceneID.PersonalStylist));
+        }
+    }
+}
