@@ -47,6 +47,30 @@ namespace Game.Tests
             Assert.False(ButtonStateData.Instance.IsItemTempUnlocked("button_01"));
         }
 
+        [Fact]
+        public void BackButtonReturnsToThePreviousSceneKeepingTheCharacter()
+        {
+            World.Start();
+            SceneManager.RegisterScene("Hairsalon", () =>
+            {
+                new GameObject("SceneManager").AddComponent<GameGenericSceneBase>();
+                World.Canvas().Child("Back").AddComponent<TallenorUINormalButton>().Set("m_ButtonID", TallenorUIButtonID.Common_Back);
+            });
+            TallenorMainController.EnterScene(TallenorSceneID.Hairsalon);
+            EngineLoop.Step();
+            EngineLoop.Step();
+            var role = World.Get<TallenorRoleControl>().CurRole;
+            Assert.True(role.gameObject.activeInHierarchy);
+
+            GameObject.Find("Back").GetComponent<TallenorUINormalButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+            EngineLoop.Step();
+            var globalData = World.Get<GameGlobalData>();
+            Assert.Equal(TallenorSceneID.Map, globalData.CurSceneID);
+            Assert.Equal(TallenorSceneID.Hairsalon, globalData.BackToSceneID);
+            Assert.True(role != null);
+            Assert.False(role.gameObject.activeSelf);
+        }
+
         [Theory]
         [InlineData(GPType.Normal, TallenorSceneID.Hairsalon, true)]
         [InlineData(GPType.Test_A, TallenorSceneID.DressupMove, true)]

@@ -87,6 +87,7 @@ namespace ZenmeNia
             binder.Bind<DragGestureSignal>().ToSingleton();
             binder.Bind<PinchGestureSignal>().ToSingleton();
             binder.Bind<TallenorUIButtonClickSignal>().ToSingleton();
+            binder.Bind<TallenorPopupClosedSignal>().ToSingleton();
             binder.Bind<RequestGeneralLocalNotificationSignal>().ToSingleton();
             binder.Bind<TallenorGlobalRecordModel>().ToSingleton();
             binder.Bind<GameRecordStateModel>().ToSingleton();
@@ -156,6 +157,11 @@ namespace ZenmeNia
 
         private void SwitchScene(TallenorSceneID id)
         {
+            var sceneManager = FindObjectOfType<GameGenericSceneBase>();
+            if (sceneManager != null)
+            {
+                sceneManager.EndScene();
+            }
             m_GlobalData.BackToSceneID = m_GlobalData.CurSceneID;
             m_GlobalData.CurSceneID = id;
             m_GlobalData.ClearRvRelease();

@@ -1,0 +1,160 @@
+using TabTale;
+using UnityEngine;
+using ZenmeNia;
+
+namespace Game
+{
+    /// <summary>
+    /// The manager of a scene. Start sets up the character, then play starts; the UI buttons' clicks
+    /// come in by id or by name, and the keys of closed popups through OnPopupClose. Back returns to
+    /// the scene the player came from. TallenorMainController ends the scene before the next one.
+    /// </summary>
+    public class GameGenericSceneBase : GameView
+    {
+        [Inject]
+        public GameGLDControl gldControl { get; set; }
+
+        [Inject]
+        public GameGlobalData GlobalData { get; set; }
+
+        [Inject]
+        public TallenorGlobalRecordModel globalRecordModel { get; set; }
+
+        [Inject]
+        public TallenorRoleControl roleControl { get; set; }
+
+        [Inject]
+        public TallenorMainController m_MainController { get; set; }
+
+        [Inject]
+        public TallenorUIButtonClickSignal uiButtonClickSignal { get; set; }
+
+        [Inject]
+        public TallenorPopupClosedSignal popupClosedSignal { get; set; }
+
+        protected TallenorRoleEntity m_CurRole;
+
+        public TallenorRoleEntity CurRole
+        {
+            get { return m_CurRole; }
+        }
+
+        /// <summary>
+        /// The scene Back returns to: the one the player came from, else the map.
+        /// </summary>
+        public TallenorSceneID BackSceneID
+        {
+            get { return GlobalData.BackToSceneID == TallenorSceneID.None ? TallenorSceneID.Map : GlobalData.BackToSceneID; }
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+            initCharacter();
+            PlayStart();
+        }
+
+        protected override void AddListeners()
+        {
+            base.AddListeners();
+            uiButtonClickSignal.AddListener(OnUIButtonClick);
+            popupClosedSignal.AddListener(OnPopupClose);
+        }
+
+        protected override void RemoveListeners()
+        {
+            uiButtonClickSignal.RemoveListener(OnUIButtonClick);
+            popupClosedSignal.RemoveListener(OnPopupClose);
+            base.RemoveListeners();
+        }
+
+        /// <summary>
+        /// Shows the player's character in the scene.
+        /// </summary>
+        protected virtual void initCharacter()
+        {
+            m_CurRole = roleControl.CurRole;
+            m_CurRole.gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// Hands the character back to the role control, which keeps it between scenes.
+        /// </summary>
+        protected virtual void cleanCharacter()
+        {
+            if (m_CurRole != null)
+            {
+                roleControl.KeepRole(m_CurRole);
+            }
+            m_CurRole = null;
+        }
+
+        protected virtual void PlayStart()
+        {
+        }
+
+        protected virtual void PlayEnd()
+        {
+        }
+
+        /// <summary>
+        /// Ends the scene before the next one is entered: play ends and the character is handed back
+        /// before the scene's objects go.
+        /// </summary>
+        public void EndScene()
+        {
+            PlayEnd();
+            cleanCharacter();
+        }
+
+        private void OnUIButtonClick(TallenorUINormalButton button)
+        {
+            if (!button.handleClick)
+            {
+                return;
+            }
+            if (button.ButtonID != TallenorUIButtonID.None)
+            {
+                OnButtonClickWithButtonId(button, button.ButtonID);
+            }
+            else
+            {
+                OnButtonClickWithButtonName(button, button.ButtonKey);
+            }
+        }
+
+        protected virtual void OnButtonClickWithButtonId(TallenorUINormalButton button, TallenorUIButtonID buttonID)
+        {
+            switch (buttonID)
+            {
+                case TallenorUIButtonID.Common_Back:
+                    OnBackButtonClick();
+                    break;
+                case TallenorUIButtonID.Common_Complete:
+                    EnterNextScene();
+                    break;
+            }
+        }
+
+        protected virtual void OnButtonClickWithButtonName(TallenorUINormalButton button, string pButtonName)
+        {
+        }
+
+        protected virtual void OnPopupClose(string key)
+        {
+        }
+
+        protected virtual void OnBackButtonClick()
+        {
+            TallenorMainController.EnterScene(BackSceneID);
+        }
+
+        /// <summary>
+        /// Leaves a finished scene for the one the player came from.
+        /// </summary>
+        protected virtual void EnterNextScene()
+        {
+            TallenorMainController.EnterScene(BackSceneID);
+        }
+    }
+}
