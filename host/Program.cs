@@ -1,13 +1,17 @@
 // The short example that plays the engine's part: it creates the GameObject holding the main
 // controller (the start), runs the frame loop for a while and prints the log.
 using System.IO;
+using Game;
 using UnityEngine;
 using ZenmeNia;
 
 EngineLoop.DataFolder = Path.Combine(Path.GetTempPath(), "game-host");
 var start = new GameObject("MainController");
 start.AddComponent<TallenorMainController>();
-Debug.Log("Main controller started: " + (TallenorMainController.Instance != null));
+EngineLoop.Run(0.5f);
+
+var globalData = TallenorRoot.GetInstance<GameGlobalData>();
+Debug.Log("Scene: " + globalData.CurSceneID + ", gold: " + TallenorRoot.GetInstance<GameGLDControl>().RoleProfileUnit.MainRoleCurrencyAmount);
 
 var drags = 0;
 TallenorRoot.GetInstance<DragGestureSignal>().AddListener(gesture => drags++);

@@ -43,4 +43,33 @@ public static class CCCollider
         }
         return result;
     }
+
+    /// <summary>
+    /// Whether the camera's ray through the pointer's screen position hits the collider.
+    /// </summary>
+    public static bool IsTouchCollider(Camera camera, Collider collider)
+    {
+        RaycastHit hit;
+        return camera != null && collider != null && collider.enabled
+            && collider.Raycast(camera.ScreenPointToRay(Input.mousePosition), out hit, float.MaxValue);
+    }
+}
+
+/// <summary>
+/// Tweened actions on GameObjects.
+/// </summary>
+public static class CCAction
+{
+    /// <summary>
+    /// Stops every action running on the object.
+    /// </summary>
+    public static void Stop(GameObject target)
+    {
+        LeanTween.cancel(target);
+    }
+
+    public static LTDescr MoveLocalY(GameObject target, float y, float time, LeanTweenType ease)
+    {
+        return LeanTween.moveLocalY(target, y, time).setEase(ease);
+    }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ZenmeNia;
-using EventSignal;
 
 using TabTale;
 using Game;

@@ -37,6 +37,33 @@ public static class TallenorExtensions
         transform.localPosition = new Vector3(position.x, y, position.z);
     }
 
+    public static void AddLocal_X(this Transform transform, float x)
+    {
+        transform.localPosition += new Vector3(x, 0f, 0f);
+    }
+
+    public static void AddLocal_Y(this Transform transform, float y)
+    {
+        transform.localPosition += new Vector3(0f, y, 0f);
+    }
+
+    /// <summary>
+    /// Puts the object and everything under it on the layer.
+    /// </summary>
+    public static void SetSelfAndChildLayer(this Transform transform, int layer)
+    {
+        transform.gameObject.layer = layer;
+        foreach (Transform child in transform)
+        {
+            child.SetSelfAndChildLayer(layer);
+        }
+    }
+
+    public static Vector2 GetSize(this RectTransform rectTransform)
+    {
+        return rectTransform.rect.size;
+    }
+
     public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
     {
         var component = gameObject.GetComponent<T>();

@@ -49,6 +49,11 @@ namespace Game
 
         public ContestSaveData contestSaveData = new ContestSaveData();
 
+        /// <summary>
+        /// Set while the contest plays the first-play guide.
+        /// </summary>
+        public bool InFirstGuide;
+
         private readonly List<ContestStageInfo> m_StageInfos = new List<ContestStageInfo>
         {
             new ContestStageInfo { stageID = ContestStageID.OOTD, titleName = "Outfit of the Day" },

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Starkiller.AnimationSystem;
 using UnityEngine;
 
 namespace Game

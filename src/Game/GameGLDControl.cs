@@ -21,6 +21,7 @@ namespace Game
         private GameGLDTimerUnit m_TimerUnit;
         private GameGLDRoleProfileUnit m_RoleProfileUnit;
         private GameGLDMiniGameUnit m_MiniGameUnit;
+        private GameGLDStateUnit m_StateUnit;
         private DateTime? m_LastActiveTime;
 
         public GameGLDTimerUnit TimerUnit
@@ -57,6 +58,26 @@ namespace Game
                 }
                 return m_MiniGameUnit;
             }
+        }
+
+        public GameGLDStateUnit StateUnit
+        {
+            get
+            {
+                if (m_StateUnit == null)
+                {
+                    m_StateUnit = new GameGLDStateUnit(RequireStateModel());
+                }
+                return m_StateUnit;
+            }
+        }
+
+        /// <summary>
+        /// The main role's id among RoleProfileUnit.RankingRoleIds.
+        /// </summary>
+        public string MainRoleKey
+        {
+            get { return GameGLDRoleProfileUnit.MainRoleKey; }
         }
 
         /// <summary>

@@ -22,8 +22,9 @@ namespace Game
 
     /// <summary>
     /// The persisted state of the game logic data: timers, the main role's gold, scene finish
-    /// counts and the last active time. It is read from gld_state.json under the persistent data
-    /// path on first access (a missing or unreadable file gives a new game) and written by Save.
+    /// counts, the last active time, the styling states and the ranking. It is read from
+    /// gld_state.json under the persistent data path on first access (a missing or unreadable file
+    /// gives a new game) and written by Save.
     /// </summary>
     public class GameGLDStateModel
     {
@@ -46,6 +47,8 @@ namespace Game
             public int MainRoleGold { get; set; } = NewGameGold;
             public Dictionary<GameGLDSceneType, int> SceneFinishCounts { get; set; } = new Dictionary<GameGLDSceneType, int>();
             public DateTime LastActiveTime { get; set; } = DateTime.MinValue;
+            public GameGLDStylingStateData StylingState { get; set; } = new GameGLDStylingStateData();
+            public GameGLDRankingStateData Ranking { get; set; } = new GameGLDRankingStateData();
         }
 
         private StateData m_Data;
@@ -96,6 +99,22 @@ namespace Game
         {
             get { return Data.LastActiveTime; }
             set { Data.LastActiveTime = value; }
+        }
+
+        /// <summary>
+        /// The styling states, new rewards and contest place chances of GameGLDStateUnit.
+        /// </summary>
+        public GameGLDStylingStateData StylingState
+        {
+            get { return Data.StylingState ?? (Data.StylingState = new GameGLDStylingStateData()); }
+        }
+
+        /// <summary>
+        /// The main role's nickname, fans and last rank change of GameGLDRoleProfileUnit.
+        /// </summary>
+        public GameGLDRankingStateData Ranking
+        {
+            get { return Data.Ranking ?? (Data.Ranking = new GameGLDRankingStateData()); }
         }
 
         public void Save()

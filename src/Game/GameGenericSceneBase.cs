@@ -1,3 +1,4 @@
+using System;
 using TabTale;
 using UnityEngine;
 using ZenmeNia;
@@ -34,6 +35,11 @@ namespace Game
 
         protected TallenorRoleEntity m_CurRole;
 
+        /// <summary>
+        /// The scene is not bought: play waits until it is.
+        /// </summary>
+        protected bool m_SceneLock;
+
         public TallenorRoleEntity CurRole
         {
             get { return m_CurRole; }
@@ -51,20 +57,24 @@ namespace Game
         {
             base.Start();
             initCharacter();
-            PlayStart();
+            AddSceneLock();
+            if (!m_SceneLock)
+            {
+                PlayStart();
+            }
         }
 
         protected override void AddListeners()
         {
             base.AddListeners();
             uiButtonClickSignal.AddListener(OnUIButtonClick);
-            popupClosedSignal.AddListener(OnPopupClose);
+            popupClosedSignal.AddListener(OnPopupClosed);
         }
 
         protected override void RemoveListeners()
         {
             uiButtonClickSignal.RemoveListener(OnUIButtonClick);
-            popupClosedSignal.RemoveListener(OnPopupClose);
+            popupClosedSignal.RemoveListener(OnPopupClosed);
             base.RemoveListeners();
         }
 
@@ -93,6 +103,47 @@ namespace Game
         {
         }
 
+        /// <summary>
+        /// A scene the player has not bought is locked: the lock popup offers its store product.
+        /// </summary>
+        protected virtual void AddSceneLock()
+        {
+            if (GlobalData.IsSceneLock(GlobalData.CurSceneID))
+            {
+                m_SceneLock = true;
+                TallenorMainController.ShowSceneLockPopup(GlobalData.GetSceneStoreID(GlobalData.CurSceneID), DateTime.MinValue);
+            }
+        }
+
+        /// <summary>
+        /// The scene was bought while its lock popup was open: play starts.
+        /// </summary>
+        protected virtual void OnUnLock()
+        {
+            m_SceneLock = false;
+            PlayStart();
+        }
+
+        /// <summary>
+        /// When the lock popup closes, the scene unlocks if it was bought, else the player goes back.
+        /// </summary>
+        private void OnPopupClosed(string key)
+        {
+            if (key == TallenorMainController.SceneLockPopupKey && m_SceneLock)
+            {
+                if (GlobalData.IsSceneLock(GlobalData.CurSceneID))
+                {
+                    OnBackButtonClick();
+                }
+                else
+                {
+                    OnUnLock();
+                }
+                return;
+            }
+            OnPopupClose(key);
+        }
+
         protected virtual void PlayEnd()
         {
         }
@@ -103,6 +154,9 @@ namespace Game
         /// </summary>
         public void EndScene()
         {
+            // A scene that ends no longer waits for its purchase, so closing its lock popup now
+            // does nothing.
+            m_SceneLock = false;
             PlayEnd();
             cleanCharacter();
         }

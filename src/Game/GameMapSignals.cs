@@ -1,5 +1,4 @@
 using UnityEngine;
-using strange.extensions.dispatcher.eventdispatcher.api;
 using strange.extensions.signal.impl;
 
 namespace Game

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ModularFramework.Core;
 using ZenmeNia;
 using UnityEngine.UI;
 using UnityEngine;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ZenmeNia;
 using Game;
 using TabTale;
-using DG.Tweening;
 using UnityEngine.UI;
 using System.Linq;
 

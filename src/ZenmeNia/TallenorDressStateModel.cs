@@ -6,12 +6,18 @@ using UnityEngine;
 namespace ZenmeNia
 {
     /// <summary>
-    /// The dress items bought (kept in dress_state.json under the persistent data path) and those a
-    /// rewarded video unlocked for now.
+    /// The dress items bought and the main role's outfit (kept in dress_state.json under the
+    /// persistent data path), and the items a rewarded video unlocked for now.
     /// </summary>
     public class TallenorDressStateModel : ITallenorLockStateModel
     {
-        private HashSet<string> m_Purchased;
+        private class StateData
+        {
+            public HashSet<string> Purchased { get; set; } = new HashSet<string>();
+            public List<string> Worn { get; set; }
+        }
+
+        private StateData m_Data;
         private readonly HashSet<string> m_TempUnlocked = new HashSet<string>();
 
         private static string FilePath
@@ -19,31 +25,49 @@ namespace ZenmeNia
             get { return Path.Combine(Application.persistentDataPath, "dress_state.json"); }
         }
 
-        private HashSet<string> Purchased
+        private StateData Data
         {
             get
             {
-                if (m_Purchased == null)
+                if (m_Data == null)
                 {
-                    m_Purchased = File.Exists(FilePath)
-                        ? JsonSerializer.Deserialize<HashSet<string>>(File.ReadAllText(FilePath))
-                        : new HashSet<string>();
+                    m_Data = File.Exists(FilePath)
+                        ? JsonSerializer.Deserialize<StateData>(File.ReadAllText(FilePath))
+                        : new StateData();
                 }
-                return m_Purchased;
+                return m_Data;
             }
         }
 
-        public bool IsItemPurchased(string itemId) { return Purchased.Contains(itemId); }
+        public bool IsItemPurchased(string itemId) { return Data.Purchased.Contains(itemId); }
         public bool IsItemTempUnlocked(string itemId) { return m_TempUnlocked.Contains(itemId); }
         public void TempUnlockItem(string itemId) { m_TempUnlocked.Add(itemId); }
         public void ClearTempUnlockFlags() { m_TempUnlocked.Clear(); }
 
         public void PurchaseItem(string itemId)
         {
-            if (Purchased.Add(itemId))
+            if (Data.Purchased.Add(itemId))
             {
-                File.WriteAllText(FilePath, JsonSerializer.Serialize(Purchased));
+                Save();
             }
+        }
+
+        /// <summary>
+        /// The ids the main role wears; null until an outfit was first kept.
+        /// </summary>
+        public List<string> WornItemIds
+        {
+            get { return Data.Worn == null ? null : new List<string>(Data.Worn); }
+            set
+            {
+                Data.Worn = new List<string>(value);
+                Save();
+            }
+        }
+
+        private void Save()
+        {
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
         }
     }
 }

@@ -8,9 +8,10 @@ using UnityEngine;
 namespace ZenmeNia
 {
     /// <summary>
-    /// The global record of the player: the test group and whether the first-time flow is over.
-    /// It is read from global_record.json under the persistent data path on first access (a
-    /// missing or unreadable file gives the defaults) and saved on each set.
+    /// The global record of the player: the test group, whether the first-time flow is over, and
+    /// how often and how long the game was played. It is read from global_record.json under the persistent data
+    /// path on first access (a missing or unreadable file gives the defaults) and saved on each
+    /// set.
     /// </summary>
     public class TallenorGlobalRecordModel
     {
@@ -26,9 +27,12 @@ namespace ZenmeNia
         {
             public GPType CurGPType { get; set; } = GPType.Normal;
             public bool FirstTimeFlowOver { get; set; }
+            public int SessionNumber { get; set; }
+            public float GameDuration { get; set; }
         }
 
         private RecordData m_Data;
+        private float m_PlayStart;
 
         public static string FilePath
         {
@@ -68,6 +72,42 @@ namespace ZenmeNia
                 Data.FirstTimeFlowOver = value;
                 Save();
             }
+        }
+
+        /// <summary>
+        /// How many times the game was started, this time included.
+        /// </summary>
+        public int SessionNumber
+        {
+            get { return Data.SessionNumber; }
+        }
+
+        /// <summary>
+        /// The seconds played in all, this run included.
+        /// </summary>
+        public float GameDuration
+        {
+            get { return Data.GameDuration + Time.realtimeSinceStartup - m_PlayStart; }
+        }
+
+        /// <summary>
+        /// Counts a start of the game, played from now.
+        /// </summary>
+        public void CountGameStart()
+        {
+            Data.SessionNumber++;
+            m_PlayStart = Time.realtimeSinceStartup;
+            Save();
+        }
+
+        /// <summary>
+        /// Keeps the time played so far, when the game pauses or quits.
+        /// </summary>
+        public void RecordGameDuration()
+        {
+            Data.GameDuration = GameDuration;
+            m_PlayStart = Time.realtimeSinceStartup;
+            Save();
         }
 
         private void Save()

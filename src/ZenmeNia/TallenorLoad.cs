@@ -70,6 +70,16 @@ namespace ZenmeNia
             return InstantiateOrCreate(path, parent, option).GetOrAddComponent<T>();
         }
 
+        public static T GetOrAddComponent<T>(GameObject go) where T : Component
+        {
+            return go.GetOrAddComponent<T>();
+        }
+
+        public static T GetOrAddComponent<T>(Component component) where T : Component
+        {
+            return component.gameObject.GetOrAddComponent<T>();
+        }
+
         public static void SetParent(GameObject child, Transform parent, TransStayOption option = TransStayOption.Non)
         {
             SetParent(child.transform, parent, option);

@@ -19,7 +19,16 @@ namespace ZenmeNia
         /// The scene module added for each scene id when the scene is entered; a scene not listed
         /// gets the plain scene module.
         /// </summary>
-        private static readonly Dictionary<TallenorSceneID, Type> s_SceneModuleTypes = new Dictionary<TallenorSceneID, Type>();
+        private static readonly Dictionary<TallenorSceneID, Type> s_SceneModuleTypes = new Dictionary<TallenorSceneID, Type>
+        {
+            { TallenorSceneID.DressupDivine, typeof(GameDressUpSceneModule) },
+            { TallenorSceneID.DressupMove, typeof(GameDressUpSceneModule) },
+            { TallenorSceneID.DressupParty, typeof(GameDressUpSceneModule) },
+            { TallenorSceneID.DressupPetal, typeof(GameDressUpSceneModule) },
+            { TallenorSceneID.DressupSwagger, typeof(GameDressUpSceneModule) },
+            { TallenorSceneID.DressupUrban, typeof(GameDressUpSceneModule) },
+            { TallenorSceneID.Map, typeof(GameMapSceneModule) },
+        };
 
         /// <summary>
         /// The scene entered first.
@@ -34,6 +43,15 @@ namespace ZenmeNia
 
         public IModalityManager popManager { get; private set; }
         public bool TouchEnable { get; set; }
+
+        public const string SceneLockPopupKey = "SceneLockPopup";
+
+        /// <summary>
+        /// What the lock popup offers: the locked scene's product, and when it frees up
+        /// (DateTime.MinValue for a scene that only a purchase unlocks).
+        /// </summary>
+        public TallenorStoreID SceneLockStoreID { get; private set; }
+        public DateTime SceneUnlockTime { get; private set; }
 
         private GameGlobalData m_GlobalData;
 
@@ -88,27 +106,46 @@ namespace ZenmeNia
             binder.Bind<PinchGestureSignal>().ToSingleton();
             binder.Bind<TallenorUIButtonClickSignal>().ToSingleton();
             binder.Bind<TallenorPopupClosedSignal>().ToSingleton();
+            binder.Bind<TallenorUIButtonTriggerClickSignal>().ToSingleton();
+            binder.Bind<TallenorRemovePopupSignal>().ToSingleton();
+            binder.GetInstance<TallenorRemovePopupSignal>().AddListener(RemoveTopPopup);
             binder.Bind<RequestGeneralLocalNotificationSignal>().ToSingleton();
             binder.Bind<TallenorGlobalRecordModel>().ToSingleton();
             binder.Bind<GameRecordStateModel>().ToSingleton();
             binder.Bind<TallenorDressStateModel>().ToSingleton();
             binder.Bind<TallenorStoreControl>().ToSingleton();
             binder.Bind<TallenorRoleControl>().ToSingleton();
+            binder.Bind<TallenorAssetControl>().ToSingleton();
 
             FingerControl = gameObject.AddComponent<TallenorFingerControl>();
 
             AddModule<GameGLDModule>();
             AddModule<GameGoldModule>();
             AddModule<AsideMudule>();
+            AddModule<RankPopupModule>();
 
             binder.Bind<GameGlobalData>().ToSingleton();
             m_GlobalData = binder.GetInstance<GameGlobalData>();
             binder.Bind<TallenorGlobalData>().ToValue(m_GlobalData);
+            binder.GetInstance<TallenorGlobalRecordModel>().CountGameStart();
         }
 
         private void Start()
         {
             EnterScene(FirstSceneID);
+        }
+
+        private void OnApplicationPause(bool paused)
+        {
+            if (paused)
+            {
+                TallenorRoot.GetInstance<TallenorGlobalRecordModel>().RecordGameDuration();
+            }
+        }
+
+        private void OnApplicationQuit()
+        {
+            TallenorRoot.GetInstance<TallenorGlobalRecordModel>().RecordGameDuration();
         }
 
         public T AddModule<T>() where T : TallenorModuleBase
@@ -175,6 +212,75 @@ namespace ZenmeNia
             m_SceneModule.Data.sceneId = id;
             m_SceneModule.Init();
             SceneManager.LoadScene(id.ToString());
+        }
+
+        /// <summary>
+        /// Opens the lock popup of a scene not bought: it offers the store product and tells when a
+        /// timed scene frees up. Its closing is sent as TallenorPopupClosedSignal(SceneLockPopupKey).
+        /// </summary>
+        public static void ShowSceneLockPopup(TallenorStoreID storeId, DateTime unlockTime)
+        {
+            Instance.SceneLockStoreID = storeId;
+            Instance.SceneUnlockTime = unlockTime;
+            ShowPopup(SceneLockPopupKey, IModalMaskType.Masked).CloseCompleteEvent +=
+                handle => TallenorRoot.GetInstance<TallenorPopupClosedSignal>().Dispatch(SceneLockPopupKey);
+        }
+
+        /// <summary>
+        /// The popup at the path, opened at once; its component T is returned before it starts.
+        /// </summary>
+        public static T ShowPopup<T>(string path, IModalMaskType maskType, TallenorAudioID sound) where T : Component
+        {
+            return ShowPopup(path, maskType, sound).Parent.GetComponentInChildren<T>(true);
+        }
+
+        /// <summary>
+        /// Opens the main store, flying out of the world position (the button that opened it).
+        /// </summary>
+        public void ShowMainStorePopup(Vector3 fromWorldPos)
+        {
+            var store = ShowPopup<TallenorMainStorePopup>(TallenorMainStorePopup.PrefabPath, IModalMaskType.Masked, TallenorAudioID.None);
+            if (store != null)
+            {
+                store.SetFromPos(fromWorldPos);
+            }
+        }
+
+        /// <summary>
+        /// Closes the popup on top, as its own close would.
+        /// </summary>
+        private void RemoveTopPopup()
+        {
+            var top = popManager.Top;
+            if (top == null)
+            {
+                return;
+            }
+            var popup = top.Parent.GetComponentInChildren<TallenorGenericPopupBase>();
+            if (popup != null)
+            {
+                popup.ClosePopup();
+            }
+            else
+            {
+                top.Close();
+            }
+        }
+
+        /// <summary>
+        /// The device's back key goes to the popup on top.
+        /// </summary>
+        private void Update()
+        {
+            var top = popManager.Top;
+            if (Input.GetKeyDown(KeyCode.Escape) && top != null)
+            {
+                var popup = top.Parent.GetComponentInChildren<TallenorGenericPopupBase>();
+                if (popup != null)
+                {
+                    popup.PressBackButton();
+                }
+            }
         }
 
         /// <summary>

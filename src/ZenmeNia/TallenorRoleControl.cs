@@ -22,6 +22,7 @@ namespace ZenmeNia
                 {
                     var configId = TallenorRoot.GetInstance<GameGlobalData>().GetRoleConfigID(GameRoleID.Tallenor);
                     m_CurRole = CreateTempRole(configId, configId, RoleHolder);
+                    m_CurRole.Dress.KeepOutfitIn(TallenorRoot.GetInstance<TallenorDressStateModel>());
                 }
                 return m_CurRole;
             }

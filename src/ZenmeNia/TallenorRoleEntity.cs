@@ -3,7 +3,7 @@ using UnityEngine;
 namespace ZenmeNia
 {
     /// <summary>
-    /// A character: its config and its animation.
+    /// A character: its config, body, what it wears and its animation.
     /// </summary>
     public class TallenorRoleEntity : MonoBehaviour
     {
@@ -12,6 +12,29 @@ namespace ZenmeNia
         public TallenorRoleAnimation Animation
         {
             get { return gameObject.GetOrAddComponent<TallenorRoleAnimation>(); }
+        }
+
+        public TallenorRoleBody Body
+        {
+            get { return gameObject.GetOrAddComponent<TallenorRoleBody>(); }
+        }
+
+        public TallenorRoleDress Dress
+        {
+            get { return gameObject.GetOrAddComponent<TallenorRoleDress>(); }
+        }
+
+        public TallenorAssetControl assetControl
+        {
+            get { return TallenorRoot.GetInstance<TallenorAssetControl>(); }
+        }
+
+        /// <summary>
+        /// Puts the character under the parent, keeping its local placement.
+        /// </summary>
+        public void SetParent(Transform parent)
+        {
+            transform.SetParent(parent, false);
         }
     }
 }

@@ -35,6 +35,9 @@ namespace ZenmeNia
         [Inject]
         public TallenorUIButtonClickSignal uiButtonClickSignal { get; set; }
 
+        [Inject]
+        public TallenorUIButtonTriggerClickSignal uiButtonTriggerClickSignal { get; set; }
+
         /// <summary>
         /// The key the button is known by; the GameObject's name when none is set.
         /// </summary>
@@ -58,6 +61,29 @@ namespace ZenmeNia
         protected virtual bool IsTouchEnabled
         {
             get { return enabled && TallenorMainController.Instance.TouchEnable; }
+        }
+
+        protected override void AddListeners()
+        {
+            base.AddListeners();
+            uiButtonTriggerClickSignal.AddListener(OnTriggerClick);
+        }
+
+        protected override void RemoveListeners()
+        {
+            uiButtonTriggerClickSignal.RemoveListener(OnTriggerClick);
+            base.RemoveListeners();
+        }
+
+        /// <summary>
+        /// A click from code reaches an enabled button whatever the touch state.
+        /// </summary>
+        private void OnTriggerClick(TallenorUIButtonIDProperty property)
+        {
+            if (isActiveAndEnabled && property.Matches(this))
+            {
+                OnClick();
+            }
         }
 
         public void OnPointerClick(PointerEventData eventData)

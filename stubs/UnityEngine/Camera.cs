@@ -48,6 +48,9 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
+        // Nothing is drawn: the target texture (or screen) keeps its blank pixels.
+        public void Render() { }
+
         public Ray ScreenPointToRay(Vector3 position)
         {
             var origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));

@@ -47,6 +47,7 @@ namespace UnityEngine
                     Send(b, "Start", null);
                 }
             }
+            Physics.SimulateTriggers();
             foreach (var b in s_Behaviours.ToArray())
             {
                 if (b.m_Started && b.isActiveAndEnabled) Send(b, "Update", null);

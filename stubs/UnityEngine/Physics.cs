@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine's colliders, RaycastHit and Physics ray casts (Unity does not run here).
-// Rays are tested against the enabled colliders of active objects: boxes in their own (rotated,
-// scaled) space, spheres and capsules by their world shape, mesh colliders triangle by triangle.
+// Stand-in for UnityEngine's colliders, Rigidbody, RaycastHit, Physics ray casts and trigger messages
+// (Unity does not run here). Rays are tested against the enabled colliders of active objects: boxes
+// in their own (rotated, scaled) space, spheres and capsules by their world shape, mesh colliders
+// triangle by triangle. Triggers meet colliders by their bounds once a frame, before Update.
 using System;
 using System.Collections.Generic;
 
@@ -51,6 +52,11 @@ namespace UnityEngine
         {
             return new RaycastHit { m_Point = point, m_Normal = normal.normalized, m_Distance = distance, m_Collider = this, m_Triangle = -1 };
         }
+    }
+
+    // A body physics would move; it makes its colliders meet triggers (no dynamics are simulated).
+    public class Rigidbody : Component
+    {
     }
 
     public class BoxCollider : Collider
@@ -322,6 +328,70 @@ namespace UnityEngine
                 }
             }
             return hits;
+        }
+
+        private static HashSet<KeyValuePair<Collider, Collider>> s_Touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+        static Physics()
+        {
+            EngineLoop.OnReset += () => s_Touching.Clear();
+        }
+
+        // Pairs of a trigger and a collider whose bounds overlap, one of the two with a Rigidbody
+        // (not the same one), get OnTriggerEnter when they start to touch, OnTriggerStay while they
+        // do and OnTriggerExit when they part (not when one is destroyed or deactivated), as Unity.
+        internal static void SimulateTriggers()
+        {
+            var colliders = new List<Collider>();
+            var bodies = new List<Rigidbody>();
+            foreach (var go in EngineLoop.LiveObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (var c in go.m_Components)
+                {
+                    if (!(c is Collider col) || c.m_Destroyed || !col.enabled) continue;
+                    colliders.Add(col);
+                    bodies.Add(col.GetComponentInParent<Rigidbody>());
+                }
+            }
+            var touching = new HashSet<KeyValuePair<Collider, Collider>>();
+            for (int i = 0; i < colliders.Count; i++)
+            {
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider a = colliders[i], b = colliders[j];
+                    Rigidbody ba = bodies[i], bb = bodies[j];
+                    if (!(a.isTrigger || b.isTrigger) || (ba == null && bb == null) || ba == bb) continue;
+                    Bounds x = a.bounds, y = b.bounds;
+                    Vector3 lo = Vector3.Max(x.min, y.min), hi = Vector3.Min(x.max, y.max);
+                    if (lo.x <= hi.x && lo.y <= hi.y && lo.z <= hi.z) touching.Add(new KeyValuePair<Collider, Collider>(a, b));
+                }
+            }
+            foreach (var pair in touching) SendTrigger(pair, s_Touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            foreach (var pair in s_Touching)
+            {
+                if (!touching.Contains(pair) && IsLive(pair.Key) && IsLive(pair.Value)) SendTrigger(pair, "OnTriggerExit");
+            }
+            s_Touching = touching;
+        }
+
+        private static bool IsLive(Collider c) { return !c.m_Destroyed && c.gameObject != null && c.gameObject.activeInHierarchy; }
+
+        private static void SendTrigger(KeyValuePair<Collider, Collider> pair, string message)
+        {
+            SendTrigger(pair.Key, pair.Value, message);
+            SendTrigger(pair.Value, pair.Key, message);
+        }
+
+        // To the scripts of the collider's object and of its Rigidbody's object (disabled ones too).
+        private static void SendTrigger(Collider self, Collider other, string message)
+        {
+            var body = self.GetComponentInParent<Rigidbody>();
+            foreach (var go in new[] { self.gameObject, body != null && body.gameObject != self.gameObject ? body.gameObject : null })
+            {
+                if (go == null) continue;
+                foreach (var c in go.m_Components.ToArray()) if (c is MonoBehaviour b && !b.m_Destroyed) EngineLoop.Send(b, message, new object[] { other });
+            }
         }
 
         internal static bool RaySphere(Ray ray, Vector3 c, float r, out float t)
