@@ -139,7 +139,23 @@ namespace Game.Tests
         [Fact]
         public void PickingAThemeInTheMapChooserBuildsItsTabsAndShowsItsDresses()
         {
-            Enter(TallenorSceneID.DressupParty);
+            World.Start();
+            RegisterScene(TallenorSceneID.DressupParty);
+            World.Prefab("contest_entereffect");
+            World.Prefab("map/ui_dressup_store_popup", p => p.AddComponent<GameMapUIStylingMultiScenePopup>().Set("m_ScaleParent", p.Child("Scale")));
+            World.Prefab("map/ui_dressup_store_item", p =>
+            {
+                p.AddComponent<Image>();
+                p.AddComponent<GameMapUIStylingMultiSceneButton>().Set("m_NewFlagGo", p.Child("New"));
+                LockControl(p);
+            });
+            new GameObject("MapUI").AddComponent<GameMapUIControl>();
+            World.Get<GameMapUIStylingSceneButtonClickSignal>().Dispatch(GameGLDStylingSceneType.Dressup);
+            // The map logs the picked activity as an error.
+            EngineLoop.ErrorLog.Clear();
+            var chooser = Object.FindObjectOfType<GameMapUIStylingMultiScenePopup>();
+            chooser.GetComponentInChildren<GameMapUIStylingMultiSceneButton>().OnPointerClick(new PointerEventData(null));
+            EngineLoop.Run(2f);
 
             Assert.Equal(new[] { "dress", "top", "bottom", "sock", "shoes", "accessories" }, Shown(m_CategoryGrid));
             Assert.Equal(new[] { "party_dress_001", "party_dress_002", "party_dress_003" }, Shown(m_ItemGrid));
