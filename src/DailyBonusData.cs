@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Game;
 using ZenmeNia;
 using System;
-using P31RestKit.MiniJSON;
 
 
 //加载的获得奖励类型
@@ -124,7 +123,7 @@ public class DailyBonusData
     private List<TallenorRoleDressItemHolder> GetAvialeDressItem()
     {
 
-        List<string> dressGroups = new List<string>() { "dress", "top", "bottom", "shoes", "stockings", "accessories" };
+        List<string> dressGroups = new List<string>() { "dress", "top", "bottom", "shoes", "sock", "accessories" };
 
         GameGlobalData globalData = TallenorRoot.GetInstance<GameGlobalData>();
         TallenorRoleDressHolder roleHolder = dressHolderControl.ConfigHolder.GetRoleDressHolder(globalData.GetRoleConfigID(GameRoleID.Tallenor));

@@ -9,7 +9,7 @@ namespace Game
 		public const string PopupKey_StylingMultiScene = "popup_key_styling_multi_scene";
 
 		public const string PopupKey_Ranking = "RankPopup";
-		public const string PopupKey_DailyBonus = "DailyBonusPopup";
+		public const string PopupKey_DailyBonus = "DailyBonus";
 
         public static CCAnimationData Anim_Role_Enter_Contest = new CCAnimationData("turn_back01", string.Empty, WrapMode.Once);
         public static CCAnimationData Anim_Role_Say_Hi = new CCAnimationData("pose_03", "voice/player@pose_03", WrapMode.Once);
