@@ -53,6 +53,36 @@ public static class CCCollider
         return camera != null && collider != null && collider.enabled
             && collider.Raycast(camera.ScreenPointToRay(Input.mousePosition), out hit, float.MaxValue);
     }
+
+    /// <summary>
+    /// Whether the camera's ray through the screen position hits the collider.
+    /// </summary>
+    public static bool GetHitEnable(Collider collider, Vector3 screenPos, Camera camera)
+    {
+        return GetColliderHit(collider, screenPos, camera).collider != null;
+    }
+
+    /// <summary>
+    /// The nearest collider under the current touch (else the mouse), seen by the main camera.
+    /// </summary>
+    public static RaycastHit GetTouchHit()
+    {
+        RaycastHit hit;
+        var screenPos = Input.touchCount > 0 ? (Vector3)Input.GetTouch(0).position : Input.mousePosition;
+        Physics.Raycast(Camera.main.ScreenPointToRay(screenPos), out hit);
+        return hit;
+    }
+
+    /// <summary>
+    /// Where the ray through the screen position (main camera unless given) hits the collider;
+    /// no collider in the result when it misses.
+    /// </summary>
+    public static RaycastHit GetColliderHit(Collider collider, Vector3 screenPos, Camera camera = null)
+    {
+        RaycastHit hit;
+        collider.Raycast((camera ?? Camera.main).ScreenPointToRay(screenPos), out hit, float.MaxValue);
+        return hit;
+    }
 }
 
 /// <summary>
@@ -71,5 +101,10 @@ public static class CCAction
     public static LTDescr MoveLocalY(GameObject target, float y, float time, LeanTweenType ease)
     {
         return LeanTween.moveLocalY(target, y, time).setEase(ease);
+    }
+
+    public static LTDescr ScaleTo(GameObject target, Vector3 scale, float time, LeanTweenType ease)
+    {
+        return LeanTween.scale(target, scale, time).setEase(ease);
     }
 }

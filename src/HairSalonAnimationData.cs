@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using strange.extensions.mediation.impl;
 using strange.extensions.injector.api;
 using Game;
 using ZenmeNia;

@@ -1,4 +1,3 @@
-using API.Commons;
 using ZenmeNia;
 using Game;
 using UnityEngine;

@@ -42,7 +42,8 @@ public class HairsalonWaterItem : TabTale.GameView
 
 
 	/// <summary>
-	/// The loop runs at most once; each break means no foam this frame.
+	/// The loop runs one pass per call, so the time builds up over the calls (frames) in the zone;
+	/// each break means no foam this frame.
 	/// </summary>
 	public bool ShowPaoHit(Vector3 position,int shampooID,Action onComplete)
 	{
@@ -68,6 +69,7 @@ public class HairsalonWaterItem : TabTale.GameView
 				TallenorAudio.PlaySound(TallenorAudioID.Hair_Salon_Shampoo);
 				return true;
 			}
+			break;
 		}
 		
 		return false;

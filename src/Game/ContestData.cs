@@ -42,6 +42,12 @@ namespace Game
         /// </summary>
         public static bool InDirectResult;
 
+        /// <summary>
+        /// Set while the player gets ready for a contest stage in a styling scene, which then leads
+        /// back to the contest.
+        /// </summary>
+        public static bool InReady;
+
         public static ContestData Instance
         {
             get { return s_Instance ?? (s_Instance = new ContestData()); }

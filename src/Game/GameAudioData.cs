@@ -17,5 +17,8 @@ namespace Game
         public const string player_trying02 = "player_trying02";
         public const string player_congratulate01 = "player_congratulate01";
         public const string player02_pose = "player02_pose";
+        public const string player_salon_zhangwang = "player_salon_zhangwang";
+        public const string player_salon_smile = "player_salon_smile";
+        public const string player_salon_zhaojingzi = "player_salon_zhaojingzi";
     }
 }

@@ -9,13 +9,11 @@ namespace Game
     /// </summary>
     public class GameCenterData
     {
-        private const string FashionItemKey = "FashionDesigner_Item_";
-        private const string FashionCountKey = "FashionDesigner_Count";
-
         /// <summary>
-        /// Fashion designer: distinct dress items put on, and the gold each step pays.
+        /// Fashion designer (distinct dress items put on) and makeup artist (distinct looks made):
+        /// the counts that pay gold, and how much.
         /// </summary>
-        private static readonly Pair<int, int>[] s_FashionDesignerSteps =
+        private static readonly Pair<int, int>[] s_Steps =
         {
             new Pair<int, int>(5, 50),
             new Pair<int, int>(20, 150),
@@ -35,18 +33,31 @@ namespace Game
         /// </summary>
         public bool SetFashionDesignerAchievements(string itemId, out int curGold)
         {
+            return Count("FashionDesigner", itemId, out curGold);
+        }
+
+        /// <summary>
+        /// Counts a makeup look ("Cheek_3") made for the first time, as dress items are counted.
+        /// </summary>
+        public bool SetMakeUpAchievements(string key, out int curGold)
+        {
+            return Count("MakeupArtist", key, out curGold);
+        }
+
+        private bool Count(string name, string key, out int curGold)
+        {
             curGold = 0;
-            if (Record.HasKey(FashionItemKey + itemId))
+            if (Record.HasKey(name + "_Item_" + key))
             {
                 return false;
             }
-            Record.SetData(FashionItemKey + itemId, 1);
-            var count = Record.GetInt(FashionCountKey) + 1;
-            Record.SetData(FashionCountKey, count);
+            Record.SetData(name + "_Item_" + key, 1);
+            var count = Record.GetInt(name + "_Count") + 1;
+            Record.SetData(name + "_Count", count);
             var reward = 0;
-            foreach (var step in s_FashionDesignerSteps)
+            foreach (var step in s_Steps)
             {
-                TallenorGcGpgsService.Instance.SetAchievementProgressByName("FashionDesigner_" + step.First, Math.Min(100, count * 100 / step.First));
+                TallenorGcGpgsService.Instance.SetAchievementProgressByName(name + "_" + step.First, Math.Min(100, count * 100 / step.First));
                 if (count == step.First)
                 {
                     reward = step.Second;
@@ -57,7 +68,7 @@ namespace Game
                 return false;
             }
             var profile = TallenorRoot.GetInstance<GameGLDControl>().RoleProfileUnit;
-            profile.IncreaseMainRoleCurrency(reward, true, "FashionDesigner_" + count);
+            profile.IncreaseMainRoleCurrency(reward, true, name + "_" + count);
             curGold = profile.MainRoleCurrencyAmount;
             return true;
         }

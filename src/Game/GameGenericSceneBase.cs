@@ -103,6 +103,11 @@ namespace Game
         {
         }
 
+        protected void SendFlurry_EnterStylingScene(GameGLDStylingStateType type)
+        {
+            TallenorFlurry.LogEvent("Enter_Styling_Scene", "Scene", type.ToString());
+        }
+
         /// <summary>
         /// A scene the player has not bought is locked: the lock popup offers its store product.
         /// </summary>

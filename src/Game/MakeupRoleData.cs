@@ -47,9 +47,9 @@ public class MakeupAnimationData : ISceneAnimationData
         if(PlaysNum <= 0)
         {
             PlaysNum = 3;
-            // Random.Range with int arguments leaves out the upper bound, so only the first three
-            // poses can be picked; the fourth entry is never returned.
-            return m_PoseData[Random.Range(0, 3)];
+            // Random.Range with int arguments leaves out the upper bound, so picking over the
+            // list's count gives every pose.
+            return m_PoseData[Random.Range(0, m_PoseData.Count)];
         }
         return m_StandbyData;
     }

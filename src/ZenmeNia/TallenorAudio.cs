@@ -97,5 +97,14 @@ namespace ZenmeNia
                 source.Play();
             }
         }
+
+        public static void StopOnTarget(GameObject target)
+        {
+            var source = target.GetComponent<AudioSource>();
+            if (source != null)
+            {
+                source.Stop();
+            }
+        }
     }
 }

@@ -27,6 +27,8 @@ namespace ZenmeNia
             { TallenorSceneID.DressupPetal, typeof(GameDressUpSceneModule) },
             { TallenorSceneID.DressupSwagger, typeof(GameDressUpSceneModule) },
             { TallenorSceneID.DressupUrban, typeof(GameDressUpSceneModule) },
+            { TallenorSceneID.Hairsalon, typeof(HairsalonSceneModule) },
+            { TallenorSceneID.Makeup, typeof(GameMakeupSceneModule) },
             { TallenorSceneID.Map, typeof(GameMapSceneModule) },
         };
 
@@ -108,6 +110,7 @@ namespace ZenmeNia
             binder.Bind<TallenorPopupClosedSignal>().ToSingleton();
             binder.Bind<TallenorUIButtonTriggerClickSignal>().ToSingleton();
             binder.Bind<TallenorRemovePopupSignal>().ToSingleton();
+            binder.Bind<TallenorSceneInitFinishSignal>().ToSingleton();
             binder.GetInstance<TallenorRemovePopupSignal>().AddListener(RemoveTopPopup);
             binder.Bind<RequestGeneralLocalNotificationSignal>().ToSingleton();
             binder.Bind<TallenorGlobalRecordModel>().ToSingleton();

@@ -9,6 +9,7 @@ namespace ZenmeNia
         Eyelash,
         EyeBall,
         Body,
+        Eyebrow,
     }
 
     public enum TallenorRoleBoneID
@@ -30,6 +31,7 @@ namespace ZenmeNia
             { TallenorRoleRendererID.Eyelash, "eyelash" },
             { TallenorRoleRendererID.EyeBall, "eyeball" },
             { TallenorRoleRendererID.Body, "body" },
+            { TallenorRoleRendererID.Eyebrow, "eyebrow" },
         };
 
         private static readonly Dictionary<TallenorRoleBoneID, string> s_BoneNames = new Dictionary<TallenorRoleBoneID, string>

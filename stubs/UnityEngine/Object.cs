@@ -46,6 +46,9 @@ namespace UnityEngine
             EngineLoop.QueueDestroy(obj, t);
         }
 
+        [Obsolete("use Object.Destroy instead.")]
+        public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
+
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
         {
             if (IsNull(obj)) return;

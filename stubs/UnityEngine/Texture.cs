@@ -413,6 +413,9 @@ namespace UnityEngine
 
         public static RenderTexture active { get { return s_Active; } set { s_Active = value; } }
 
+        // There is no GPU texture to make: the size is all it holds.
+        public bool Create() { return true; }
+
         public void Release() { }
     }
 }

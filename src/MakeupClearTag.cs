@@ -1,0 +1,10 @@
+/// <summary>
+/// The face area a clear-tool collider covers.
+/// </summary>
+public enum MakeupClearTag
+{
+    Cheek,
+    Eye,
+    Mouth,
+    face,
+}

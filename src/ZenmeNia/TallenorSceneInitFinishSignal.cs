@@ -1,0 +1,11 @@
+using strange.extensions.signal.impl;
+
+namespace ZenmeNia
+{
+    /// <summary>
+    /// A scene's setup starts (false) and is done (true).
+    /// </summary>
+    public class TallenorSceneInitFinishSignal : Signal<bool>
+    {
+    }
+}
