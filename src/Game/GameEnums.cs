@@ -113,15 +113,4 @@ namespace Game
         Contest_Ready,
         Map_VIP_Result,
     }
-
-    /// <summary>
-    /// How a lockable item is unlocked: free, by a rewarded video, by a store purchase, or with gold.
-    /// </summary>
-    public enum TallenorLockType
-    {
-        Non,
-        RV,
-        IAP,
-        Coins,
-    }
 }

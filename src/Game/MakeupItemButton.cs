@@ -137,13 +137,13 @@ namespace Game
                     switch (priceIndex1)
                     {
                         case 0:
-                            data.lockType = TallenorLockType.Non;
+                            data.lockType = ZenmeNia.TallenorLockType.Non;
                             break;
                         case 1:
-                            data.lockType = TallenorLockType.RV;
+                            data.lockType = ZenmeNia.TallenorLockType.RV;
                             break;
                         default:
-                            data.lockType = TallenorLockType.IAP;
+                            data.lockType = ZenmeNia.TallenorLockType.IAP;
                             break;
                     }
 
@@ -173,7 +173,7 @@ namespace Game
                     data.itemId = name;
                     data.storeProductId = TallenorStoreID.AllItems;
                     data.price = priceList[priceIndex1][priceIndex2];
-                    data.lockType = TallenorLockType.Non;
+                    data.lockType = ZenmeNia.TallenorLockType.Non;
 
                     if (m_ItemData.Category == TallenorMakeupCategory.Eyebrow
                         || m_ItemData.Category == TallenorMakeupCategory.Eyecolor
@@ -199,13 +199,13 @@ namespace Game
                     switch (priceIndex1)
                     {
                         case 0:
-                            data.lockType = TallenorLockType.Non;
+                            data.lockType = ZenmeNia.TallenorLockType.Non;
                             break;
                         case 1:
-                            data.lockType = TallenorLockType.RV;
+                            data.lockType = ZenmeNia.TallenorLockType.RV;
                             break;
                         default:
-                            data.lockType = TallenorLockType.IAP;
+                            data.lockType = ZenmeNia.TallenorLockType.IAP;
                             break;
                     }
 

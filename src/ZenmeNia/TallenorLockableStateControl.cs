@@ -6,6 +6,17 @@ using UnityEngine;
 namespace ZenmeNia
 {
     /// <summary>
+    /// How a lockable item is unlocked: free, by a rewarded video, by a store purchase, or with gold.
+    /// </summary>
+    public enum TallenorLockType
+    {
+        Non,
+        RV,
+        IAP,
+        Coins,
+    }
+
+    /// <summary>
     /// What a lockable item is: its id, how it is unlocked and what it costs.
     /// </summary>
     public class TallenorLockableItemData
