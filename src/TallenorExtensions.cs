@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,6 +13,19 @@ public static class TallenorExtensions
         foreach (var item in source)
         {
             action(item);
+        }
+    }
+
+    public static void ForEach<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, Action<TValue> action)
+    {
+        dictionary.Values.ForEach(action);
+    }
+
+    public static void ForEach<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, Action<TKey, TValue> action)
+    {
+        foreach (var pair in dictionary)
+        {
+            action(pair.Key, pair.Value);
         }
     }
 
@@ -59,9 +73,63 @@ public static class TallenorExtensions
         }
     }
 
+    /// <summary>
+    /// A random item of the list; the type's default for an empty list.
+    /// </summary>
+    public static T GetRandomItem<T>(this IList<T> list)
+    {
+        return list.Count == 0 ? default(T) : list[UnityEngine.Random.Range(0, list.Count)];
+    }
+
+    /// <summary>
+    /// Destroys every child (at the end of the frame, as Destroy does).
+    /// </summary>
+    public static void RemoveAllChildren(this Transform transform)
+    {
+        foreach (Transform child in transform)
+        {
+            UnityEngine.Object.Destroy(child.gameObject);
+        }
+    }
+
+    public static void SetSize(this RectTransform rectTransform, Vector2 size)
+    {
+        rectTransform.sizeDelta = size;
+    }
+
     public static Vector2 GetSize(this RectTransform rectTransform)
     {
         return rectTransform.rect.size;
+    }
+
+    public static void SetHeight(this RectTransform rectTransform, float height)
+    {
+        rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, height);
+    }
+
+    /// <summary>
+    /// Puts the object in the pose of the clip (the default clip when null) at the time; the clip
+    /// goes on playing from there only when asked.
+    /// </summary>
+    public static void Sample(this Animation animation, float time, string clipName, bool keepPlaying)
+    {
+        var state = animation[clipName ?? animation.clip.name];
+        state.enabled = true;
+        state.time = time;
+        animation.Sample();
+        state.enabled = keepPlaying;
+    }
+
+    /// <summary>
+    /// Plays the clip; yielded, it waits until the clip has stopped.
+    /// </summary>
+    public static IEnumerator WaitForPlay(this Animation animation, string clipName)
+    {
+        animation.Play(clipName);
+        while (animation.IsPlaying(clipName))
+        {
+            yield return null;
+        }
     }
 
     public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component

@@ -1,4 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using strange.extensions.signal.impl;
+using UnityEngine;
+using UnityEngine.UI;
 
 namespace Game
 {
@@ -16,22 +22,138 @@ namespace Game
         Trendy,
     }
 
+    /// <summary>
+    /// The free stage is one type, named OOTD on its card, Free in the scene and Basic in the result.
+    /// </summary>
+    public enum ContestStageType
+    {
+        Basic,
+        Normal,
+        VIP,
+        OOTD = Basic,
+        Free = Basic,
+    }
+
+    public enum ContestStageStatus
+    {
+        None,
+        Available,
+        CD,
+        Vote,
+    }
+
+    public enum ContestStep
+    {
+        None,
+        SelectScene,
+        Catwalk,
+        ApplyFilter,
+        Sticker,
+        Vote,
+        Result,
+    }
+
+    public enum ContestPhotoFactoryType
+    {
+        MainRole,
+        Random,
+    }
+
+    /// <summary>
+    /// Drops the star count of fans stars sharing the amount; each star that arrives calls back with
+    /// its share.
+    /// </summary>
+    public class FansCreateAddStarSignal : Signal<int, int, Action<int>>
+    {
+    }
+
+    /// <summary>
+    /// A stage: its type, the GLD contest it runs, its title, and its model and pictures (by id).
+    /// </summary>
     public class ContestStageInfo
     {
         public ContestStageID stageID;
+        public ContestStageType type;
+        public GameGLDContestType gldType;
         public string titleName;
+
+        public string sceneModelPath { get { return "ContestScenes/" + stageID; } }
+        public string previewImgPath { get { return "ContestStages/preview_" + stageID; } }
+        public string titleImgPath { get { return "ContestStages/title_" + stageID; } }
     }
 
     /// <summary>
-    /// What the contest keeps between visits: the stage of the VIP contest.
+    /// A sticker placed on the player's photo.
+    /// </summary>
+    public class ContestStickerSaveInfo
+    {
+        public string fileName;
+        public Vector3 postion;
+        public Vector2 size;
+        public Vector3 rotation;
+    }
+
+    /// <summary>
+    /// What the contest keeps between runs (in PlayerPrefs): the stages offered next, and a VIP result
+    /// still to be shown with its stickers and filter.
     /// </summary>
     public class ContestSaveData
     {
-        public ContestStageID vipStageID = ContestStageID.Movie;
+        public bool isNeedResult
+        {
+            get { return PlayerPrefs.GetInt("contest_need_result", 0) == 1; }
+            set { PlayerPrefs.SetInt("contest_need_result", value ? 1 : 0); }
+        }
+
+        public ContestStageID normalStageID
+        {
+            get { return (ContestStageID)PlayerPrefs.GetInt("contest_normal_stage", (int)ContestStageID.Colorful); }
+            set { PlayerPrefs.SetInt("contest_normal_stage", (int)value); }
+        }
+
+        public ContestStageID vipStageID
+        {
+            get { return (ContestStageID)PlayerPrefs.GetInt("contest_vip_stage", (int)ContestStageID.Movie); }
+            set { PlayerPrefs.SetInt("contest_vip_stage", (int)value); }
+        }
+
+        public int VIPFilterType
+        {
+            get { return PlayerPrefs.GetInt("contest_vip_filter", -1); }
+            set { PlayerPrefs.SetInt("contest_vip_filter", value); }
+        }
+
+        /// <summary>
+        /// A copy of the infos, stored as "name,x,y,z,w,h,rx,ry,rz" a sticker, ';' between them.
+        /// </summary>
+        public List<ContestStickerSaveInfo> VIPStickerInfos
+        {
+            get
+            {
+                return PlayerPrefs.GetString("contest_vip_stickers", string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries).Select(text =>
+                {
+                    var f = text.Split(',');
+                    Func<int, float> n = i => float.Parse(f[i], System.Globalization.CultureInfo.InvariantCulture);
+                    return new ContestStickerSaveInfo { fileName = f[0], postion = new Vector3(n(1), n(2), n(3)), size = new Vector2(n(4), n(5)), rotation = new Vector3(n(6), n(7), n(8)) };
+                }).ToList();
+            }
+            set
+            {
+                PlayerPrefs.SetString("contest_vip_stickers", string.Join(";", value.Select(i => FormattableString.Invariant(
+                    $"{i.fileName},{i.postion.x},{i.postion.y},{i.postion.z},{i.size.x},{i.size.y},{i.rotation.x},{i.rotation.y},{i.rotation.z}"))));
+            }
+        }
+
+        public void OnSave()
+        {
+            PlayerPrefs.Save();
+        }
     }
 
     /// <summary>
-    /// The contest's data: its stages, its saved state and the flags other scenes set before entering it.
+    /// The contest's data, one for the whole run: its stages, stickers, filters and photo settings,
+    /// the saved part, the flags other scenes set before entering, the state of the contest under way
+    /// and the signals its views talk through.
     /// </summary>
     public class ContestData
     {
@@ -53,29 +175,146 @@ namespace Game
             get { return s_Instance ?? (s_Instance = new ContestData()); }
         }
 
-        public ContestSaveData contestSaveData = new ContestSaveData();
+        private const string VipPhotoFile = "contest_vip_photo.png";
+
+        public readonly ContestSaveData contestSaveData = new ContestSaveData();
+
+        public readonly int PHOTO_SHOOT_W = 480;
+        public readonly Vector3 CameraFarPos = new Vector3(0f, 1.2f, 4f);
+        public readonly Vector3 CameraNearPos = new Vector3(0f, 1.3f, 1.6f);
+        public readonly string SceneLightCameraName = "LightCamera";
+
+        /// <summary>
+        /// The photo camera's local position and rotation for each phone pose.
+        /// </summary>
+        private readonly Vector3[][] m_PhoneCameraPos =
+        {
+            new[] { new Vector3(0.3f, 1.5f, 1.2f), new Vector3(15f, 200f, 0f) },
+            new[] { new Vector3(-0.3f, 1.4f, 1.4f), new Vector3(10f, 165f, 0f) },
+        };
+
+        public readonly List<string> stickerFileNames = Enumerable.Range(1, 12).Select(i => "sticker_" + i.ToString("D2")).ToList();
+
+        public readonly Dictionary<GameInstaFilterType, GameInstaFilterData> FilterDataDic = new Dictionary<GameInstaFilterType, GameInstaFilterData>
+        {
+            { GameInstaFilterType.Warm, new GameInstaFilterData(new Color(1f, 0.9f, 0.75f), 1.1f, 1.05f) },
+            { GameInstaFilterType.Cool, new GameInstaFilterData(new Color(0.8f, 0.9f, 1f), 0.95f, 1f) },
+            { GameInstaFilterType.Vintage, new GameInstaFilterData(new Color(0.95f, 0.85f, 0.7f), 0.6f, 0.95f) },
+            { GameInstaFilterType.Mono, new GameInstaFilterData(Color.white, 0f, 1.1f) },
+            { GameInstaFilterType.Bright, new GameInstaFilterData(Color.white, 1.2f, 1.25f) },
+            { GameInstaFilterType.Rose, new GameInstaFilterData(new Color(1f, 0.8f, 0.85f), 1f, 1.05f) },
+        };
+
+        private readonly List<ContestStageInfo> m_StageInfos = new List<ContestStageInfo>
+        {
+            new ContestStageInfo { stageID = ContestStageID.OOTD, type = ContestStageType.OOTD, gldType = GameGLDContestType.Basic, titleName = "Outfit of the Day" },
+            new ContestStageInfo { stageID = ContestStageID.Colorful, type = ContestStageType.Normal, gldType = GameGLDContestType.Normal, titleName = "Colorful" },
+            new ContestStageInfo { stageID = ContestStageID.Fashion, type = ContestStageType.VIP, gldType = GameGLDContestType.VIP, titleName = "Fashion Week" },
+            new ContestStageInfo { stageID = ContestStageID.FirstDate, type = ContestStageType.Normal, gldType = GameGLDContestType.Normal, titleName = "First Date" },
+            new ContestStageInfo { stageID = ContestStageID.Love, type = ContestStageType.VIP, gldType = GameGLDContestType.VIP, titleName = "Love" },
+            new ContestStageInfo { stageID = ContestStageID.Movie, type = ContestStageType.VIP, gldType = GameGLDContestType.VIP, titleName = "Movie Star" },
+            new ContestStageInfo { stageID = ContestStageID.School, type = ContestStageType.Normal, gldType = GameGLDContestType.Normal, titleName = "Back to School" },
+            new ContestStageInfo { stageID = ContestStageID.BigCity, type = ContestStageType.VIP, gldType = GameGLDContestType.VIP, titleName = "Big City" },
+            new ContestStageInfo { stageID = ContestStageID.Trendy, type = ContestStageType.Normal, gldType = GameGLDContestType.Normal, titleName = "Trendy" },
+        };
+
+        public readonly Signal<ContestStageInfo> signalSelectStage = new Signal<ContestStageInfo>();
+        public readonly Signal<int, ContestPhotoFactoryType, string> signalPhotoFactoryCreatePhoto = new Signal<int, ContestPhotoFactoryType, string>();
+        public readonly Signal<float> signalCreateFactoryPhotoProgress = new Signal<float>();
+        public readonly Signal signalCreatePhotoCatwalkItem = new Signal();
+        public readonly Signal signalRolePlayLoser = new Signal();
+        public readonly Signal<ContestStep> signalChangeStep = new Signal<ContestStep>();
+        public readonly Signal<int, Vector3> signalAddSticker = new Signal<int, Vector3>();
+        public readonly Signal<int> signalChangeFilter = new Signal<int>();
 
         /// <summary>
         /// Set while the contest plays the first-play guide.
         /// </summary>
         public bool InFirstGuide;
+        public bool isShowedRateUS;
+        public ContestStep currentStep;
+        public ContestStageInfo currentSelectStageInfo;
+        public GameObject StepFilterSticker;
+        public GameObject SceneLightCamera;
+        public string roleUsedPoseName = string.Empty;
+        public int MiniGameMissCount;
+        public int playerFilterType = -1;
 
-        private readonly List<ContestStageInfo> m_StageInfos = new List<ContestStageInfo>
-        {
-            new ContestStageInfo { stageID = ContestStageID.OOTD, titleName = "Outfit of the Day" },
-            new ContestStageInfo { stageID = ContestStageID.Colorful, titleName = "Colorful" },
-            new ContestStageInfo { stageID = ContestStageID.Fashion, titleName = "Fashion Week" },
-            new ContestStageInfo { stageID = ContestStageID.FirstDate, titleName = "First Date" },
-            new ContestStageInfo { stageID = ContestStageID.Love, titleName = "Love" },
-            new ContestStageInfo { stageID = ContestStageID.Movie, titleName = "Movie Star" },
-            new ContestStageInfo { stageID = ContestStageID.School, titleName = "Back to School" },
-            new ContestStageInfo { stageID = ContestStageID.BigCity, titleName = "Big City" },
-            new ContestStageInfo { stageID = ContestStageID.Trendy, titleName = "Trendy" },
-        };
+        /// <summary>
+        /// Key 0 is the photo the player chose; keys 1 to 3 are the shots.
+        /// </summary>
+        public readonly Dictionary<int, Texture2D> playerPhotoDict = new Dictionary<int, Texture2D>();
+        public readonly List<Texture2D> votePhotoTextureList = new List<Texture2D>();
+        public readonly List<ContestStickerOperateItemView> Stickers = new List<ContestStickerOperateItemView>();
+        public List<ContestStickerSaveInfo> playerStickerSaveInfos = new List<ContestStickerSaveInfo>();
 
         public ContestStageInfo getStageInfoByID(ContestStageID stageID)
         {
             return m_StageInfos.Find(info => info.stageID == stageID);
+        }
+
+        public ContestStageInfo getRandomStageInfo(ContestStageType type)
+        {
+            return m_StageInfos.Where(info => info.type == type).ToList().GetRandomItem();
+        }
+
+        public Vector3[] getCameraPosRotationByPhoneIndex(int phoneIndex)
+        {
+            return m_PhoneCameraPos[phoneIndex];
+        }
+
+        /// <summary>
+        /// A spot inside the photo (its parent's local space) for a sticker added by a tap.
+        /// </summary>
+        public Vector3 getRandomStickerPostion()
+        {
+            return new Vector3(UnityEngine.Random.Range(-100f, 100f), UnityEngine.Random.Range(-110f, 110f), 0f);
+        }
+
+        /// <summary>
+        /// Puts the stickers on the photo under the parent; without infos, one to three random ones.
+        /// </summary>
+        public void CreateStickers(Transform parent, List<ContestStickerSaveInfo> infos)
+        {
+            infos = infos ?? Enumerable.Range(0, UnityEngine.Random.Range(1, 4)).Select(i => new ContestStickerSaveInfo
+            {
+                fileName = stickerFileNames.GetRandomItem(), postion = getRandomStickerPostion(), size = Vector2.one * 100f, rotation = new Vector3(0f, 0f, UnityEngine.Random.Range(-30f, 30f)),
+            }).ToList();
+            foreach (var info in infos)
+            {
+                var sticker = new GameObject(info.fileName, typeof(RectTransform)).AddComponent<Image>();
+                sticker.transform.SetParent(parent, false);
+                sticker.sprite = Resources.Load<Sprite>("Stickers/" + info.fileName);
+                sticker.rectTransform.sizeDelta = info.size;
+                sticker.transform.localPosition = info.postion;
+                sticker.transform.localEulerAngles = info.rotation;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the photo of a VIP contest, whose result may be shown in a later run.
+        /// </summary>
+        public void SaveVIPPhoto(Texture2D photo)
+        {
+            CCShot.SaveTexture(VipPhotoFile, photo);
+        }
+
+        /// <summary>
+        /// A new texture of the saved VIP photo; null when there is none.
+        /// </summary>
+        public Texture2D vipPhotoTexture2D
+        {
+            get
+            {
+                var path = Path.Combine(Application.persistentDataPath, VipPhotoFile);
+                if (!File.Exists(path))
+                {
+                    return null;
+                }
+                var photo = new Texture2D(2, 2);
+                photo.LoadImage(File.ReadAllBytes(path));
+                return photo;
+            }
         }
     }
 }

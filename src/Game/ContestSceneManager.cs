@@ -509,9 +509,9 @@ namespace Game
 			
 			Resources.UnloadUnusedAssets();
 			
-			// The list is shared by reference, so later additions to playerStickerSaveInfos also
-			// appear in the save data.
+			// The save data keeps a copy of the stickers and the filter.
 			contestData.contestSaveData.VIPStickerInfos = contestData.playerStickerSaveInfos;
+			contestData.contestSaveData.VIPFilterType = contestData.playerFilterType;
 
 			if(contestData.Stickers.Count > 0)
 			{

@@ -44,6 +44,14 @@ namespace Game
             return Count("MakeupArtist", key, out curGold);
         }
 
+        /// <summary>
+        /// Counts a visit in which a look of the personal stylist was liked, paid as the others.
+        /// </summary>
+        public bool PersonalStylistTimes(out int curGold)
+        {
+            return Count("PersonalStylist", (Record.GetInt("PersonalStylist_Count") + 1).ToString(), out curGold);
+        }
+
         private bool Count(string name, string key, out int curGold)
         {
             curGold = 0;

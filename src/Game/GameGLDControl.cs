@@ -22,6 +22,7 @@ namespace Game
         private GameGLDRoleProfileUnit m_RoleProfileUnit;
         private GameGLDMiniGameUnit m_MiniGameUnit;
         private GameGLDStateUnit m_StateUnit;
+        private GameGLDContestUnit m_ContestUnit;
         private DateTime? m_LastActiveTime;
 
         public GameGLDTimerUnit TimerUnit
@@ -69,6 +70,18 @@ namespace Game
                     m_StateUnit = new GameGLDStateUnit(RequireStateModel());
                 }
                 return m_StateUnit;
+            }
+        }
+
+        public GameGLDContestUnit ContestUnit
+        {
+            get
+            {
+                if (m_ContestUnit == null)
+                {
+                    m_ContestUnit = new GameGLDContestUnit(RequireStateModel());
+                }
+                return m_ContestUnit;
             }
         }
 

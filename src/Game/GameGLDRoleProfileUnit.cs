@@ -64,6 +64,60 @@ namespace Game
         /// </summary>
         public GameGLDRolePropData CurrPropData { get; set; }
 
+        /// <summary>
+        /// Attaches the prop the main role holds to the role (the prop's character wearing its
+        /// item, with its animations); null, and no prop data, when it holds none.
+        /// </summary>
+        public TallenorRoleEntity AddPropItemToRole(TallenorRoleEntity role, out GamePersonalStylistPropData propData)
+        {
+            propData = null;
+            if (CurrPropData == null || string.IsNullOrEmpty(CurrPropData.PropId))
+            {
+                return null;
+            }
+            var config = new GamePersonalStylistPropConfigData();
+            propData = config.GetPropData(CurrPropData.PropId);
+            var prop = config.AddPropToRole(CurrPropData.PropId, role);
+            prop.Dress.AddDressItem(CurrPropData.PropItemId);
+            prop.Animation.SetAnimationData(propData);
+            config.BindPropInRole(prop, propData, role);
+            return prop;
+        }
+
+        public void CleanPropItemFromRole(TallenorRoleEntity role, TallenorRoleEntity prop)
+        {
+            UnityEngine.Object.Destroy(prop.gameObject);
+        }
+
+        /// <summary>
+        /// Keeps the prop held now, to be held again when a deferred contest result is shown.
+        /// </summary>
+        public void CacheCurrPropData()
+        {
+            m_StateModel.CachedPropData = CurrPropData;
+            m_StateModel.Save();
+        }
+
+        public void LoadCachedPropData()
+        {
+            CurrPropData = m_StateModel.CachedPropData;
+        }
+
+        /// <summary>
+        /// A random hair of the salon's choices: its shape and colour, both counted from 1.
+        /// </summary>
+        public Pair<int, int> GetRandomHairData()
+        {
+            return new Pair<int, int>(UnityEngine.Random.Range(1, HairsalonCategory.HairDress.GetItemCount() + 1),
+                UnityEngine.Random.Range(1, HairsalonCategory.HairColor.GetItemCount() + 1));
+        }
+
+        public void AddRandomHairToRole(TallenorRoleEntity role)
+        {
+            var hair = GetRandomHairData();
+            HairPaintTool.SetHair(role, hair.First, hair.Second);
+        }
+
         public bool IsMainRoleCurrencySufficient(int amount)
         {
             return MainRoleCurrencyAmount >= amount;

@@ -49,6 +49,8 @@ namespace Game
             public DateTime LastActiveTime { get; set; } = DateTime.MinValue;
             public GameGLDStylingStateData StylingState { get; set; } = new GameGLDStylingStateData();
             public GameGLDRankingStateData Ranking { get; set; } = new GameGLDRankingStateData();
+            public GameGLDContestResultData CachedContestResult { get; set; }
+            public GameGLDRolePropData CachedPropData { get; set; }
         }
 
         private StateData m_Data;
@@ -115,6 +117,21 @@ namespace Game
         public GameGLDRankingStateData Ranking
         {
             get { return Data.Ranking ?? (Data.Ranking = new GameGLDRankingStateData()); }
+        }
+
+        /// <summary>
+        /// A contest result and the prop held then, kept to be shown later.
+        /// </summary>
+        public GameGLDContestResultData CachedContestResult
+        {
+            get { return Data.CachedContestResult; }
+            set { Data.CachedContestResult = value; }
+        }
+
+        public GameGLDRolePropData CachedPropData
+        {
+            get { return Data.CachedPropData; }
+            set { Data.CachedPropData = value; }
         }
 
         public void Save()

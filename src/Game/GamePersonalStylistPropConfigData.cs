@@ -48,33 +48,70 @@ namespace Game
     }
 
     /// <summary>
-    /// The stylist's props, each a scene element named after its role config (prop_01 to prop_05).
+    /// The stylist's props, each a character of its own named after its role config (prop_01 to
+    /// prop_05): its animator, the clip the main role plays while it is attached, its attach clip
+    /// and the bone of the main role that then holds it.
     /// </summary>
     public class GamePersonalStylistPropConfigData
     {
-        private static readonly Dictionary<GamePersonalStylistSceneElementID, GameRoleID> s_PropRoles = new Dictionary<GamePersonalStylistSceneElementID, GameRoleID>
-        {
-            { GamePersonalStylistSceneElementID.Prop_01, GameRoleID.Prop_01 },
-            { GamePersonalStylistSceneElementID.Prop_02, GameRoleID.Prop_02 },
-            { GamePersonalStylistSceneElementID.Prop_03, GameRoleID.Prop_03 },
-            { GamePersonalStylistSceneElementID.Prop_04, GameRoleID.Prop_04 },
-            { GamePersonalStylistSceneElementID.Prop_05, GameRoleID.Prop_05 },
-        };
+        /// <summary>
+        /// Per prop, in order: the bone that holds it, and whether the contest leaves it out (the
+        /// pet walks beside the role).
+        /// </summary>
+        private static readonly string[] s_BindBones = { "Bip001 R Hand", "Bip001 R Hand", "Bip001 Head", "Bip001 Spine", "Bip001 L Hand" };
+        private static readonly bool[] s_HideInContest = { false, false, false, false, true };
 
         private readonly Dictionary<GamePersonalStylistSceneElementID, GamePersonalStylistPropData> m_PropDatas = new Dictionary<GamePersonalStylistSceneElementID, GamePersonalStylistPropData>();
 
         public GamePersonalStylistPropConfigData()
         {
             var globalData = TallenorRoot.GetInstance<GameGlobalData>();
-            foreach (var prop in s_PropRoles)
+            for (int i = 0; i < s_BindBones.Length; i++)
             {
-                m_PropDatas.Add(prop.Key, new GamePersonalStylistPropData(prop.Key, globalData.GetRoleConfigID(prop.Value)));
+                var elementId = GamePersonalStylistSceneElementID.Prop_01 + i;
+                var configId = globalData.GetRoleConfigID(GameRoleID.Prop_01 + i);
+                var data = new GamePersonalStylistPropData(elementId, configId)
+                {
+                    AnimatorAssetPath = "personal_" + configId + "_animator",
+                    BindBoneName = s_BindBones[i],
+                    RoleAnimData = new CCAnimationData("take_" + configId),
+                    HideInContest = s_HideInContest[i],
+                };
+                data.AddSpecialAnimData(GamePersonalStylistElementAnimID.Prop_Attach, new CCAnimationData("attach"));
+                m_PropDatas.Add(elementId, data);
             }
         }
 
         public GamePersonalStylistPropData GetPropData(GamePersonalStylistSceneElementID elementID)
         {
             return m_PropDatas.GetValue(elementID);
+        }
+
+        public GamePersonalStylistPropData GetPropData(string propId)
+        {
+            foreach (var data in m_PropDatas.Values)
+            {
+                if (data.ElementName == propId)
+                {
+                    return data;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The prop's character, under the role until it is bound to its bone.
+        /// </summary>
+        public TallenorRoleEntity AddPropToRole(string propId, TallenorRoleEntity role)
+        {
+            var prop = TallenorRoot.GetInstance<TallenorRoleControl>().CreateTempRole(propId, propId, role.transform);
+            prop.Animation.SetAnimatorController(GetPropData(propId).AnimatorAssetPath);
+            return prop;
+        }
+
+        public void BindPropInRole(TallenorRoleEntity prop, GamePersonalStylistPropData data, TallenorRoleEntity role)
+        {
+            prop.SetParent(role.Body.GetBone(data.BindBoneName));
         }
     }
 }

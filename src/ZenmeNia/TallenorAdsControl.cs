@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using TabTale;
 
 namespace ZenmeNia
@@ -9,6 +10,7 @@ namespace ZenmeNia
     public class TallenorAdsControl
     {
         private readonly IRewardedVideoService m_RewardedVideoService;
+        private readonly InterstitialService m_InterstitialService = new InterstitialService();
 
         public TallenorAdsControl(IRewardedVideoService rewardedVideoService)
         {
@@ -22,6 +24,20 @@ namespace ZenmeNia
         {
             TallenorFlurry.LogEvent("RV_Requested", "Placement", placement);
             m_RewardedVideoService.Show(placement, onDone);
+        }
+
+        /// <summary>
+        /// Shows an interstitial at the location; yielded, it waits until the ad has closed.
+        /// </summary>
+        public IEnumerator showInterstitial(ApplicationLocation location, Action onDone)
+        {
+            var closed = false;
+            m_InterstitialService.Show(location.Name, () => closed = true);
+            while (!closed)
+            {
+                yield return null;
+            }
+            onDone?.Invoke();
         }
     }
 }

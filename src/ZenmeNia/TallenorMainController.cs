@@ -21,6 +21,7 @@ namespace ZenmeNia
         /// </summary>
         private static readonly Dictionary<TallenorSceneID, Type> s_SceneModuleTypes = new Dictionary<TallenorSceneID, Type>
         {
+            { TallenorSceneID.Contest, typeof(ContestSceneModule) },
             { TallenorSceneID.DressupDivine, typeof(GameDressUpSceneModule) },
             { TallenorSceneID.DressupMove, typeof(GameDressUpSceneModule) },
             { TallenorSceneID.DressupParty, typeof(GameDressUpSceneModule) },
@@ -30,6 +31,7 @@ namespace ZenmeNia
             { TallenorSceneID.Hairsalon, typeof(HairsalonSceneModule) },
             { TallenorSceneID.Makeup, typeof(GameMakeupSceneModule) },
             { TallenorSceneID.Map, typeof(GameMapSceneModule) },
+            { TallenorSceneID.PersonalStylist, typeof(GamePersonalStylistSceneModule) },
         };
 
         /// <summary>
@@ -96,6 +98,9 @@ namespace ZenmeNia
             binder.Bind<IBillingService>().ToValue(new BillingService());
             binder.Bind<ISocialService>().ToValue(new SocialService());
             binder.Bind<NetworkCheck>().ToValue(new NetworkCheck(popManager));
+            binder.Bind<IRateUsService>().ToValue(new RateUsService());
+            binder.Bind<SaveImageSignal>().ToSingleton();
+            binder.Bind<TallenorStoreUpdateStateSignal>().ToSingleton();
             binder.Bind<LocalNotificationService>().ToSingleton();
             binder.Bind<LeaderboardConfigModel>().ToSingleton();
             binder.Bind<AchievementsConfigModel>().ToSingleton();

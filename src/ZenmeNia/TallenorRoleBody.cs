@@ -63,6 +63,14 @@ namespace ZenmeNia
             return id == TallenorRoleBoneID.Root ? root : FindOrCreate(s_BoneNames[id], root);
         }
 
+        /// <summary>
+        /// The bone of that name; a missing one is made under the root bone.
+        /// </summary>
+        public Transform GetBone(string name)
+        {
+            return FindOrCreate(name, GetBone(TallenorRoleBoneID.Root));
+        }
+
         private Transform FindOrCreate(string name, Transform parent)
         {
             var found = Find(transform, name);

@@ -1,9 +1,17 @@
 using System;
 using Game;
+using strange.extensions.signal.impl;
 using TabTale;
 
 namespace ZenmeNia
 {
+    /// <summary>
+    /// Dispatched when a purchase has gone through, so that views update what it unlocks.
+    /// </summary>
+    public class TallenorStoreUpdateStateSignal : Signal
+    {
+    }
+
     /// <summary>
     /// The store products over the billing service; a product's id is the name of its TallenorStoreID.
     /// </summary>
@@ -11,6 +19,9 @@ namespace ZenmeNia
     {
         [Inject]
         public IBillingService billingService { get; set; }
+
+        [Inject]
+        public TallenorStoreUpdateStateSignal storeUpdateStateSignal { get; set; }
 
         public bool IsPurchased(TallenorStoreID storeID)
         {
@@ -20,7 +31,14 @@ namespace ZenmeNia
         public void Purchase(TallenorStoreID storeID, Action<bool> onDone)
         {
             TallenorFlurry.LogEvent("Store_Purchase_" + storeID);
-            billingService.Purchase(storeID.ToString(), onDone);
+            billingService.Purchase(storeID.ToString(), success =>
+            {
+                if (success)
+                {
+                    storeUpdateStateSignal.Dispatch();
+                }
+                onDone?.Invoke(success);
+            });
         }
     }
 }

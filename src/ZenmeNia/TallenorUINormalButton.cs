@@ -51,6 +51,14 @@ namespace ZenmeNia
             get { return m_ButtonID; }
         }
 
+        /// <summary>
+        /// Whether the button is known by its id rather than by its key.
+        /// </summary>
+        public bool UseButtonID
+        {
+            get { return m_ButtonID != TallenorUIButtonID.None; }
+        }
+
         public Image MainImage
         {
             get { return m_MainImage != null ? m_MainImage : GetComponent<Image>(); }

@@ -1,0 +1,307 @@
+using System.IO;
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using ZenmeNia;
+using static Game.Tests.ContestScene;
+
+namespace Game.Tests
+{
+    public class ContestTests
+    {
+        private static GameGLDControl Gld { get { return World.Get<GameGLDControl>(); } }
+
+        private static GameGLDTimerUnit Timers { get { return Gld.TimerUnit; } }
+
+        private static TallenorSceneID Scene { get { return World.Get<GameGlobalData>().CurSceneID; } }
+
+        private static bool Shown(string popupKey)
+        {
+            return Object.FindObjectsOfType<TallenorGenericPopupBase>().Any(p => p.PopupKey == popupKey);
+        }
+
+        private static void NoExceptions()
+        {
+            Assert.DoesNotContain(EngineLoop.ErrorLog, e => e.Contains("Exception"));
+        }
+
+        private static Transform Card(ContestStageType type)
+        {
+            return Step.GetChild(0).Find("Card" + type);
+        }
+
+        private static Transform FilterSticker { get { return Step.GetComponentInChildren<ContestFilterStickerView>().transform; } }
+
+        private static Transform Item(string grid, int index)
+        {
+            return FilterSticker.Find("Grid" + grid).GetChild(index);
+        }
+
+        private static void Press(Transform button)
+        {
+            button.GetComponent<TallenorUINormalButton>().OnPointerClick(null);
+        }
+
+        private static void Drag(Transform item, float x, float y)
+        {
+            var button = item.GetComponent<TallenorUIDragButton>();
+            var at = new PointerEventData(null) { position = new Vector2(512f + x, 384f + y), delta = Vector2.up };
+            button.OnBeginDrag(at);
+            button.OnDrag(at);
+            button.OnEndDrag(at);
+            EngineLoop.Step();
+        }
+
+        [Fact]
+        public void TheDoorOpensTheStageSelectionWithTheRoleReady()
+        {
+            MapScene.Enter(before: Register);
+            MapScene.TapWorld(new Vector3(1.2f, 1f, 0f));
+            EngineLoop.Run(3f);
+            var role = World.Get<TallenorRoleControl>().CurRole;
+            Assert.True(role.gameObject.activeSelf);
+            Assert.IsType<ContestAnimationData>(role.Animation.SceneAnimData);
+            Assert.Equal(ContestStep.SelectScene, Data.currentStep);
+            Assert.NotNull(Card(ContestStageType.VIP));
+            Assert.Empty(EngineLoop.ErrorLog);
+        }
+
+        [Fact]
+        public void CardsShowTheirRewardAndCooldownUntilTheContestIsBought()
+        {
+            Enter(() => Timers.StartTimer(GameGLDTimerID.ContestStageNormal, true));
+            var normal = Card(ContestStageType.Normal);
+            Assert.Equal("+2,000", Card(ContestStageType.VIP).Find("Reward/Text").GetComponent<Text>().text);
+            Assert.True(normal.Find("imgGreyMask").gameObject.activeSelf && !Card(ContestStageType.VIP).Find("imgGreyMask").gameObject.activeSelf);
+            Assert.StartsWith("59m ", normal.Find("CD/TxtTime").GetComponent<Text>().text);
+
+            ((BillingService)World.Get<IBillingService>()).TestSetPurchased("Contest");
+            World.Get<TallenorStoreUpdateStateSignal>().Dispatch();
+            EngineLoop.Step();
+            Assert.False(normal.Find("imgGreyMask").gameObject.activeSelf);
+            Assert.True(Timers.GetTimerData(GameGLDTimerID.ContestStageNormal).IsTargetReached);
+        }
+
+        [Fact]
+        public void BackFromGettingReadyTheBonusReopensAndAPickedStageOffersItOrAVideoOrThePurchase()
+        {
+            Enter(() =>
+            {
+                Timers.StartTimer(GameGLDTimerID.ContestStageNormal, true);
+                Timers.StartTimer(GameGLDTimerID.ContestStageVIP, true);
+                Data.currentSelectStageInfo = Data.getStageInfoByID(ContestStageID.Trendy);
+                ContestData.InReady = true;
+            });
+            Assert.True(Shown("ContestBonus") && !ContestData.InReady);
+            Click("btnClose");
+            var video = (RewardedVideoService)World.Get<IRewardedVideoService>();
+            foreach (var type in new[] { ContestStageType.VIP, ContestStageType.Normal })
+            {
+                Assert.False(Shown("ContestBonus") || video.IsShowing);
+                Press(Card(type));
+            }
+            video.TestComplete(true);
+            EngineLoop.Run(0.5f);
+            Assert.True(Shown("ContestBonus"));
+            Assert.Equal(ContestStageID.Colorful, Data.currentSelectStageInfo.stageID);
+            Assert.False(Timers.GetTimerData(GameGLDTimerID.ContestStageNormal).IsTiming);
+            Press(Card(ContestStageType.OOTD));
+            Assert.Equal(ContestStageType.Basic, Data.currentSelectStageInfo.type);
+        }
+
+        [Fact]
+        public void GettingReadyStartsTheCatwalkOnTheStageAfterTheHowToPlay()
+        {
+            Enter();
+            Data.signalSelectStage.Dispatch(Data.getStageInfoByID(ContestStageID.Colorful));
+            Click("btnBounsReady");
+            Assert.Equal(ContestStep.Catwalk, Data.currentStep);
+            Assert.True(Timers.GetTimerData(GameGLDTimerID.ContestStageNormal).IsTiming);
+            Assert.Equal("LightCamera", Data.SceneLightCamera.name);
+            var photos = 0;
+            Data.signalCreatePhotoCatwalkItem.AddListener(() => photos++);
+            Click("btnClose");
+            var role = World.Get<TallenorRoleControl>().CurRole;
+            Assert.StartsWith("photo_pose", role.Animation.CurrAnimData.AnimName);
+            EngineLoop.Run(1f);
+            Assert.Equal(1, photos);
+            Data.signalRolePlayLoser.Dispatch();
+            Assert.Equal("contest_loser", role.Animation.CurrAnimData.AnimName);
+        }
+
+        [Fact]
+        public void TheFactoryShootsThePlayersPosesAndRandomRivals()
+        {
+            Enter();
+            PlayToPhotos(ContestStageID.Colorful, false);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, Data.playerPhotoDict.Keys.OrderBy(k => k));
+            Assert.Equal(Data.PHOTO_SHOOT_W, Data.playerPhotoDict[3].width);
+            var progress = new System.Collections.Generic.List<float>();
+            Data.signalCreateFactoryPhotoProgress.AddListener(progress.Add);
+            Data.signalPhotoFactoryCreatePhoto.Dispatch(4, ContestPhotoFactoryType.Random, string.Empty);
+            EngineLoop.Run(1f);
+            Assert.Equal(new[] { 0.25f, 0.5f, 0.75f, 1f }, progress);
+            Assert.Equal(Data.PHOTO_SHOOT_W / 2, Data.votePhotoTextureList[3].width);
+            Assert.False(Manager.transform.parent.Find("Factory").gameObject.activeSelf);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void FiltersTintThePhotoAndTheOddOnesNeedAVideo()
+        {
+            Enter();
+            PlayToPhotos(ContestStageID.OOTD);
+            var photo = FilterSticker.Find("ContentImage").GetComponent<Image>();
+            Assert.Equal(0f, FilterSticker.localPosition.x);
+            Assert.True(Data.playerPhotoDict[2] == null);
+            Press(Item("Filter", 2));
+            Assert.Equal(0.6f, photo.material.GetFloat("_Saturation"));
+            Press(Item("Filter", 1));
+            Assert.Equal(2, Data.playerFilterType);
+            ((RewardedVideoService)World.Get<IRewardedVideoService>()).TestComplete(true);
+            Assert.Equal(1, Data.playerFilterType);
+            Assert.False(Item("Filter", 2).GetComponent<ContestFilterItemView>().IsSelected);
+            Press(Item("Filter", 1));
+            Assert.Equal(-1, Data.playerFilterType);
+            Assert.NotEqual(GameInstaFilterData.ShaderName, photo.material.shader.name);
+        }
+
+        [Fact]
+        public void StickersAreAddedMovedScaledTurnedDeletedAndTheLookIsSaved()
+        {
+            Enter();
+            PlayToPhotos(ContestStageID.OOTD);
+            Click("btnFilterNext");
+            Assert.Equal(ContestStep.Sticker, Data.currentStep);
+            Press(Item("Sticker", 0));
+            Press(Item("Sticker", 1));
+            Drag(Item("Sticker", 2), 300f, 0f);
+            Assert.Single(Data.Stickers);
+            Drag(Item("Sticker", 2), 50f, 30f);
+            var sticker = Data.Stickers[1].transform;
+            Assert.Equal(new Vector3(50f, 30f, 0f), sticker.localPosition);
+            Assert.False(Data.Stickers[0].isSelected);
+
+            Drag(sticker.Find("Scale"), 50f, -100f);
+            var content = sticker.Find("Content");
+            Assert.Equal(141.4f, content.GetComponent<RectTransform>().sizeDelta.x, 1);
+            Assert.Equal(315f, content.localEulerAngles.z, 1);
+            Drag(content, 0f, 0f);
+            Assert.Equal(101f, sticker.localPosition.y, 0);
+            Click("btnOperateClose");
+            Assert.Single(Data.Stickers);
+
+            Click("btnDownload");
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Album", "contest_preview.png")));
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AnUnboughtVipContestUploadsVotesAndShowsItsResultLater()
+        {
+            Enter();
+            PlayToPhotos(ContestStageID.Movie);
+            Press(Item("Filter", 2));
+            Click("btnFilterNext");
+            Press(Item("Sticker", 0));
+            Click("btnStickerNext");
+            Assert.True(Shown("ContestUploading"));
+            Assert.Contains(GameGLDContestPlaceChanceType.UsingSticker, Gld.StateModel.StylingState.ContestPlaceChances);
+            EngineLoop.Run(3f);
+            Assert.True(Shown("PanelPreview") && !Shown("ContestUploading"));
+            Assert.Equal(10, Data.votePhotoTextureList.Count);
+            EngineLoop.Run(5f);
+            Assert.Equal(ContestStep.Vote, Data.currentStep);
+            Assert.True(Manager.transform.parent.Find("Factory") == null);
+
+            Click("btnVoteNext");
+            Assert.Equal(TallenorSceneID.Map, Scene);
+            Assert.True(Data.contestSaveData.isNeedResult);
+            Assert.NotEqual(ContestStageID.Movie, Data.contestSaveData.vipStageID);
+            Assert.True(Timers.GetTimerData(GameGLDTimerID.ContestStageVIPResult).IsTiming);
+
+            ContestData.InDirectResult = true;
+            TallenorMainController.EnterScene(TallenorSceneID.Contest);
+            EngineLoop.Run(1f);
+            Assert.Equal(ContestStep.Result, Data.currentStep);
+            Assert.Equal(Data.PHOTO_SHOOT_W, Data.playerPhotoDict[0].width);
+            Assert.Equal(2, Data.playerFilterType);
+            Assert.Equal("sticker_01", Data.playerStickerSaveInfos.Single().fileName);
+            Assert.Equal(GameGLDContestPlace.Third, Gld.ContestUnit.CurrContestResultData.Place);
+            Assert.False(Data.contestSaveData.isNeedResult);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void AfterTheRankTheRatingShowsOnceThenTheStoreOfferUnlessBought()
+        {
+            Enter();
+            foreach (var popup in new[] { "RateUSPanel", "SpecialStore", null })
+            {
+                if (popup == null)
+                {
+                    ((BillingService)World.Get<IBillingService>()).TestSetPurchased("FullVersion");
+                }
+                TallenorMainController.EnterScene(TallenorSceneID.Contest);
+                EngineLoop.Run(0.5f);
+                World.Get<TallenorPopupClosedSignal>().Dispatch("RankPopup");
+                EngineLoop.Run(0.5f);
+                if (popup != null)
+                {
+                    Assert.True(Shown(popup));
+                    Click("btnClose");
+                }
+                Assert.Equal(TallenorSceneID.Map, Scene);
+            }
+        }
+
+        [Fact]
+        public void BackLeavesAndCleansUpThePhotosStateAndProp()
+        {
+            Enter(() => Gld.RoleProfileUnit.CurrPropData = new GameGLDRolePropData("prop_05", "x"));
+            var prop = World.Get<TallenorRoleControl>().CurRole.transform.Find("Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 L Hand/prop_05").gameObject;
+            Assert.False(prop.activeSelf);
+            PlayToPhotos(ContestStageID.OOTD, false);
+            var photo = Data.playerPhotoDict[2];
+            Click("Back");
+            Assert.Equal(TallenorSceneID.Map, Scene);
+            Assert.True(photo == null && prop == null && Data.playerPhotoDict.Count == 0);
+            Assert.Equal(ContestStep.None, Data.currentStep);
+        }
+
+        [Fact]
+        public void DebugKeysSaveScreenshots()
+        {
+            Enter();
+            foreach (var key in new[] { KeyCode.A, KeyCode.B })
+            {
+                Input.SetKey(key, true);
+                EngineLoop.Step();
+                Input.SetKey(key, false);
+            }
+            Assert.Single(Directory.GetFiles(Application.persistentDataPath, "file_*.png"));
+            Assert.Single(Directory.GetFiles(Application.temporaryCachePath, "*.png"));
+        }
+
+        [Theory]
+        [InlineData(0, GameGLDContestPlace.Third, 90)]
+        [InlineData(3, GameGLDContestPlace.Second, 180)]
+        [InlineData(4, GameGLDContestPlace.First, 300)]
+        public void ThePlaceRisesWithTheChancesTakenWhichTheFinishUsesUp(int chances, GameGLDContestPlace place, int coins)
+        {
+            World.Start();
+            for (int i = 0; i < chances; i++)
+            {
+                Gld.StateUnit.UpdateContestPlaceChanceState((GameGLDContestPlaceChanceType)i);
+            }
+            Gld.ContestUnit.ContestStart(GameGLDContestType.Basic);
+            Gld.ContestUnit.ContestFinish();
+            Assert.Equal(place, Gld.ContestUnit.CurrContestResultData.Place);
+            Assert.Equal(coins, Gld.ContestUnit.CurrContestResultData.CoinNum);
+            Assert.Empty(Gld.StateModel.StylingState.ContestPlaceChances);
+        }
+    }
+}
