@@ -13,6 +13,11 @@ public static class CCRandom
     {
         return Random.Range(min, max);
     }
+
+    public static bool Bool
+    {
+        get { return Random.value < 0.5f; }
+    }
 }
 
 /// <summary>

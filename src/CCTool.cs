@@ -6,7 +6,7 @@ using ZenmeNia;
 /// </summary>
 public static class CCTool
 {
-    public static Sprite TextureToSprite(Texture2D texture)
+    public static Sprite TextureToSprite(this Texture2D texture)
     {
         return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }

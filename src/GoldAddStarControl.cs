@@ -69,7 +69,7 @@ public class GoldAddStarControl : TabTale.GameView {
     /// Ignored while a drop is running, so the callback and count from a second call are lost
     /// rather than queued.
     /// </summary>
-    void CreateStar( int startCount, int targetScore, System.Action<int> onAddScore ) {
+    protected void CreateStar( int startCount, int targetScore, System.Action<int> onAddScore ) {
         if( IsPlayStar ) return;
         AddScore = onAddScore;                                          //分數變化消息
         StartCoroutine( StartPlayStar( startCount, targetScore ) );     //掉落星星數量、增加的分數

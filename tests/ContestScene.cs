@@ -11,8 +11,7 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>
-    /// The contest scene and the prefabs it loads; the catwalk, vote and result steps are inert, and
-    /// the tests do their hand-overs.
+    /// The contest scene and the prefabs it loads.
     /// </summary>
     public static class ContestScene
     {
@@ -32,9 +31,53 @@ namespace Game.Tests
             {
                 World.Prefab("ContestScenes/" + id, p => p.Child("LightCamera"));
             }
-            World.Prefab("UIPrefabs/Prefab_Contest", p => p.Child("btnSelectPhotoNext", typeof(TallenorUINormalButton)));
-            World.Prefab("UIPrefabs/Prefab_Vote", p => p.Child("btnVoteNext", typeof(TallenorUINormalButton)));
-            World.Prefab("UIPrefabs/Prefab_Result");
+            World.Prefab("Gold_Prefab");
+            World.Prefab("GoldAddStar", p => p.AddComponent<GameMoveStar>().gameObject.AddComponent<BoxCollider>().size = new Vector3(40f, 40f, 10f));
+            World.Prefab("UIPrefabs/ContestCatwalkItem", p => Wire(p.AddComponent<Image>().gameObject.AddComponent<ContestCatwalkItemView>()
+                .Set("PositiveImages", Sprites("good")).Set("PassiveImages", Sprites("bad")).Set("m_PhotoImage", Sprites("photo")[0])
+                .Set("EffectImages", Sprites("Perfect", "Cool", "Good", "Miss"))));
+            World.Prefab("UIPrefabs/Prefab_Contest", p =>
+            {
+                var next = p.Child("btnSelectPhotoNext", typeof(TallenorUINormalButton));
+                next.SetActive(false);
+                var gold = Wire(p.Child("Gold").AddComponent<GameGoldPlayControl>()).gameObject;
+                Wire(p.AddComponent<ContestCatwalkView>().Set("m_btnNext", next).Set("m_GoldTarget", gold.Child("Target"))
+                    .Set("CatwalkProgressImage", p.Child("Progress").Child("Fill", typeof(Image)).GetComponent<Image>())
+                    .Set("m_SmallPhotos", Enumerable.Range(1, 3).Select(i => Wire(p.Child("Small" + i).AddComponent<ContestCatwalkPhotoItemView>()).Set("index", i).gameObject).ToArray())
+                    .Set("m_BigPhotos", Enumerable.Range(1, 3).Select(i =>
+                    {
+                        var big = p.Child("btnSelectPhoto" + i, typeof(TallenorUISelectableButton));
+                        big.Child("content", typeof(Image));
+                        big.SetActive(false);
+                        return big;
+                    }).ToArray()));
+            });
+            World.Prefab("UIPrefabs/Prefab_Vote", p =>
+            {
+                var buttons = new[] { "btnVoteNext", "btnVoteLeft", "btnVoteRight", "btnVoteAside" }.Select(k => p.Child(k, typeof(Image), typeof(TallenorUITweenScaleButton)).transform).ToArray();
+                var left = p.Child("Left");
+                var right = p.Child("Right");
+                Wire(p.AddComponent<ContestVoteView>().Set("btnNext", buttons[0]).Set("btnLeft", buttons[1]).Set("btnRight", buttons[2]).Set("m_Left", left.transform)
+                    .Set("m_Right", right.transform).Set("m_LeftImage", Image(left, "Photo")).Set("m_RightImage", Image(right, "Photo"))
+                    .Set("txtLeftScore", p.Child("LeftScore").Child("Text", typeof(Text)).GetComponent<Text>()).Set("txtRightScore", p.Child("RightScore").Child("Text", typeof(Text)).GetComponent<Text>())
+                    .Set("m_tempGoldRoot", Wire(p.Child("Stars").AddComponent<GoldAddStarControl>()).transform.Find("StarTempRoot"))
+                    .Set("m_ProgressImages", Enumerable.Range(0, 5).Select(i => Image(p, "Heart" + i)).ToArray())
+                    .Set("m_SpriteHeartFull", Sprites("full")[0]).Set("m_SpriteHeartEmpty", Sprites("empty")[0]));
+            });
+            World.Prefab("UIPrefabs/Prefab_Result", p =>
+            {
+                var rank = Wire(p.Child("Rank").AddComponent<ContestResultRankButton>());
+                var fans = rank.gameObject.Child("Fans");
+                Wire(p.Child("GoldStars").AddComponent<GoldAddStarControl>());
+                Wire(p.Child("FansStars").AddComponent<FansAddStarControl>().Set("Title_Star", fans));
+                Wire(p.AddComponent<ContestResultView>().Set("rankControl", rank).Set("m_FansTarget", fans).Set("m_HeartSprites", Sprites("hair", "makeup", "dress"))
+                    .Set("items", Enumerable.Range(0, 3).Select(i =>
+                    {
+                        var item = p.Child("Item" + i);
+                        return Wire(item.AddComponent<ContestResultItemView>().Set("m_Index", i).Set("m_PillarSprites", Sprites("first", "second", "third"))
+                            .Set("imgRanks", Enumerable.Range(1, 3).Select(r => item.Child("Rank" + r)).ToArray()));
+                    }).ToArray()));
+            });
             World.Prefab("Aside_Prefab", p => Wire(p.AddComponent<AsideControl>()));
             Popup<TallenorGenericPopupBase>("UIPrefabs/Panel_Bonus", "ContestBonus").Child("btnBounsReady", typeof(TallenorUINormalButton));
             Popup<TallenorGenericPopupBase>("UIPrefabs/Panel_HowtoPlay", "ContestHowToPlay");
@@ -86,26 +129,32 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Picks the stage, gets ready; then, as the catwalk does, takes three shots, picks the first
-        /// and builds the filter step; with next, goes on to it.
+        /// Picks the stage, gets ready, plays the catwalk round without a tap (the photo prompts
+        /// shoot as they fall) and picks the first photo; with next, goes on to the filters.
         /// </summary>
         public static void PlayToPhotos(ContestStageID stage, bool next = true)
         {
             Data.signalSelectStage.Dispatch(Data.getStageInfoByID(stage));
             Click("btnBounsReady");
             Click("btnClose");
-            for (int i = 1; i <= 3; i++)
-            {
-                Data.signalPhotoFactoryCreatePhoto.Dispatch(1, ContestPhotoFactoryType.MainRole, "photo_pose0" + i);
-                EngineLoop.Run(0.2f);
-            }
-            Data.playerPhotoDict[0] = Data.playerPhotoDict[1];
-            Data.StepFilterSticker = TallenorLoad.InstantiateOrCreate("UIPrefabs/Prefab_FilterSticker", Step, TallenorLoad.TransStayOption.Local);
-            EngineLoop.Step();
+            EngineLoop.Run(35f);
+            Click("btnSelectPhoto1");
             if (next)
             {
                 Click("btnSelectPhotoNext");
                 EngineLoop.Run(0.6f);
+            }
+        }
+
+        /// <summary>
+        /// Votes for the left photo of each of the pairs, as each comes in.
+        /// </summary>
+        public static void Vote(int pairs)
+        {
+            for (int i = 0; i < pairs; i++)
+            {
+                EngineLoop.Run(3f);
+                Click("btnVoteLeft");
             }
         }
 
@@ -139,6 +188,16 @@ namespace Game.Tests
             return view;
         }
 
+        private static Sprite[] Sprites(params string[] names)
+        {
+            return names.Select(n => Resources.Load<Sprite>(n)).ToArray();
+        }
+
+        private static Image Image(GameObject parent, string name)
+        {
+            return parent.Child(name, typeof(Image)).GetComponent<Image>();
+        }
+
         private static void Locked(Component item)
         {
             item.gameObject.Child("Lock", typeof(GameButtonStateControl));
@@ -169,6 +228,7 @@ namespace Game.Tests
         {
             var root = EngineLoop.NewPrefab("Contest");
             var factory = Wire(root.Child("Factory").AddComponent<ContestPhotoFactoryView>()).gameObject;
+            root.Child("MainCamera", typeof(Camera)).tag = "MainCamera";
             var canvas = root.Child("Canvas");
             canvas.AddComponent<Canvas>().worldCamera = TallenorMainController.UICamera;
             canvas.Child("Back", typeof(TallenorUINormalButton)).GetComponent<TallenorUINormalButton>().Set("m_ButtonID", TallenorUIButtonID.Common_Back);

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TabTale;
@@ -7,6 +9,9 @@ using UnityEngine.UI;
 using Xunit;
 using ZenmeNia;
 using static Game.Tests.ContestScene;
+using E = Game.ContestCatwalkEffectType;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 
 namespace Game.Tests
 {
@@ -43,6 +48,29 @@ namespace Game.Tests
         private static void Press(Transform button)
         {
             button.GetComponent<TallenorUINormalButton>().OnPointerClick(null);
+        }
+
+        /// <summary>
+        /// Plays the catwalk round's 35 s, tapping each prompt on show that the rule picks by its
+        /// look ("good", "bad" or "photo").
+        /// </summary>
+        private static List<E> Catwalk(Func<ContestCatwalkItemView, string, bool> tap)
+        {
+            var effects = new List<E>();
+            Data.signalCatwalkEffect.AddListener(effects.Add);
+            for (int frame = 0; frame < 35 * 30; frame++)
+            {
+                foreach (var item in Step.GetComponentsInChildren<ContestCatwalkItemView>())
+                {
+                    var image = item.GetComponent<Image>();
+                    if (image.enabled && image.sprite != null && tap(item, image.sprite.name))
+                    {
+                        ((IPointerDownHandler)item).OnPointerDown(null);
+                    }
+                }
+                EngineLoop.Step();
+            }
+            return effects;
         }
 
         private static void Drag(Transform item, float x, float y)
@@ -133,6 +161,115 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWholeContestPaysTheRoundTheVotesAndTheResultThenRanksAndMovesOn()
+        {
+            Enter(() =>
+            {
+                RankTests.RankPrefabs();
+                World.Get<GameGLDStateModel>().Ranking.Fans = 170;
+                Gld.StateUnit.UpdateStylingState(GameGLDStylingStateType.Makeup);
+            });
+            var profile = Gld.RoleProfileUnit;
+            Press(Card(ContestStageType.OOTD));
+            Click("btnBounsReady");
+            Click("btnClose");
+            var effects = Catwalk((item, look) => look != "bad");
+            Assert.Contains(GameGLDContestPlaceChanceType.WinMiniGame, Gld.StateModel.StylingState.ContestPlaceChances);
+            Assert.Equal(GameGLDStateModel.NewGameGold + 5 * effects.Count(e => e != E.Miss), profile.MainRoleCurrencyAmount);
+            for (int i = 1; i <= 3; i++)
+            {
+                Assert.Same(Data.playerPhotoDict[i], Step.GetChild(0).Find("btnSelectPhoto" + i + "/content").GetComponent<Image>().sprite.texture);
+            }
+            Click("btnSelectPhoto2");
+            Assert.Same(Data.playerPhotoDict[2], Data.playerPhotoDict[0]);
+
+            Click("btnSelectPhotoNext");
+            EngineLoop.Run(1f);
+            Click("btnFilterNext");
+            Click("btnStickerNext");
+            EngineLoop.Run(8f);
+            var gold = profile.MainRoleCurrencyAmount;
+            Vote(5);
+            EngineLoop.Run(1f);
+            var wins = Step.GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Heart") && i.sprite.name == "full");
+            Assert.Equal(gold + 20 * wins, profile.MainRoleCurrencyAmount);
+            Assert.Equal(5 - wins, Step.GetComponentsInChildren<Image>().Count(i => i.sprite?.name == "empty"));
+            Click("btnVoteAside");
+            EngineLoop.Run(1f);
+            Assert.Equal(ContestStep.Result, Data.currentStep);
+
+            EngineLoop.Run(20f);
+            var result = Gld.ContestUnit.CurrContestResultData;
+            var podium = Step.GetChild(0);
+            Assert.Equal(gold + 20 * wins + result.CoinNum, profile.MainRoleCurrencyAmount);
+            Assert.Equal(185, profile.MainRoleProfile.Fans);
+            Assert.Equal("You", podium.Find("Item1/txtName").GetComponent<Text>().text);
+            Assert.True(podium.Find("Item1/Rank" + ((int)result.Place + 1)).gameObject.activeSelf);
+            Assert.Equal("X 0", podium.Find("txtBonusCount").GetComponent<Text>().text);
+
+            // A finger sweeps the row of coin and fans stars in.
+            var at = World.ScreenOf(podium.Find("GoldStars/StarTempRoot")) + new Vector3(-260f, -5f, 0f);
+            Input.SetMouseButton(0, true);
+            for (int x = 0; x <= 520; x += 10)
+            {
+                Input.mousePosition = at + new Vector3(x, 0f, 0f);
+                EngineLoop.Step();
+            }
+            Input.SetMouseButton(0, false);
+            EngineLoop.Run(5f);
+            Assert.Equal("19/21", podium.Find("Rank/RankText").GetComponent<Text>().text);
+            Assert.Equal("up", podium.Find("Rank/RankIndicatorImage").GetComponent<Image>().sprite.name);
+            // The result readied today's gift, which the rank popup opens.
+            Assert.True(Object.FindObjectOfType<RankPopupControl>() != null && RankGiftData.Instance.DayIndex == 2);
+
+            Click("popup_close_rank");
+            Click("btnClose");
+            Assert.Equal(TallenorSceneID.Map, Scene);
+            NoExceptions();
+        }
+
+        [Fact]
+        public void TapsRateByHeightMissesAndBadPromptsMakeTheLoserAndTheGuidePausesOnTheFirstTwo()
+        {
+            Enter(() => PlayerPrefs.SetInt(GuideKey.Guide_Over, 0));
+            Press(Card(ContestStageType.OOTD));
+            Random.InitState(3);
+            Click("btnBounsReady");
+            var plan = new[] { E.Perfect, E.Perfect }.Concat(Enumerable.Repeat(new[] { E.Good, E.Miss, E.Miss, E.Cool, E.Miss, E.Miss }, 3).SelectMany(p => p)).ToArray();
+            var given = new Dictionary<ContestCatwalkItemView, E>();
+            var top = new Dictionary<ContestCatwalkItemView, float>();
+            int bad = 0, pauses = 0, losers = 0;
+            Data.signalRolePlayLoser.AddListener(() => losers++);
+            var effects = Catwalk((item, look) =>
+            {
+                if (look != "good")
+                {
+                    bad += look == "bad" ? 1 : 0;
+                    return look == "bad";
+                }
+                var y = item.transform.localPosition.y;
+                if (!given.ContainsKey(item))
+                {
+                    given[item] = plan[given.Count];
+                    top[item] = y;
+                }
+                top[item] = Mathf.Max(top[item], y);
+                var paused = Time.timeScale == 0f && item.transform.parent.GetComponentInChildren<CCGuideManager>() != null;
+                pauses += paused ? 1 : 0;
+                // Good on show, Cool 120 below the peak on the way down, Perfect at the guided peak.
+                return given[item] == E.Good || (given[item] == E.Cool && y < top[item] - 120f) || (given[item] == E.Perfect && paused);
+            });
+            Assert.Equal(2, pauses);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(given.Values.OrderBy(e => e), effects.OrderBy(e => e));
+            Assert.True(bad > 0);
+            Assert.Equal(bad + effects.Count(e => e == E.Miss) / 3, losers);
+            Assert.Equal(GameGLDStateModel.NewGameGold + 5 * effects.Count(e => e != E.Miss), Gld.RoleProfileUnit.MainRoleCurrencyAmount);
+            Assert.DoesNotContain(GameGLDContestPlaceChanceType.WinMiniGame, Gld.StateModel.StylingState.ContestPlaceChances);
+            NoExceptions();
+        }
+
+        [Fact]
         public void TheFactoryShootsThePlayersPosesAndRandomRivals()
         {
             Enter();
@@ -217,7 +354,8 @@ namespace Game.Tests
             Assert.Equal(ContestStep.Vote, Data.currentStep);
             Assert.True(Manager.transform.parent.Find("Factory") == null);
 
-            Click("btnVoteNext");
+            Vote(5);
+            EngineLoop.Run(6f);
             Assert.Equal(TallenorSceneID.Map, Scene);
             Assert.True(Data.contestSaveData.isNeedResult);
             Assert.NotEqual(ContestStageID.Movie, Data.contestSaveData.vipStageID);

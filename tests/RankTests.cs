@@ -25,7 +25,7 @@ namespace Game.Tests
         /// The ranking popup: a scroll of 21 rows of 100, its close and name buttons, and the gift
         /// with its seven day markers; and the popup that names the main role.
         /// </summary>
-        private static void RankPrefabs()
+        internal static void RankPrefabs()
         {
             World.Prefab("RankPopup", root =>
             {

@@ -53,6 +53,18 @@ namespace Game
         Result,
     }
 
+    /// <summary>
+    /// How a catwalk prompt ended; Idle while it is up.
+    /// </summary>
+    public enum ContestCatwalkEffectType
+    {
+        Idle,
+        Perfect,
+        Cool,
+        Good,
+        Miss,
+    }
+
     public enum ContestPhotoFactoryType
     {
         MainRole,
@@ -180,6 +192,11 @@ namespace Game
         public readonly ContestSaveData contestSaveData = new ContestSaveData();
 
         public readonly int PHOTO_SHOOT_W = 480;
+
+        /// <summary>
+        /// The score bands of the result: third place from [0] to [1], second to [2], first to [3].
+        /// </summary>
+        public readonly int[] RESULT_RANGS = { 600, 800, 1000, 1200 };
         public readonly Vector3 CameraFarPos = new Vector3(0f, 1.2f, 4f);
         public readonly Vector3 CameraNearPos = new Vector3(0f, 1.3f, 1.6f);
         public readonly string SceneLightCameraName = "LightCamera";
@@ -226,6 +243,9 @@ namespace Game
         public readonly Signal<ContestStep> signalChangeStep = new Signal<ContestStep>();
         public readonly Signal<int, Vector3> signalAddSticker = new Signal<int, Vector3>();
         public readonly Signal<int> signalChangeFilter = new Signal<int>();
+        public readonly Signal signalTakePhoto = new Signal();
+        public readonly Signal<int> signalCatwalkShotPhoto = new Signal<int>();
+        public readonly Signal<ContestCatwalkEffectType> signalCatwalkEffect = new Signal<ContestCatwalkEffectType>();
 
         /// <summary>
         /// Set while the contest plays the first-play guide.
@@ -261,6 +281,21 @@ namespace Game
         public Vector3[] getCameraPosRotationByPhoneIndex(int phoneIndex)
         {
             return m_PhoneCameraPos[phoneIndex];
+        }
+
+        /// <summary>
+        /// Where a catwalk prompt peaks (local to the prompts' parent, which they rise into from
+        /// below): at either side of the role, a photo prompt over it.
+        /// </summary>
+        public Vector3 getCatwalkRandomPostion(bool isPhoto)
+        {
+            var x = isPhoto ? UnityEngine.Random.Range(-100f, 100f) : UnityEngine.Random.Range(150f, 400f) * (CCRandom.Bool ? 1f : -1f);
+            return new Vector3(x, UnityEngine.Random.Range(100f, 250f), 0f);
+        }
+
+        public GameInstaFilterType getRandomFilterType()
+        {
+            return FilterDataDic.Keys.ToList().GetRandomItem();
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using TabTale;
 using System.Collections;
 using System.Collections.Generic;
-using P31RestKit;
 using UnityEngine.UI;
 using ZenmeNia;
 

@@ -52,6 +52,14 @@ namespace Game
             return Count("PersonalStylist", (Record.GetInt("PersonalStylist_Count") + 1).ToString(), out curGold);
         }
 
+        /// <summary>
+        /// Counts a contest won, paid as the others.
+        /// </summary>
+        public bool ContestCompleteTimes(out int curGold)
+        {
+            return Count("ContestWinner", (Record.GetInt("ContestWinner_Count") + 1).ToString(), out curGold);
+        }
+
         private bool Count(string name, string key, out int curGold)
         {
             curGold = 0;

@@ -57,16 +57,18 @@ namespace Game
         };
 
         /// <summary>
-        /// The part of the basic rewards each place pays, first place first.
+        /// The part of the basic rewards each place pays (in percent, rounded up), first place first.
         /// </summary>
-        private static readonly float[] s_PlaceRatios = { 1f, 0.6f, 0.3f };
+        private static readonly int[] s_PlacePercents = { 100, 60, 30 };
 
         private readonly GameGLDStateModel m_StateModel;
+        private readonly GameGLDRoleProfileUnit m_RoleProfileUnit;
         private GameGLDContestType m_ContestType;
 
-        public GameGLDContestUnit(GameGLDStateModel stateModel)
+        public GameGLDContestUnit(GameGLDStateModel stateModel, GameGLDRoleProfileUnit roleProfileUnit)
         {
             m_StateModel = stateModel;
+            m_RoleProfileUnit = roleProfileUnit;
         }
 
         /// <summary>
@@ -89,17 +91,26 @@ namespace Game
         {
             var state = m_StateModel.StylingState;
             var place = (GameGLDContestPlace)Mathf.Clamp(2 - state.ContestPlaceChances.Count / 2, 0, 2);
-            var ratio = s_PlaceRatios[(int)place];
+            var percent = s_PlacePercents[(int)place];
             CurrContestResultData = new GameGLDContestResultData
             {
                 ContestType = m_ContestType,
                 Place = place,
-                CoinNum = Mathf.CeilToInt(s_RewardCoins[m_ContestType] * ratio),
-                FansNum = Mathf.CeilToInt(s_RewardFans[m_ContestType] * ratio),
+                CoinNum = (s_RewardCoins[m_ContestType] * percent + 99) / 100,
+                FansNum = (s_RewardFans[m_ContestType] * percent + 99) / 100,
                 StylingBonusTypes = state.StylingStates.Where(pair => pair.Value.Changed).Select(pair => pair.Key).OrderBy(type => type).ToList(),
             };
             state.ContestPlaceChances.Clear();
             m_StateModel.Save();
+        }
+
+        /// <summary>
+        /// Pays the result shown: its coins, and its fans, which move the main role in the ranking.
+        /// </summary>
+        public void ApplyContestResult()
+        {
+            m_RoleProfileUnit.IncreaseMainRoleCurrency(CurrContestResultData.CoinNum, true, "Contest_Result");
+            m_RoleProfileUnit.IncreaseMainRoleFans(CurrContestResultData.FansNum);
         }
 
         public void CacheCurrContestState()

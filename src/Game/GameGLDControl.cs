@@ -79,7 +79,7 @@ namespace Game
             {
                 if (m_ContestUnit == null)
                 {
-                    m_ContestUnit = new GameGLDContestUnit(RequireStateModel());
+                    m_ContestUnit = new GameGLDContestUnit(RequireStateModel(), RoleProfileUnit);
                 }
                 return m_ContestUnit;
             }

@@ -43,7 +43,7 @@ namespace Game
 
     /// <summary>
     /// The styling scenes' progress: the progress config of each scene and how many times each
-    /// scene type was finished, kept in GameGLDStateModel.
+    /// scene type was finished, kept in GameGLDStateModel; and the contest's catwalk round.
     /// </summary>
     public class GameGLDMiniGameUnit
     {
@@ -55,6 +55,21 @@ namespace Game
             { GameGLDSceneType.Makeup, new GameGLDSceneProgressConfigData(GameGLDSceneType.Makeup, new[] { 35, 30, 25 }, s_IconCounts) },
             { GameGLDSceneType.Hairsalon, new GameGLDSceneProgressConfigData(GameGLDSceneType.Hairsalon, new[] { 50, 40, 30 }, s_IconCounts) },
             { GameGLDSceneType.Contest, new GameGLDSceneProgressConfigData(GameGLDSceneType.Contest, new[] { 20, 20, 20 }, s_IconCounts) },
+        };
+
+        private const float ContestDuration = 30f;
+        private const int TapGoodCoins = 5;
+        private const int VoteOtherCoins = 20;
+
+        /// <summary>
+        /// The catwalk prompts by the contests finished before: faster, with more to leave; past
+        /// the end the last holds.
+        /// </summary>
+        private static readonly GameGLDMiniGameData.ShootData[] s_ContestShoots =
+        {
+            new GameGLDMiniGameData.ShootData { BadRatio = 0.15f, IntervalTime = 0.8f },
+            new GameGLDMiniGameData.ShootData { BadRatio = 0.25f, IntervalTime = 0.6f },
+            new GameGLDMiniGameData.ShootData { BadRatio = 0.3f, IntervalTime = 0.4f },
         };
 
         private readonly GameGLDStateModel m_StateModel;
@@ -99,6 +114,26 @@ namespace Game
         {
             int count;
             return m_StateModel.SceneFinishCounts.TryGetValue(sceneType, out count) ? count : 0;
+        }
+
+        public float GetMinGameDuration()
+        {
+            return ContestDuration;
+        }
+
+        public GameGLDMiniGameData.ShootData GetMinGameShootData()
+        {
+            return s_ContestShoots[System.Math.Min(GetSceneFinishCount(GameGLDSceneType.Contest), s_ContestShoots.Length - 1)];
+        }
+
+        public int GetRewardCoinNumForTapGoodButton()
+        {
+            return TapGoodCoins;
+        }
+
+        public int GetRewardCoinNumForVoteOther()
+        {
+            return VoteOtherCoins;
         }
 
         /// <summary>

@@ -213,6 +213,19 @@ namespace Game
             }
         }
 
+        /// <summary>
+        /// Adds fans to the main role; the move in the ranking this makes waits to be shown in the
+        /// ranking popup.
+        /// </summary>
+        public void IncreaseMainRoleFans(int fans)
+        {
+            var before = MainRoleProfile.Ranking;
+            Ranking.Fans = MainRoleProfile.Fans + fans;
+            Ranking.RankingChange = before - MainRoleProfile.Ranking;
+            Ranking.ShouldShowRanking = true;
+            m_StateModel.Save();
+        }
+
         public void UpdateMainRoleNickName(string nickName)
         {
             Ranking.NickName = nickName;

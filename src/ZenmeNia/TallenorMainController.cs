@@ -45,6 +45,16 @@ namespace ZenmeNia
         public static TallenorAdsControl AdsControl { get; private set; }
         public static TallenorPluginManager PluginManager { get; private set; }
 
+        private static AsyncOperation s_SceneLoad;
+
+        /// <summary>
+        /// The loading of the scene being entered; null when no switch is under way.
+        /// </summary>
+        public static AsyncOperation sceneSwitchControl
+        {
+            get { return s_SceneLoad != null && !s_SceneLoad.isDone ? s_SceneLoad : null; }
+        }
+
         public IModalityManager popManager { get; private set; }
         public bool TouchEnable { get; set; }
 
@@ -219,7 +229,7 @@ namespace ZenmeNia
             m_SceneModule = (TallenorSceneModuleBase)CreateModule(moduleType);
             m_SceneModule.Data.sceneId = id;
             m_SceneModule.Init();
-            SceneManager.LoadScene(id.ToString());
+            s_SceneLoad = SceneManager.LoadSceneAsync(id.ToString());
         }
 
         /// <summary>

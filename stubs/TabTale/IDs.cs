@@ -1,0 +1,12 @@
+// Stand-in for the TabTale HUD ids: the HUD element a star drop names, counted as the drop's
+// star count.
+namespace TabTale
+{
+    public static class IDs
+    {
+        public static class HUDElementType
+        {
+            public const int CURRENCY_GOLD = 1;
+        }
+    }
+}
