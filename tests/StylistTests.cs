@@ -32,7 +32,11 @@ namespace Game.Tests
             Assert.Equal(TallenorMainController.SceneLockPopupKey, popups.Top.Path);
             Assert.Equal(TallenorStoreID.Stylist, TallenorMainController.Instance.SceneLockStoreID);
             Assert.Equal(Timer.GetTimerData(GameGLDTimerID.PersonalStylist).TargetTime, TallenorMainController.Instance.SceneUnlockTime);
+            var lockPopup = popups.Top.Parent.transform.GetChild(0);
+            Assert.StartsWith("3h 59min", lockPopup.Find("Time").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Empty(StylistScene.Items);
+            lockPopup.Find("btnBuy").GetComponent<TallenorUINormalButton>().OnPointerClick(null);
+            Assert.NotNull(popups.Top);
             popups.Top.Close();
             EngineLoop.Step();
             Assert.Equal(TallenorSceneID.Map, World.Get<GameGlobalData>().CurSceneID);

@@ -1,4 +1,4 @@
-// Stand-in for TabTale's GameView (the publisher's framework is not available): a strange view
+// Stand-in for the publisher framework's GameView (the framework is not available): a strange view
 // that is injected from the first (root) context and registered (OnRegister, AddListeners) as soon
 // as it is added, and unregistered (RemoveListeners, OnUnRegister) when destroyed.
 using strange.extensions.context.impl;

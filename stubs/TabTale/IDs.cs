@@ -1,4 +1,4 @@
-// Stand-in for the TabTale HUD ids: the HUD element a star drop names, counted as the drop's
+// Stand-in for the publisher framework's HUD ids: the HUD element a star drop names, counted as the drop's
 // star count.
 namespace TabTale
 {

@@ -1,4 +1,4 @@
-// Stand-in for TabTale's modality (popup) manager (the publisher's framework is not available): Add
+// Stand-in for the publisher framework's modality (popup) manager (the framework is not available): Add
 // instantiates the popup prefab from its Resources path at once under a holder object, keeps the
 // stack of open popups, and closes them with their CloseCompleteEvent.
 using System;

@@ -476,7 +476,6 @@ namespace UnityEngine
         [NonSerialized] private float m_ClockBase, m_ClockRef;
         [NonSerialized] private string m_State, m_Next;
         [NonSerialized] private float m_StateStart, m_NextStart, m_TransitionEnd;
-        [NonSerialized] private readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
 
         public Animator() { ActivationWatch.Add(this); }
 
@@ -630,19 +629,5 @@ namespace UnityEngine
             Refresh();
             return Info(m_State, m_StateStart);
         }
-
-        private T Get<T>(string name)
-        {
-            return m_Params.TryGetValue(name, out var v) && v is T t ? t : default(T);
-        }
-
-        public void SetTrigger(string name) { m_Params[name] = true; }
-        public void ResetTrigger(string name) { m_Params[name] = false; }
-        public void SetBool(string name, bool value) { m_Params[name] = value; }
-        public bool GetBool(string name) { return Get<bool>(name); }
-        public void SetFloat(string name, float value) { m_Params[name] = value; }
-        public float GetFloat(string name) { return Get<float>(name); }
-        public void SetInteger(string name, int value) { m_Params[name] = value; }
-        public int GetInteger(string name) { return Get<int>(name); }
     }
 }

@@ -351,35 +351,12 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StartInvoke(MonoBehaviour owner, string methodName, float time, float repeatRate)
-        {
-            var co = StartCoroutine(owner, InvokeLater(owner, methodName, time, repeatRate));
-            if (co != null) co.m_InvokeName = methodName;
-        }
-
-        private static IEnumerator InvokeLater(MonoBehaviour owner, string methodName, float time, float repeatRate)
-        {
-            if (time > 0f) yield return new WaitForSeconds(time);
-            else yield return null;
-            while (true)
-            {
-                Send(owner, methodName, null);
-                if (repeatRate < 0f) yield break;
-                yield return new WaitForSeconds(repeatRate);
-            }
-        }
-
         internal static void StopCoroutines(MonoBehaviour owner, Predicate<Coroutine> match)
         {
             foreach (var co in s_Coroutines)
             {
                 if (co.m_Owner == (object)owner && !co.m_Done && match(co)) co.m_Done = true;
             }
-        }
-
-        internal static bool HasCoroutine(MonoBehaviour owner, Predicate<Coroutine> match)
-        {
-            return s_Coroutines.Exists(co => co.m_Owner == (object)owner && !co.m_Done && match(co));
         }
 
         private static void RunCoroutines(bool endOfFrame)
@@ -458,7 +435,6 @@ namespace UnityEngine
         internal int m_ResumeFrame;
         internal float m_ResumeTime;
         internal bool m_Done;
-        internal string m_InvokeName;
     }
 
     public sealed class WaitForSeconds : YieldInstruction

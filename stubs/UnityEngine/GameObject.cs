@@ -37,7 +37,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy { get { return !m_Destroyed && m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy); } }
-        public bool isStatic { get; set; }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
@@ -122,16 +121,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (var go in EngineLoop.LiveObjects())
-            {
-                if (go.activeInHierarchy && go.tag == tag) list.Add(go);
-            }
-            return list.ToArray();
-        }
     }
 
     public class Component : Object
@@ -195,24 +184,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-            {
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.GetComponents<T>());
-            }
-            return list.ToArray();
-        }
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (var c in m_GameObject.m_Components.ToArray())
-            {
-                if (c is MonoBehaviour) EngineLoop.Send(c, methodName, value == null ? null : new[] { value });
-            }
-        }
     }
 
     public class Behaviour : Component
@@ -236,8 +207,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) return null;
@@ -252,13 +221,5 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, c => c.m_Root == routine); }
         public void StopCoroutine(Coroutine routine) { EngineLoop.StopCoroutines(this, c => c == routine); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, c => true); }
-
-        public void Invoke(string methodName, float time) { EngineLoop.StartInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.StartInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { EngineLoop.StopCoroutines(this, c => c.m_InvokeName != null); }
-        public void CancelInvoke(string methodName) { EngineLoop.StopCoroutines(this, c => c.m_InvokeName == methodName); }
-        public bool IsInvoking(string methodName) { return EngineLoop.HasCoroutine(this, c => c.m_InvokeName == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }
