@@ -57,11 +57,11 @@ public class RankGiftData
 
     public void SaveTexture(Texture2D texture)
     {
-        File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "rank_gift_photo.png"), texture.EncodeToPNG());
+        CCShot.SaveTexture("rank_gift_photo.png", texture);
     }
 
     public void SaveVipTexture(Texture2D texture)
     {
-        File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "rank_gift_vip_photo.png"), texture.EncodeToPNG());
+        CCShot.SaveTexture("rank_gift_vip_photo.png", texture);
     }
 }

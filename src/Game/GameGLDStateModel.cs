@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
-using System.Text.Json.Serialization;
 using UnityEngine;
+using ZenmeNia;
 
 namespace Game
 {
@@ -23,23 +21,17 @@ namespace Game
     /// <summary>
     /// The persisted state of the game logic data: timers, the main role's gold, scene finish
     /// counts, the last active time, the styling states and the ranking. It is read from
-    /// gld_state.json under the persistent data path on first access (a missing or unreadable file
-    /// gives a new game) and written by Save.
+    /// gld_state.json under the persistent data path on first access (a missing file gives a
+    /// new game) and written by Save.
     /// </summary>
     public class GameGLDStateModel
     {
-        public const string FileName = "gld_state.json";
+        private const string FileName = "gld_state.json";
 
         /// <summary>
         /// The gold a new game starts with.
         /// </summary>
         public const int NewGameGold = 500;
-
-        private static readonly JsonSerializerOptions s_JsonOptions = new JsonSerializerOptions
-        {
-            WriteIndented = true,
-            Converters = { new JsonStringEnumConverter() },
-        };
 
         private class StateData
         {
@@ -55,18 +47,13 @@ namespace Game
 
         private StateData m_Data;
 
-        public static string FilePath
-        {
-            get { return Path.Combine(Application.persistentDataPath, FileName); }
-        }
-
         private StateData Data
         {
             get
             {
                 if (m_Data == null)
                 {
-                    m_Data = Load();
+                    m_Data = TallenorJsonFile.Load<StateData>(FileName);
                 }
                 return m_Data;
             }
@@ -136,47 +123,7 @@ namespace Game
 
         public void Save()
         {
-            var path = FilePath;
-            try
-            {
-                File.WriteAllText(path, JsonSerializer.Serialize(Data, s_JsonOptions));
-            }
-            catch (Exception e)
-            {
-                Debug.LogError(string.Format("GameGLDStateModel: cannot save {0}: {1}", path, e.Message));
-            }
-        }
-
-        private static StateData Load()
-        {
-            var path = FilePath;
-            if (!File.Exists(path))
-            {
-                return new StateData();
-            }
-            try
-            {
-                var data = JsonSerializer.Deserialize<StateData>(File.ReadAllText(path), s_JsonOptions);
-                if (data == null)
-                {
-                    return new StateData();
-                }
-                // A file written by hand may lack a table; the units expect both.
-                if (data.Timers == null)
-                {
-                    data.Timers = new Dictionary<string, GameGLDTimerState>();
-                }
-                if (data.SceneFinishCounts == null)
-                {
-                    data.SceneFinishCounts = new Dictionary<GameGLDSceneType, int>();
-                }
-                return data;
-            }
-            catch (Exception e)
-            {
-                Debug.LogWarning(string.Format("GameGLDStateModel: cannot read {0}, starting a new game: {1}", path, e.Message));
-                return new StateData();
-            }
+            TallenorJsonFile.Save(FileName, Data);
         }
     }
 }

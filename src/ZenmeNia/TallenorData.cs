@@ -13,7 +13,7 @@ namespace ZenmeNia
         /// </summary>
         public static T GetRandomItem<T>(List<T> list)
         {
-            return list.Count == 0 ? default(T) : list[Random.Range(0, list.Count)];
+            return list.GetRandomItem();
         }
 
         /// <summary>

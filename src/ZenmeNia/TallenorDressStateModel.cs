@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
-using UnityEngine;
 
 namespace ZenmeNia
 {
@@ -20,10 +17,7 @@ namespace ZenmeNia
         private StateData m_Data;
         private readonly HashSet<string> m_TempUnlocked = new HashSet<string>();
 
-        private static string FilePath
-        {
-            get { return Path.Combine(Application.persistentDataPath, "dress_state.json"); }
-        }
+        private const string FileName = "dress_state.json";
 
         private StateData Data
         {
@@ -31,9 +25,7 @@ namespace ZenmeNia
             {
                 if (m_Data == null)
                 {
-                    m_Data = File.Exists(FilePath)
-                        ? JsonSerializer.Deserialize<StateData>(File.ReadAllText(FilePath))
-                        : new StateData();
+                    m_Data = TallenorJsonFile.Load<StateData>(FileName);
                 }
                 return m_Data;
             }
@@ -67,7 +59,7 @@ namespace ZenmeNia
 
         private void Save()
         {
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
+            TallenorJsonFile.Save(FileName, Data);
         }
     }
 }

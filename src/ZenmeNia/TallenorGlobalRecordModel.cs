@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Text.Json;
-using System.Text.Json.Serialization;
 using Game;
 using UnityEngine;
 
@@ -10,18 +7,12 @@ namespace ZenmeNia
     /// <summary>
     /// The global record of the player: the test group, whether the first-time flow is over, and
     /// how often and how long the game was played. It is read from global_record.json under the persistent data
-    /// path on first access (a missing or unreadable file gives the defaults) and saved on each
+    /// path on first access (a missing file gives the defaults) and saved on each
     /// set.
     /// </summary>
     public class TallenorGlobalRecordModel
     {
-        public const string FileName = "global_record.json";
-
-        private static readonly JsonSerializerOptions s_JsonOptions = new JsonSerializerOptions
-        {
-            WriteIndented = true,
-            Converters = { new JsonStringEnumConverter() },
-        };
+        private const string FileName = "global_record.json";
 
         private class RecordData
         {
@@ -34,18 +25,13 @@ namespace ZenmeNia
         private RecordData m_Data;
         private float m_PlayStart;
 
-        public static string FilePath
-        {
-            get { return Path.Combine(Application.persistentDataPath, FileName); }
-        }
-
         private RecordData Data
         {
             get
             {
                 if (m_Data == null)
                 {
-                    m_Data = Load();
+                    m_Data = TallenorJsonFile.Load<RecordData>(FileName);
                 }
                 return m_Data;
             }
@@ -112,33 +98,7 @@ namespace ZenmeNia
 
         private void Save()
         {
-            var path = FilePath;
-            try
-            {
-                File.WriteAllText(path, JsonSerializer.Serialize(Data, s_JsonOptions));
-            }
-            catch (Exception e)
-            {
-                Debug.LogError(string.Format("TallenorGlobalRecordModel: cannot save {0}: {1}", path, e.Message));
-            }
-        }
-
-        private static RecordData Load()
-        {
-            var path = FilePath;
-            if (!File.Exists(path))
-            {
-                return new RecordData();
-            }
-            try
-            {
-                return JsonSerializer.Deserialize<RecordData>(File.ReadAllText(path), s_JsonOptions) ?? new RecordData();
-            }
-            catch (Exception e)
-            {
-                Debug.LogWarning(string.Format("TallenorGlobalRecordModel: cannot read {0}, using the defaults: {1}", path, e.Message));
-                return new RecordData();
-            }
+            TallenorJsonFile.Save(FileName, Data);
         }
     }
 }
