@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using ZenmeNia;
 
@@ -12,16 +11,8 @@ namespace Game
         /// <summary>
         /// The lock state of the items the lever shows: rewarded-video unlocks last until cleared.
         /// </summary>
-        public class LeverStateModel : ITallenorLockStateModel
+        public class LeverStateModel : ButtonStateData
         {
-            private readonly HashSet<string> m_Purchased = new HashSet<string>();
-            private readonly HashSet<string> m_TempUnlocked = new HashSet<string>();
-
-            public bool IsItemPurchased(string itemId) { return m_Purchased.Contains(itemId); }
-            public bool IsItemTempUnlocked(string itemId) { return m_TempUnlocked.Contains(itemId); }
-            public void PurchaseItem(string itemId) { m_Purchased.Add(itemId); }
-            public void TempUnlockItem(string itemId) { m_TempUnlocked.Add(itemId); }
-            public void ClearTempUnlockFlags() { m_TempUnlocked.Clear(); }
         }
     }
 }
