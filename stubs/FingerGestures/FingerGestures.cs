@@ -41,7 +41,6 @@ public class TapGesture : DiscreteGesture { }
 public class DragGesture : ContinuousGesture
 {
     public Vector2 DeltaMove { get; set; }
-    public Vector2 TotalMove { get { return Position - StartPosition; } }
 }
 
 public class PinchGesture : ContinuousGesture

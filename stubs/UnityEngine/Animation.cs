@@ -73,7 +73,6 @@ namespace UnityEngine
         public AnimationClip(float length) { m_Length = Math.Max(0f, length); }
 
         public float length { get { return m_Length; } }
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; }
     }
@@ -460,8 +459,6 @@ namespace UnityEngine
         internal float m_NormalizedTime, m_Length;
 
         public bool IsName(string name) { return m_Name != null && (name == m_Name || name == "Base Layer." + m_Name); }
-        public int shortNameHash { get { return m_Name == null ? 0 : Animator.StringToHash(m_Name); } }
-        public int fullPathHash { get { return m_Name == null ? 0 : Animator.StringToHash("Base Layer." + m_Name); } }
         public float normalizedTime { get { return m_NormalizedTime; } }
         public float length { get { return m_Length; } }
     }

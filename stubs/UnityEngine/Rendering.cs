@@ -83,7 +83,6 @@ namespace UnityEngine
         }
 
         public void SetProceduralColor(string inputName, Color value) { m_ProceduralColors[inputName] = value; }
-        public Color GetProceduralColor(string inputName) { return m_ProceduralColors.TryGetValue(inputName, out var c) ? c : new Color(0f, 0f, 0f, 0f); }
         public void RebuildTextures() { }
     }
 

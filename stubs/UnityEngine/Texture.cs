@@ -11,7 +11,6 @@ namespace UnityEngine
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
 
     public class Texture : Object
     {
@@ -21,7 +20,6 @@ namespace UnityEngine
         public int width { get { return m_Width; } }
         public int height { get { return m_Height; } }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture
