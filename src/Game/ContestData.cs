@@ -136,23 +136,44 @@ namespace Game
         }
 
         /// <summary>
-        /// A copy of the infos, stored as "name,x,y,z,w,h,rx,ry,rz" a sticker, ';' between them.
+        /// A copy of the infos: their count, then each sticker's file name, position, size and
+        /// rotation under its index.
         /// </summary>
         public List<ContestStickerSaveInfo> VIPStickerInfos
         {
             get
             {
-                return PlayerPrefs.GetString("contest_vip_stickers", string.Empty).Split(';', StringSplitOptions.RemoveEmptyEntries).Select(text =>
+                List<ContestStickerSaveInfo> infos = new List<ContestStickerSaveInfo>();
+                int count = PlayerPrefs.GetInt("contest_vip_sticker_count", 0);
+                for (int i = 0; i < count; i++)
                 {
-                    var f = text.Split(',');
-                    Func<int, float> n = i => float.Parse(f[i], System.Globalization.CultureInfo.InvariantCulture);
-                    return new ContestStickerSaveInfo { fileName = f[0], postion = new Vector3(n(1), n(2), n(3)), size = new Vector2(n(4), n(5)), rotation = new Vector3(n(6), n(7), n(8)) };
-                }).ToList();
+                    string key = "contest_vip_sticker_" + i;
+                    ContestStickerSaveInfo info = new ContestStickerSaveInfo();
+                    info.fileName = PlayerPrefs.GetString(key);
+                    info.postion = new Vector3(PlayerPrefs.GetFloat(key + "_px"), PlayerPrefs.GetFloat(key + "_py"), PlayerPrefs.GetFloat(key + "_pz"));
+                    info.size = new Vector2(PlayerPrefs.GetFloat(key + "_w"), PlayerPrefs.GetFloat(key + "_h"));
+                    info.rotation = new Vector3(PlayerPrefs.GetFloat(key + "_rx"), PlayerPrefs.GetFloat(key + "_ry"), PlayerPrefs.GetFloat(key + "_rz"));
+                    infos.Add(info);
+                }
+                return infos;
             }
             set
             {
-                PlayerPrefs.SetString("contest_vip_stickers", string.Join(";", value.Select(i => FormattableString.Invariant(
-                    $"{i.fileName},{i.postion.x},{i.postion.y},{i.postion.z},{i.size.x},{i.size.y},{i.rotation.x},{i.rotation.y},{i.rotation.z}"))));
+                PlayerPrefs.SetInt("contest_vip_sticker_count", value.Count);
+                for (int i = 0; i < value.Count; i++)
+                {
+                    string key = "contest_vip_sticker_" + i;
+                    ContestStickerSaveInfo info = value[i];
+                    PlayerPrefs.SetString(key, info.fileName);
+                    PlayerPrefs.SetFloat(key + "_px", info.postion.x);
+                    PlayerPrefs.SetFloat(key + "_py", info.postion.y);
+                    PlayerPrefs.SetFloat(key + "_pz", info.postion.z);
+                    PlayerPrefs.SetFloat(key + "_w", info.size.x);
+                    PlayerPrefs.SetFloat(key + "_h", info.size.y);
+                    PlayerPrefs.SetFloat(key + "_rx", info.rotation.x);
+                    PlayerPrefs.SetFloat(key + "_ry", info.rotation.y);
+                    PlayerPrefs.SetFloat(key + "_rz", info.rotation.z);
+                }
             }
         }
 

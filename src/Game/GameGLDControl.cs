@@ -7,8 +7,8 @@ namespace Game
     /// <summary>
     /// The game logic data: timers, the main role's profile and the scenes' progress, each a unit
     /// over the persisted GameGLDStateModel. Added and bound by GameGLDModule. Every frame it
-    /// dispatches the timers that reach their targets; when the app pauses or quits it records
-    /// the time as the last active time and saves the state.
+    /// dispatches the timers that reach their targets; when it is destroyed it records the time
+    /// as the last active time and saves the state.
     /// </summary>
     public class GameGLDControl : MonoBehaviour
     {
@@ -31,7 +31,7 @@ namespace Game
             {
                 if (m_TimerUnit == null)
                 {
-                    m_TimerUnit = new GameGLDTimerUnit(RequireStateModel());
+                    m_TimerUnit = new GameGLDTimerUnit(StateModel);
                 }
                 return m_TimerUnit;
             }
@@ -43,7 +43,7 @@ namespace Game
             {
                 if (m_RoleProfileUnit == null)
                 {
-                    m_RoleProfileUnit = new GameGLDRoleProfileUnit(RequireStateModel());
+                    m_RoleProfileUnit = new GameGLDRoleProfileUnit(StateModel);
                 }
                 return m_RoleProfileUnit;
             }
@@ -55,7 +55,7 @@ namespace Game
             {
                 if (m_MiniGameUnit == null)
                 {
-                    m_MiniGameUnit = new GameGLDMiniGameUnit(RequireStateModel());
+                    m_MiniGameUnit = new GameGLDMiniGameUnit(StateModel);
                 }
                 return m_MiniGameUnit;
             }
@@ -67,7 +67,7 @@ namespace Game
             {
                 if (m_StateUnit == null)
                 {
-                    m_StateUnit = new GameGLDStateUnit(RequireStateModel());
+                    m_StateUnit = new GameGLDStateUnit(StateModel);
                 }
                 return m_StateUnit;
             }
@@ -79,7 +79,7 @@ namespace Game
             {
                 if (m_ContestUnit == null)
                 {
-                    m_ContestUnit = new GameGLDContestUnit(RequireStateModel(), RoleProfileUnit);
+                    m_ContestUnit = new GameGLDContestUnit(StateModel, RoleProfileUnit);
                 }
                 return m_ContestUnit;
             }
@@ -103,12 +103,7 @@ namespace Game
             {
                 if (!m_LastActiveTime.HasValue)
                 {
-                    var stateModel = GetStateModel();
-                    if (stateModel == null)
-                    {
-                        return DateTime.MinValue;
-                    }
-                    m_LastActiveTime = stateModel.LastActiveTime;
+                    m_LastActiveTime = StateModel.LastActiveTime;
                 }
                 return m_LastActiveTime.Value;
             }
@@ -116,32 +111,7 @@ namespace Game
 
         private void Update()
         {
-            if (timerTargetReachedSignal == null)
-            {
-                timerTargetReachedSignal = TallenorRoot.GetInstance<GameGLDTimerTargetReachedSignal>();
-                if (timerTargetReachedSignal == null)
-                {
-                    return;
-                }
-            }
-            if (GetStateModel() == null)
-            {
-                return;
-            }
             TimerUnit.DispatchTargetReached(timerTargetReachedSignal);
-        }
-
-        private void OnApplicationPause(bool paused)
-        {
-            if (paused)
-            {
-                RecordActiveTime();
-            }
-        }
-
-        private void OnApplicationQuit()
-        {
-            RecordActiveTime();
         }
 
         private void OnDestroy()
@@ -155,36 +125,12 @@ namespace Game
         /// </summary>
         private void RecordActiveTime()
         {
-            var stateModel = GetStateModel();
-            if (stateModel == null)
-            {
-                return;
-            }
             if (!m_LastActiveTime.HasValue)
             {
-                m_LastActiveTime = stateModel.LastActiveTime;
+                m_LastActiveTime = StateModel.LastActiveTime;
             }
-            stateModel.LastActiveTime = DateTime.Now;
-            stateModel.Save();
-        }
-
-        private GameGLDStateModel GetStateModel()
-        {
-            if (StateModel == null)
-            {
-                StateModel = TallenorRoot.GetInstance<GameGLDStateModel>();
-            }
-            return StateModel;
-        }
-
-        private GameGLDStateModel RequireStateModel()
-        {
-            var stateModel = GetStateModel();
-            if (stateModel == null)
-            {
-                throw new InvalidOperationException("GameGLDControl: GameGLDStateModel is not bound in the root context.");
-            }
-            return stateModel;
+            StateModel.LastActiveTime = DateTime.Now;
+            StateModel.Save();
         }
     }
 }

@@ -124,14 +124,13 @@ namespace Game
         }
 
         /// <summary>
-        /// Adds the amount to the gold; a negative amount spends. The total stays within 0 and
-        /// int.MaxValue. The reason names where the change came from in the log.
+        /// Adds the amount to the gold; a negative amount spends. The reason names where the change
+        /// came from in the log.
         /// </summary>
         public void IncreaseMainRoleCurrency(int amount, bool save, string reason)
         {
             var before = MainRoleCurrencyAmount;
-            var total = (long)before + amount;
-            m_StateModel.MainRoleGold = (int)Math.Max(0L, Math.Min(int.MaxValue, total));
+            m_StateModel.MainRoleGold = before + amount;
             Debug.Log(string.Format("GLD gold {0:+#;-#;0} ({1}): {2} -> {3}", amount, reason, before, m_StateModel.MainRoleGold));
             if (save)
             {

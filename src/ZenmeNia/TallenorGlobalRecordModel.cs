@@ -53,11 +53,6 @@ namespace ZenmeNia
         public bool FirstTimeFlowOver
         {
             get { return Data.FirstTimeFlowOver; }
-            set
-            {
-                Data.FirstTimeFlowOver = value;
-                Save();
-            }
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace ZenmeNia
         {
             m_Target = target;
             m_Property = string.IsNullOrEmpty(property) ? "_MainTex" : property;
-            Texture2D source = target.GetTexture(m_Property) as Texture2D ?? new Texture2D(512, 512);
+            Texture2D source = target.GetTexture(m_Property) as Texture2D;
             m_Width = source.width;
             m_Height = source.height;
             m_Base = source.GetPixels32();

@@ -1,10 +1,9 @@
 // Stand-ins for the publisher's interstitial locations and rate-us service, and for the device-photo
-// plugin's save signal (none of them is available here). A location is its name; the rate-us service
+// plugin's album save (none of them is available here). A location is its name; the rate-us service
 // only keeps whether the player asked never to be asked again; the save copies the image file into
 // the device album (a folder under the persistent data path) and calls back at once.
 using System;
 using System.IO;
-using strange.extensions.signal.impl;
 using UnityEngine;
 
 namespace TabTale
@@ -27,21 +26,18 @@ namespace TabTale
     {
         public bool NeverShow { get; set; }
     }
-}
 
-/// <summary>
-/// Saves the image file at the path to the device's photo album; the callback learns whether it was saved.
-/// </summary>
-public class SaveImageSignal : Signal<string, Action<bool>>
-{
-    public SaveImageSignal()
+    public static class DevicePhotoAlbum
     {
-        AddListener((path, onDone) =>
+        /// <summary>
+        /// Saves the image file at the path to the device's photo album; the callback learns whether it was saved.
+        /// </summary>
+        public static void Save(string path, Action<bool> onDone)
         {
             var album = Path.Combine(Application.persistentDataPath, "Album");
             Directory.CreateDirectory(album);
             File.Copy(path, Path.Combine(album, Path.GetFileName(path)), true);
             onDone?.Invoke(true);
-        });
+        }
     }
 }
