@@ -54,9 +54,7 @@ namespace Game.Tests
                     Label(item, "Text");
                     item.AddComponent<RankDayItem>().Set("m_Day", item.AddComponent<Image>()).Set("m_DayIndex", day);
                 }
-                var fireworks = panel.Child("Fireworks").AddComponent<ParticleSystem>();
-                var main = fireworks.main;
-                main.playOnAwake = false;
+                var fireworks = panel.Child("Fireworks").AddComponent<ParticleSystem>().Set("m_PlayOnAwake", false);
                 Button(panel, "rank_set_name");
                 var close = Button(panel, "popup_close_rank");
                 root.AddComponent<RankPopupControl>()

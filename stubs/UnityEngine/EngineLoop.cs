@@ -377,7 +377,6 @@ namespace UnityEngine
             switch (wait)
             {
                 case WaitForSeconds w: return Time.time >= co.m_ResumeTime;
-                case WaitForSecondsRealtime w: return Time.realtimeSinceStartup >= co.m_ResumeTime;
                 case Coroutine other: return other.m_Done;
                 case AsyncOperation op: return op.isDone;
                 default: return true;
@@ -416,7 +415,6 @@ namespace UnityEngine
                 co.m_Wait = y;
                 co.m_ResumeFrame = Time.frameCount + 1;
                 if (y is WaitForSeconds ws) co.m_ResumeTime = Time.time + ws.m_Seconds;
-                else if (y is WaitForSecondsRealtime wr) co.m_ResumeTime = Time.realtimeSinceStartup + wr.waitTime;
                 else if (y is WaitForEndOfFrame && s_Phase != Phase.Outside && s_Phase < Phase.EndOfFrame) co.m_ResumeFrame = Time.frameCount;
                 else if (y is Coroutine || y is AsyncOperation) co.m_ResumeFrame = Time.frameCount;
                 return;
@@ -444,53 +442,11 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float m_End = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_End < 0f) m_End = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup < m_End) return true;
-                m_End = -1f;
-                return false;
-            }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { isDone = true; completed?.Invoke(this); }
+        internal void Complete() { isDone = true; }
     }
 
     public static class Time

@@ -55,13 +55,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
-                }
-            }
+            // A UI component lives on a RectTransform, which replaces the plain Transform.
+            if (typeof(EventSystems.UIBehaviour).IsAssignableFrom(type) && !(m_Transform is RectTransform)) AddComponent(typeof(RectTransform));
             if (type == typeof(RectTransform))
             {
                 if (m_Transform is RectTransform) return m_Transform;

@@ -5,29 +5,8 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
-
     public sealed class ParticleSystem : Component, IActivationWatched
     {
-        public struct MinMaxCurve
-        {
-            private float m_Constant;
-            public MinMaxCurve(float constant) { m_Constant = constant; }
-            public float constant { get { return m_Constant; } set { m_Constant = value; } }
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
-        }
-
-        // Like Unity's module: a view onto the system's settings.
-        public struct MainModule
-        {
-            private readonly ParticleSystem m_System;
-            internal MainModule(ParticleSystem system) { m_System = system; }
-            public float duration { get { return m_System.m_Duration; } set { m_System.m_Duration = Math.Max(0.05f, value); } }
-            public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
-            public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
-            public MinMaxCurve startLifetime { get { return m_System.m_StartLifetime; } set { m_System.m_StartLifetime = Math.Max(0f, value.constant); } }
-        }
-
         private enum State { Stopped, Playing, Paused }
 
         private float m_Duration = 5f;
@@ -36,12 +15,10 @@ namespace UnityEngine
         private float m_StartLifetime = 5f;
         [NonSerialized] private bool m_WasActive;
         [NonSerialized] private State m_State;
-        [NonSerialized] private float m_Offset, m_Clock, m_EmitEnd = float.PositiveInfinity, m_ClearedAt = float.NegativeInfinity;
+        [NonSerialized] private float m_Offset, m_Clock, m_EmitEnd = float.PositiveInfinity;
 
         public ParticleSystem() { ActivationWatch.Add(this); }
 
-        public MainModule main { get { return new MainModule(this); } }
-        public float duration { get { return m_Duration; } }
 
         void IActivationWatched.SyncActivation()
         {
@@ -64,14 +41,8 @@ namespace UnityEngine
             return m_Offset;
         }
 
-        private void Rebase()
-        {
-            m_Offset = SystemTime();
-            m_Clock = Time.time;
-        }
-
         private float EmitEnd { get { return Math.Min(m_EmitEnd, m_Loop ? float.PositiveInfinity : m_Duration); } }
-        private float AliveEnd { get { float e = EmitEnd; return m_ClearedAt >= e ? e : e + m_StartLifetime; } }
+        private float AliveEnd { get { return EmitEnd + m_StartLifetime; } }
 
         private void Refresh()
         {
@@ -80,7 +51,6 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { Refresh(); return m_State == State.Playing; } }
-        public bool isStopped { get { Refresh(); return m_State == State.Stopped; } }
 
         private ParticleSystem[] Targets(bool withChildren)
         {
@@ -107,14 +77,12 @@ namespace UnityEngine
                 ps.m_Offset = 0f;
                 ps.m_Clock = Time.time;
                 ps.m_EmitEnd = float.PositiveInfinity;
-                ps.m_ClearedAt = float.NegativeInfinity;
             }
         }
 
-        public void Stop() { Stop(true, ParticleSystemStopBehavior.StopEmitting); }
-        public void Stop(bool withChildren) { Stop(withChildren, ParticleSystemStopBehavior.StopEmitting); }
+        public void Stop() { Stop(true); }
 
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
+        public void Stop(bool withChildren)
         {
             foreach (var ps in Targets(withChildren))
             {
@@ -122,34 +90,7 @@ namespace UnityEngine
                 if (ps.m_State == State.Stopped) continue;
                 float now = ps.SystemTime();
                 if (now < ps.m_EmitEnd) ps.m_EmitEnd = now;
-                if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear || ps.m_State == State.Paused) ps.m_State = State.Stopped;
-                ps.Refresh();
-            }
-        }
-
-        public void Pause() { Pause(true); }
-
-        public void Pause(bool withChildren)
-        {
-            foreach (var ps in Targets(withChildren))
-            {
-                ps.Refresh();
-                if (ps.m_State != State.Playing) continue;
-                ps.Rebase();
-                ps.m_State = State.Paused;
-            }
-        }
-
-        public void Clear() { Clear(true); }
-
-        public void Clear(bool withChildren)
-        {
-            foreach (var ps in Targets(withChildren))
-            {
-                ps.Refresh();
-                if (ps.m_State == State.Stopped) continue;
-                ps.m_ClearedAt = ps.SystemTime();
-                if (ps.m_State == State.Paused && ps.m_ClearedAt >= ps.EmitEnd) ps.m_State = State.Stopped;
+                if (ps.m_State == State.Paused) ps.m_State = State.Stopped;
                 ps.Refresh();
             }
         }
@@ -164,8 +105,7 @@ namespace UnityEngine
                 if (restart || ps.m_State == State.Stopped)
                 {
                     ps.m_EmitEnd = float.PositiveInfinity;
-                    ps.m_ClearedAt = float.NegativeInfinity;
-                }
+                    }
                 ps.m_Offset = from + Math.Max(0f, t);
                 ps.m_Clock = Time.time;
                 ps.m_State = ps.m_Offset >= ps.AliveEnd ? State.Stopped : State.Paused;

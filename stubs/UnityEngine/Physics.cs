@@ -115,33 +115,6 @@ namespace UnityEngine
         private static float NonZero(float v) { return Math.Abs(v) < 1e-12f ? 1e-12f : v; }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; } = Vector3.zero;
-        public float radius { get; set; } = 0.5f;
-
-        internal float WorldRadius
-        {
-            get
-            {
-                var s = transform.lossyScale;
-                return Math.Abs(radius) * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            }
-        }
-
-        public override Bounds bounds { get { float r = WorldRadius; return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f); } }
-
-        internal override bool Intersect(Ray ray, float maxDistance, out RaycastHit hit)
-        {
-            hit = new RaycastHit();
-            var c = transform.TransformPoint(center);
-            if (!Physics.RaySphere(ray, c, WorldRadius, out float t) || t > maxDistance) return false;
-            var p = ray.GetPoint(t);
-            hit = Hit(p, p - c, t);
-            return true;
-        }
-    }
-
     public class CapsuleCollider : Collider
     {
         public Vector3 center { get; set; } = Vector3.zero;

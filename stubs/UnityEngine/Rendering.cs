@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Shader, Material, Mesh, MeshFilter and the renderers (Unity does not run here).
+// Stand-in for UnityEngine's Shader, Material, Mesh and the renderers (Unity does not run here).
 // Nothing is drawn: materials keep their properties, renderers their materials, meshes their data.
 using System;
 using System.Collections.Generic;
@@ -92,20 +92,10 @@ namespace UnityEngine
         [NonSerialized] internal Vector2[] m_UV = new Vector2[0];
         [NonSerialized] internal int[] m_Triangles = new int[0];
         [NonSerialized] private Bounds m_Bounds;
-        [NonSerialized] internal MeshFilter m_InstanceFor;
 
         public Mesh() { }
 
-        internal Mesh Copy()
-        {
-            var copy = (Mesh)CloneShallow();
-            copy.m_Vertices = (Vector3[])m_Vertices.Clone();
-            copy.m_UV = (Vector2[])m_UV.Clone();
-            copy.m_Triangles = (int[])m_Triangles.Clone();
-            return copy;
-        }
-
-        public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
+        public Bounds bounds { get { return m_Bounds; } }
 
         public Vector3[] vertices
         {
@@ -164,31 +154,6 @@ namespace UnityEngine
         }
     }
 
-    public class MeshFilter : Component
-    {
-        private Mesh m_Mesh;
-
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-
-        // Like Unity: the first read gives this filter its own copy of the shared mesh.
-        public Mesh mesh
-        {
-            get
-            {
-                if (m_Mesh == null) return null;
-                if (m_Mesh.m_InstanceFor != this)
-                {
-                    var copy = m_Mesh.Copy();
-                    copy.name = m_Mesh.name + " Instance";
-                    copy.m_InstanceFor = this;
-                    m_Mesh = copy;
-                }
-                return m_Mesh;
-            }
-            set { m_Mesh = value; }
-        }
-    }
-
     public class Renderer : Component, IColorTarget
     {
         private bool m_Enabled = true;
@@ -206,12 +171,6 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
-        }
-
         private Material Instance(int index)
         {
             var m = m_Materials[index];
@@ -226,34 +185,6 @@ namespace UnityEngine
             set { sharedMaterial = value; }
         }
 
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_Materials.Length; i++) Instance(i);
-                return (Material[])m_Materials.Clone();
-            }
-            set { sharedMaterials = value; }
-        }
-
-        internal virtual bool LocalBounds(out Bounds local)
-        {
-            local = new Bounds();
-            return false;
-        }
-
-        // World-space box around the local bounds of what is drawn (mesh or sprite).
-        public Bounds bounds
-        {
-            get
-            {
-                var t = transform;
-                if (t == null) return new Bounds();
-                if (!LocalBounds(out var local)) return new Bounds(t.position, Vector3.zero);
-                return Physics.TransformBounds(t, local);
-            }
-        }
-
         Color IColorTarget.TargetColor
         {
             get { var m = material; return m != null ? m.color : Color.white; }
@@ -261,44 +192,12 @@ namespace UnityEngine
         }
     }
 
-    public class MeshRenderer : Renderer
-    {
-        internal override bool LocalBounds(out Bounds local)
-        {
-            var filter = GetComponent<MeshFilter>();
-            var mesh = filter != null ? filter.sharedMesh : null;
-            local = mesh != null ? mesh.bounds : new Bounds();
-            return mesh != null;
-        }
-    }
+    public class MeshRenderer : Renderer { }
 
     public class SkinnedMeshRenderer : Renderer
     {
         private Mesh m_Mesh;
 
         public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-
-        internal override bool LocalBounds(out Bounds local)
-        {
-            local = m_Mesh != null ? m_Mesh.bounds : new Bounds();
-            return m_Mesh != null;
-        }
-    }
-
-    public class SpriteRenderer : Renderer, IColorTarget
-    {
-        private Sprite m_Sprite;
-        private Color m_Color = Color.white;
-
-        public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Color color { get { return m_Color; } set { m_Color = value; } }
-
-        internal override bool LocalBounds(out Bounds local)
-        {
-            local = m_Sprite != null ? m_Sprite.bounds : new Bounds();
-            return m_Sprite != null;
-        }
-
-        Color IColorTarget.TargetColor { get { return m_Color; } set { m_Color = value; } }
     }
 }

@@ -2,7 +2,6 @@
 // Texture2D keeps real 8-bit pixels (row 0 at the bottom) and reads and writes PNG; a render texture
 // and the screen hold blank pixels.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
@@ -241,113 +240,35 @@ namespace UnityEngine
 
         private static uint ReadUInt(byte[] d, int at) { return (uint)(d[at] << 24 | d[at + 1] << 16 | d[at + 2] << 8 | d[at + 3]); }
 
+        // Reads back what Encode writes (one IDAT of unfiltered 8-bit RGBA rows); anything else is refused.
         internal static bool TryDecode(byte[] data, out int width, out int height, out Color32[] pixels)
         {
             width = height = 0;
             pixels = null;
-            try { return Decode(data, out width, out height, out pixels); }
-            catch (Exception e) when (e is IndexOutOfRangeException || e is InvalidDataException || e is ArgumentException || e is OverflowException) { return false; }
-        }
-
-        private static bool Decode(byte[] data, out int width, out int height, out Color32[] pixels)
-        {
-            width = height = 0;
-            pixels = null;
-            if (data == null || data.Length < 8) return false;
+            if (data == null || data.Length < 41) return false;
             for (int i = 0; i < 8; i++) if (data[i] != s_Signature[i]) return false;
-            int depth = 0, colorType = 0, interlace = 0;
-            byte[] palette = null, trns = null;
-            var idat = new MemoryStream();
-            int pos = 8;
-            while (pos + 8 <= data.Length)
-            {
-                int len = (int)ReadUInt(data, pos);
-                string type = System.Text.Encoding.ASCII.GetString(data, pos + 4, 4);
-                int body = pos + 8;
-                if (len < 0 || body + len > data.Length) return false;
-                if (type == "IHDR")
-                {
-                    width = (int)ReadUInt(data, body);
-                    height = (int)ReadUInt(data, body + 4);
-                    depth = data[body + 8];
-                    colorType = data[body + 9];
-                    interlace = data[body + 12];
-                }
-                else if (type == "PLTE") palette = Slice(data, body, len);
-                else if (type == "tRNS") trns = Slice(data, body, len);
-                else if (type == "IDAT") idat.Write(data, body, len);
-                else if (type == "IEND") break;
-                pos = body + len + 4;
-            }
-            int channels = colorType == 0 ? 1 : colorType == 2 ? 3 : colorType == 3 ? 1 : colorType == 4 ? 2 : colorType == 6 ? 4 : 0;
-            if (width <= 0 || height <= 0 || channels == 0 || interlace != 0) return false;
-            if (depth != 8 && !(depth == 16 && colorType != 3)) return false;
-            int bpp = channels * depth / 8, stride = width * bpp;
+            if (data[24] != 8 || data[25] != 6 || System.Text.Encoding.ASCII.GetString(data, 37, 4) != "IDAT") return false;
+            width = (int)ReadUInt(data, 16);
+            height = (int)ReadUInt(data, 20);
             var raw = new MemoryStream();
-            idat.Position = 0;
-            using (var z = new ZLibStream(idat, CompressionMode.Decompress)) z.CopyTo(raw);
+            try
+            {
+                using (var z = new ZLibStream(new MemoryStream(data, 41, (int)ReadUInt(data, 33)), CompressionMode.Decompress)) z.CopyTo(raw);
+            }
+            catch (Exception e) when (e is InvalidDataException || e is ArgumentException) { return false; }
             var bytes = raw.ToArray();
-            if (bytes.Length < (stride + 1) * height) return false;
-            var prev = new byte[stride];
-            var cur = new byte[stride];
+            int stride = 1 + width * 4;
+            if (width <= 0 || height <= 0 || bytes.Length < stride * height) return false;
             pixels = new Color32[width * height];
             for (int row = 0; row < height; row++)
             {
-                int at = row * (stride + 1);
-                int filter = bytes[at];
-                for (int i = 0; i < stride; i++)
+                int at = row * stride + 1;
+                for (int x = 0; x < width; x++, at += 4)
                 {
-                    int a = i >= bpp ? cur[i - bpp] : 0, b = prev[i], c = i >= bpp ? prev[i - bpp] : 0, x = bytes[at + 1 + i];
-                    switch (filter)
-                    {
-                        case 0: break;
-                        case 1: x += a; break;
-                        case 2: x += b; break;
-                        case 3: x += (a + b) / 2; break;
-                        case 4:
-                            int p = a + b - c, pa = Math.Abs(p - a), pb = Math.Abs(p - b), pc = Math.Abs(p - c);
-                            x += pa <= pb && pa <= pc ? a : pb <= pc ? b : c;
-                            break;
-                        default: return false;
-                    }
-                    cur[i] = (byte)x;
+                    pixels[(height - 1 - row) * width + x] = new Color32(bytes[at], bytes[at + 1], bytes[at + 2], bytes[at + 3]);
                 }
-                int y = height - 1 - row;
-                for (int px = 0; px < width; px++)
-                {
-                    int step = depth / 8;
-                    Func<int, byte> ch = k => cur[px * bpp + k * step];
-                    Color32 col;
-                    switch (colorType)
-                    {
-                        case 0:
-                            col = new Color32(ch(0), ch(0), ch(0), 255);
-                            if (trns != null && trns.Length >= 2 && depth == 8 && trns[1] == ch(0)) col.a = 0;
-                            break;
-                        case 2:
-                            col = new Color32(ch(0), ch(1), ch(2), 255);
-                            if (trns != null && trns.Length >= 6 && depth == 8 && trns[1] == ch(0) && trns[3] == ch(1) && trns[5] == ch(2)) col.a = 0;
-                            break;
-                        case 3:
-                            int idx = ch(0);
-                            if (palette == null || idx * 3 + 2 >= palette.Length) return false;
-                            col = new Color32(palette[idx * 3], palette[idx * 3 + 1], palette[idx * 3 + 2], trns != null && idx < trns.Length ? trns[idx] : (byte)255);
-                            break;
-                        case 4: col = new Color32(ch(0), ch(0), ch(0), ch(1)); break;
-                        default: col = new Color32(ch(0), ch(1), ch(2), ch(3)); break;
-                    }
-                    pixels[y * width + px] = col;
-                }
-                var swap = prev; prev = cur; cur = swap;
             }
             return true;
-        }
-
-        private static byte[] Slice(byte[] d, int at, int len)
-        {
-            var r = new byte[len];
-            Array.Copy(d, at, r, 0, len);
-            return r;
         }
     }
 
@@ -355,14 +276,10 @@ namespace UnityEngine
     {
         [NonSerialized] private Texture2D m_Texture;
         [NonSerialized] private Rect m_Rect;
-        [NonSerialized] private Vector2 m_Pivot;
-        [NonSerialized] private float m_PixelsPerUnit = 100f;
 
         private Sprite() { }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             if (texture == null) return null;
             if (rect.x < 0 || rect.y < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
@@ -374,26 +291,12 @@ namespace UnityEngine
             {
                 m_Texture = texture,
                 m_Rect = rect,
-                m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                m_PixelsPerUnit = pixelsPerUnit <= 0f ? 100f : pixelsPerUnit,
                 name = texture.name,
             };
         }
 
         public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
-        public Vector2 pivot { get { return m_Pivot; } }
-        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
-
-        public Bounds bounds
-        {
-            get
-            {
-                var size = new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0.2f);
-                var center = new Vector3((m_Rect.width * 0.5f - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height * 0.5f - m_Pivot.y) / m_PixelsPerUnit, 0f);
-                return new Bounds(center, size);
-            }
-        }
     }
 
     // Nothing is rendered into it: it only has a size.

@@ -2,7 +2,6 @@
 // that maps it to the screen. Without a camera, UI world units are screen pixels.
 namespace UnityEngine
 {
-    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }

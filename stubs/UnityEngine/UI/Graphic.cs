@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour, IColorTarget
     {
         [SerializeField] private Color m_Color = Color.white;

@@ -10,12 +10,11 @@ namespace UnityEngine.UI
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 
-        // The sprite's size in pixels, scaled by its pixels per unit against the canvas's 100.
+        // The sprite's size in pixels (its 100 pixels per unit match the canvas's).
         public override void SetNativeSize()
         {
             if (m_Sprite == null) return;
-            float scale = 100f / m_Sprite.pixelsPerUnit;
-            SetSize(new Vector2(m_Sprite.rect.width * scale, m_Sprite.rect.height * scale));
+            SetSize(new Vector2(m_Sprite.rect.width, m_Sprite.rect.height));
         }
     }
 }

@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour
     {
         [SerializeField] private bool m_Interactable = true;
