@@ -20,9 +20,12 @@ namespace ZenmeNia
             get { return Context == null ? null : Context.injectionBinder; }
         }
 
+        /// <summary>
+        /// The instance bound to T; bindings carry no names, so the name is always null.
+        /// </summary>
         public static T GetInstance<T>(object name = null)
         {
-            return InjectionBinder == null ? default(T) : InjectionBinder.GetInstance<T>(name);
+            return InjectionBinder == null ? default(T) : InjectionBinder.GetInstance<T>();
         }
     }
 }

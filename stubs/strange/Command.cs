@@ -130,7 +130,7 @@ namespace strange.extensions.command.impl
                     member.SetValue(command, payload[index]);
                     continue;
                 }
-                object value = m_InjectionBinder.GetInstance(member.Type, member.Name);
+                object value = m_InjectionBinder.GetInstance(member.Type);
                 if (value != null)
                 {
                     member.SetValue(command, value);

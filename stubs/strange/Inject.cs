@@ -4,10 +4,6 @@ using System;
 [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
 public class InjectAttribute : Attribute
 {
-    public InjectAttribute() { }
-    public InjectAttribute(object name) { Name = name; }
-
-    public object Name { get; set; }
 }
 
 [AttributeUsage(AttributeTargets.Method, AllowMultiple = false, Inherited = true)]

@@ -9,17 +9,10 @@ namespace strange.extensions.injector.api
 {
     public interface IInjectionBinding
     {
-        Type KeyType { get; }
-        Type ImplementationType { get; }
-        object Name { get; }
-        object Value { get; }
-        bool IsSingleton { get; }
-        bool IsCrossContext { get; }
         IInjectionBinding To<T>();
         IInjectionBinding To(Type type);
         IInjectionBinding ToValue(object value);
         IInjectionBinding ToSingleton();
-        IInjectionBinding ToName(object name);
         IInjectionBinding CrossContext();
     }
 
@@ -27,14 +20,10 @@ namespace strange.extensions.injector.api
     {
         IInjectionBinding Bind<T>();
         IInjectionBinding Bind(Type type);
-        IInjectionBinding GetBinding<T>();
-        IInjectionBinding GetBinding(Type type, object name = null);
         T GetInstance<T>();
-        T GetInstance<T>(object name);
-        object GetInstance(Type type, object name = null);
+        object GetInstance(Type type);
         void Unbind<T>();
-        void Unbind<T>(object name);
-        void Unbind(Type type, object name = null);
+        void Unbind(Type type);
         object Inject(object target);
     }
 }
@@ -53,7 +42,6 @@ namespace strange.extensions.injector.impl
 
         public Type KeyType { get; }
         public Type ImplementationType { get; private set; }
-        public object Name { get; internal set; }
         public object Value { get; internal set; }
         public bool IsSingleton { get; private set; }
         public bool IsCrossContext { get; private set; }
@@ -64,7 +52,6 @@ namespace strange.extensions.injector.impl
         public IInjectionBinding To(Type type) { ImplementationType = type; return this; }
         public IInjectionBinding ToSingleton() { IsSingleton = true; return this; }
         public IInjectionBinding CrossContext() { IsCrossContext = true; return this; }
-        public IInjectionBinding ToName(object name) { m_Binder.Rename(this, name); return this; }
 
         public IInjectionBinding ToValue(object value)
         {
@@ -80,16 +67,14 @@ namespace strange.extensions.injector.impl
         private readonly PropertyInfo m_Property;
         private readonly FieldInfo m_Field;
 
-        public InjectMember(PropertyInfo property, FieldInfo field, object name)
+        public InjectMember(PropertyInfo property, FieldInfo field)
         {
             m_Property = property;
             m_Field = field;
-            Name = name;
             Type = property != null ? property.PropertyType : field.FieldType;
         }
 
         public Type Type { get; }
-        public object Name { get; }
 
         public object GetValue(object target)
         {
@@ -119,68 +104,29 @@ namespace strange.extensions.injector.impl
         private static readonly ConcurrentDictionary<Type, InjectMember[]> s_Members = new ConcurrentDictionary<Type, InjectMember[]>();
         private static readonly ConcurrentDictionary<Type, MethodInfo[]> s_PostConstructs = new ConcurrentDictionary<Type, MethodInfo[]>();
 
-        private readonly Dictionary<(Type, object), InjectionBinding> m_Bindings = new Dictionary<(Type, object), InjectionBinding>();
-        // The latest Bind and the binding it replaced, so that a following ToName can give the old key back.
-        private InjectionBinding m_Pending;
-        private InjectionBinding m_PendingReplaced;
+        private readonly Dictionary<Type, InjectionBinding> m_Bindings = new Dictionary<Type, InjectionBinding>();
 
         public IInjectionBinding Bind<T>() { return Bind(typeof(T)); }
 
         public IInjectionBinding Bind(Type type)
         {
             InjectionBinding binding = new InjectionBinding(this, type);
-            m_Bindings.TryGetValue((type, null), out m_PendingReplaced);
-            m_Bindings[(type, null)] = binding;
-            m_Pending = binding;
+            m_Bindings[type] = binding;
             return binding;
         }
 
-        internal void Rename(InjectionBinding binding, object name)
-        {
-            (Type, object) oldKey = (binding.KeyType, binding.Name);
-            if (m_Bindings.TryGetValue(oldKey, out InjectionBinding current) && current == binding)
-            {
-                if (binding == m_Pending && m_PendingReplaced != null)
-                {
-                    m_Bindings[oldKey] = m_PendingReplaced;
-                }
-                else
-                {
-                    m_Bindings.Remove(oldKey);
-                }
-            }
-            m_Pending = null;
-            m_PendingReplaced = null;
-            binding.Name = name;
-            m_Bindings[(binding.KeyType, name)] = binding;
-        }
-
-        public IInjectionBinding GetBinding<T>() { return GetBinding(typeof(T)); }
-
-        public IInjectionBinding GetBinding(Type type, object name = null)
-        {
-            return type != null && m_Bindings.TryGetValue((type, name), out InjectionBinding binding) ? binding : null;
-        }
-
         public void Unbind<T>() { Unbind(typeof(T)); }
-        public void Unbind<T>(object name) { Unbind(typeof(T), name); }
 
-        public void Unbind(Type type, object name = null)
+        public void Unbind(Type type)
         {
-            if (m_Bindings.TryGetValue((type, name), out InjectionBinding binding) && binding == m_Pending)
-            {
-                m_Pending = null;
-                m_PendingReplaced = null;
-            }
-            m_Bindings.Remove((type, name));
+            m_Bindings.Remove(type);
         }
 
         public T GetInstance<T>() { return GetInstance(typeof(T)) is T instance ? instance : default; }
-        public T GetInstance<T>(object name) { return GetInstance(typeof(T), name) is T instance ? instance : default; }
 
-        public object GetInstance(Type type, object name = null)
+        public object GetInstance(Type type)
         {
-            if (type == null || !m_Bindings.TryGetValue((type, name), out InjectionBinding binding))
+            if (type == null || !m_Bindings.TryGetValue(type, out InjectionBinding binding))
             {
                 return null;
             }
@@ -216,7 +162,7 @@ namespace strange.extensions.injector.impl
             }
             foreach (InjectMember member in GetInjectMembers(target.GetType()))
             {
-                object value = GetInstance(member.Type, member.Name);
+                object value = GetInstance(member.Type);
                 if (value != null)
                 {
                     member.SetValue(target, value);
@@ -235,7 +181,7 @@ namespace strange.extensions.injector.impl
             {
                 if (member.GetValue(target) == null)
                 {
-                    object value = GetInstance(member.Type, member.Name);
+                    object value = GetInstance(member.Type);
                     if (value != null)
                     {
                         member.SetValue(target, value);
@@ -280,7 +226,7 @@ namespace strange.extensions.injector.impl
                     if (attribute != null && property.SetMethod != null && property.GetIndexParameters().Length == 0
                         && setters.Add(property.SetMethod.GetBaseDefinition().MethodHandle))
                     {
-                        members.Add(new InjectMember(property, null, attribute.Name));
+                        members.Add(new InjectMember(property, null));
                     }
                 }
                 foreach (FieldInfo field in t.GetFields(Declared))
@@ -288,7 +234,7 @@ namespace strange.extensions.injector.impl
                     InjectAttribute attribute = field.GetCustomAttribute<InjectAttribute>(true);
                     if (attribute != null && !field.IsInitOnly)
                     {
-                        members.Add(new InjectMember(null, field, attribute.Name));
+                        members.Add(new InjectMember(null, field));
                     }
                 }
             }

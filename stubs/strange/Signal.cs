@@ -7,24 +7,19 @@ namespace strange.extensions.signal.impl
     internal sealed class ListenerList<TDelegate> where TDelegate : Delegate
     {
         private readonly List<TDelegate> m_Listeners = new List<TDelegate>();
-        private readonly HashSet<TDelegate> m_Once = new HashSet<TDelegate>();
 
         public int Count
         {
             get { return m_Listeners.Count; }
         }
 
-        public void Add(TDelegate listener, bool once)
+        public void Add(TDelegate listener)
         {
             if (listener == null || m_Listeners.Contains(listener))
             {
                 return;
             }
             m_Listeners.Add(listener);
-            if (once)
-            {
-                m_Once.Add(listener);
-            }
         }
 
         public void Remove(TDelegate listener)
@@ -34,25 +29,17 @@ namespace strange.extensions.signal.impl
                 return;
             }
             m_Listeners.Remove(listener);
-            m_Once.Remove(listener);
         }
 
         public void Clear()
         {
             m_Listeners.Clear();
-            m_Once.Clear();
         }
 
-        // Listeners to call for one dispatch; one-shot listeners are dropped before they run.
+        // Listeners to call for one dispatch, so that a listener may remove itself.
         public TDelegate[] TakeSnapshot()
         {
-            TDelegate[] snapshot = m_Listeners.ToArray();
-            if (m_Once.Count > 0)
-            {
-                m_Listeners.RemoveAll(m_Once.Contains);
-                m_Once.Clear();
-            }
-            return snapshot;
+            return m_Listeners.ToArray();
         }
     }
 
@@ -62,7 +49,7 @@ namespace strange.extensions.signal.impl
 
         public abstract Type[] GetTypes();
 
-        public void AddRawListener(Action<object[]> listener) { m_RawListeners.Add(listener, false); }
+        public void AddRawListener(Action<object[]> listener) { m_RawListeners.Add(listener); }
         public void RemoveRawListener(Action<object[]> listener) { m_RawListeners.Remove(listener); }
 
         private protected bool HasRawListeners
@@ -83,8 +70,7 @@ namespace strange.extensions.signal.impl
     {
         private readonly ListenerList<Action> m_Listeners = new ListenerList<Action>();
 
-        public void AddListener(Action listener) { m_Listeners.Add(listener, false); }
-        public void AddOnce(Action listener) { m_Listeners.Add(listener, true); }
+        public void AddListener(Action listener) { m_Listeners.Add(listener); }
         public void RemoveListener(Action listener) { m_Listeners.Remove(listener); }
         public void RemoveAllListeners() { m_Listeners.Clear(); }
         public override Type[] GetTypes() { return Type.EmptyTypes; }
@@ -106,8 +92,7 @@ namespace strange.extensions.signal.impl
     {
         private readonly ListenerList<Action<T>> m_Listeners = new ListenerList<Action<T>>();
 
-        public void AddListener(Action<T> listener) { m_Listeners.Add(listener, false); }
-        public void AddOnce(Action<T> listener) { m_Listeners.Add(listener, true); }
+        public void AddListener(Action<T> listener) { m_Listeners.Add(listener); }
         public void RemoveListener(Action<T> listener) { m_Listeners.Remove(listener); }
         public void RemoveAllListeners() { m_Listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T) }; }
@@ -129,8 +114,7 @@ namespace strange.extensions.signal.impl
     {
         private readonly ListenerList<Action<T, U>> m_Listeners = new ListenerList<Action<T, U>>();
 
-        public void AddListener(Action<T, U> listener) { m_Listeners.Add(listener, false); }
-        public void AddOnce(Action<T, U> listener) { m_Listeners.Add(listener, true); }
+        public void AddListener(Action<T, U> listener) { m_Listeners.Add(listener); }
         public void RemoveListener(Action<T, U> listener) { m_Listeners.Remove(listener); }
         public void RemoveAllListeners() { m_Listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T), typeof(U) }; }
@@ -152,8 +136,7 @@ namespace strange.extensions.signal.impl
     {
         private readonly ListenerList<Action<T, U, V>> m_Listeners = new ListenerList<Action<T, U, V>>();
 
-        public void AddListener(Action<T, U, V> listener) { m_Listeners.Add(listener, false); }
-        public void AddOnce(Action<T, U, V> listener) { m_Listeners.Add(listener, true); }
+        public void AddListener(Action<T, U, V> listener) { m_Listeners.Add(listener); }
         public void RemoveListener(Action<T, U, V> listener) { m_Listeners.Remove(listener); }
         public void RemoveAllListeners() { m_Listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T), typeof(U), typeof(V) }; }
@@ -175,8 +158,7 @@ namespace strange.extensions.signal.impl
     {
         private readonly ListenerList<Action<T, U, V, W>> m_Listeners = new ListenerList<Action<T, U, V, W>>();
 
-        public void AddListener(Action<T, U, V, W> listener) { m_Listeners.Add(listener, false); }
-        public void AddOnce(Action<T, U, V, W> listener) { m_Listeners.Add(listener, true); }
+        public void AddListener(Action<T, U, V, W> listener) { m_Listeners.Add(listener); }
         public void RemoveListener(Action<T, U, V, W> listener) { m_Listeners.Remove(listener); }
         public void RemoveAllListeners() { m_Listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T), typeof(U), typeof(V), typeof(W) }; }

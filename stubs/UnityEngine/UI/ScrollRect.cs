@@ -61,8 +61,8 @@ namespace UnityEngine.UI
         {
             var view = ViewRect;
             var r = view.rect;
-            viewMin = r.min;
-            viewMax = r.max;
+            viewMin = new Vector2(r.xMin, r.yMin);
+            viewMax = new Vector2(r.xMax, r.yMax);
             ContentRaw(out contentMin, out contentMax);
             for (int axis = 0; axis < 2; axis++)
             {
