@@ -8,8 +8,12 @@ namespace Game.Tests
 {
     public class DailyBonusTests
     {
-        private static void PopupPrefab()
+        /// <summary>
+        /// The popup, for a world whose daily bonus data is built anew.
+        /// </summary>
+        internal static void PopupPrefab()
         {
+            typeof(DailyBonusData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             World.Prefab("DailyBonusPopup", root =>
             {
                 var gift = root.Child("btnDailyGift", typeof(TallenorUINormalButton));
@@ -28,10 +32,22 @@ namespace Game.Tests
             popup.Find(key).GetComponent<TallenorUINormalButton>().OnPointerClick(null);
         }
 
+        /// <summary>
+        /// Opens the popup from the map and its gift, drawn with the seed given (249 gives the
+        /// dress urban_top_002).
+        /// </summary>
+        internal static void OpenGift(int seed)
+        {
+            TallenorMainController.ShowPopup("DailyBonusPopup");
+            EngineLoop.Run(0.5f);
+            var popup = TallenorMainController.Instance.popManager.Top.Parent.GetComponentInChildren<DailyBonusPopupView>().transform;
+            Random.InitState(seed);
+            Click(popup, "btnDailyGift");
+        }
+
         [Fact]
         public void DailyGiftGrantsGoldOrADressRaisesTheProgressAndTheGuideGoesOn()
         {
-            typeof(DailyBonusData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             MapScene.Enter(guideOver: false, before: () =>
             {
                 PopupPrefab();
@@ -61,14 +77,13 @@ namespace Game.Tests
             Assert.Equal(0, popups.Count);
             Assert.True(MapScene.Find("Canvas/GuidePanel/CircleDress").gameObject.activeInHierarchy);
 
-            // The next day the draw gives a dress item the player did not own.
+            // The next day the draw gives a dress item the player did not own, never one sold only
+            // in the store.
             World.Get<GameGLDControl>().TimerUnit.ReachTargetNow(GameGLDTimerID.DailyGift, true);
             var dressPool = DailyBonusData.Instance.AllRewardItemDatas_Dress;
             var pool = dressPool.ConvertAll(item => item.itemData.id);
-            TallenorMainController.ShowPopup("DailyBonusPopup");
-            EngineLoop.Run(0.5f);
-            Random.InitState(0);
-            Click(popups.Top.Parent.GetComponentInChildren<DailyBonusPopupView>().transform, "btnDailyGift");
+            Assert.DoesNotContain("divine_top_003", pool);
+            OpenGift(0);
             var granted = pool.Find(id => !dressPool.Exists(item => item.itemData.id == id));
             Assert.Equal(pool.Count - 1, dressPool.Count);
             Assert.True(World.Get<TallenorDressStateModel>().IsItemPurchased(granted));

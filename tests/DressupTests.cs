@@ -223,9 +223,8 @@ namespace Game.Tests
         [Fact]
         public void ItemButtonsShowWornMarkPriceLockAndNewFlag()
         {
-            World.Start();
-            Styling.NewRewardDressItems.Add("urban_top_002");
-            World.Get<TallenorGlobalRecordModel>().CurGPType = GPType.Normal;
+            MapScene.Enter(before: DailyBonusTests.PopupPrefab);
+            DailyBonusTests.OpenGift(249);
             RegisterScene(TallenorSceneID.DressupUrban);
             TallenorMainController.EnterScene(TallenorSceneID.DressupUrban);
             EngineLoop.Run(1f);
@@ -239,6 +238,7 @@ namespace Game.Tests
             Assert.True(m_ItemGrid.transform.Find("urban_top_002/New").gameObject.activeSelf);
             Assert.False(m_ItemGrid.transform.Find("urban_top_001/New").gameObject.activeSelf);
             Assert.True(Styling.StylingStates[GameGLDStylingStateType.Dressup].Changed);
+            Assert.Empty(EngineLoop.ErrorLog);
         }
 
         [Fact]

@@ -171,11 +171,16 @@ namespace Game.Tests
             MapScene.Enter(before: () =>
             {
                 ChooserPrefabs();
-                World.Get<GameGLDStateModel>().StylingState.NewRewardDressScenes.Add(TallenorSceneID.DressupUrban);
+                DailyBonusTests.PopupPrefab();
+                ((BillingService)World.Get<IBillingService>()).TestSetPurchased("DivineDU");
             });
+            DailyBonusTests.OpenGift(249);
+            Popups.CloseAllModals();
             World.Get<GameMapRoleMoveToFrontOrBackSignal>().Dispatch(true);
             EngineLoop.Run(1.5f);
             MapScene.Click("Canvas/UI/Panel_Dressup/Icon");
+            // The map logs the picked activity as an error.
+            EngineLoop.ErrorLog.Clear();
             var buttons = Popups.Top.Parent.GetComponentsInChildren<GameMapUIStylingMultiSceneButton>();
             Assert.Equal(6, buttons.Length);
             var urban = buttons[2];
@@ -183,14 +188,16 @@ namespace Game.Tests
             Assert.Equal("urban_girlz", urban.MainImage.sprite.name);
             Assert.True(urban.transform.Find("New").gameObject.activeSelf);
             Assert.False(buttons[0].transform.Find("New").gameObject.activeSelf);
-            Assert.True(buttons[5].transform.Find("State/Price").gameObject.activeSelf);
+            Assert.True(buttons[3].transform.Find("State/Price").gameObject.activeSelf);
             Assert.False(buttons[0].transform.Find("State/Price").gameObject.activeSelf);
+            Assert.False(buttons[5].transform.Find("State/Price").gameObject.activeSelf);
 
             urban.OnPointerClick(null);
             EngineLoop.Run(0.7f);
             Assert.Equal(0, Popups.Count);
             Assert.Equal(TallenorSceneID.DressupUrban, World.Get<GameGlobalData>().CurSceneID);
             Assert.False(StateUnit.IsNewRewardDressScene(TallenorSceneID.DressupUrban));
+            Assert.Empty(EngineLoop.ErrorLog);
         }
 
         [Theory]

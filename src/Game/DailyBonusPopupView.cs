@@ -119,6 +119,7 @@ namespace Game
                 dressStateModel.PurchaseItem(reward.itemData.id);
                 data.RemoveDressRewardItem(reward);
                 reward.itemData.LoadIconImage(m_RewardIcon, true);
+                gldControl.StateUnit.AddNewRewardDressItem(reward.itemData.id, data.roleControl.CurRole.Dress.DressHolder.GetSceneHoldersContainItem(reward.itemData.ParentHolder.id, reward.itemData.id)[0].id);
             }
             TallenorFlurry.LogEvent("DailyBonus_Reward", "Reward", reward.type == DailyRewardType.Gold ? reward.CoinNum.ToString() : reward.itemData.id);
             // A streak broken for two days starts its finish count again.

@@ -224,6 +224,23 @@ namespace Game
             return Data.NewRewardDressItems.Contains(itemId);
         }
 
+        /// <summary>
+        /// Marks a dress item won as new, with the dress-up scene of the theme that sells it.
+        /// </summary>
+        public void AddNewRewardDressItem(string itemId, string themeKey)
+        {
+            Data.NewRewardDressItems.Add(itemId);
+            var dressupData = new TallenorDressupData();
+            foreach (TallenorSceneID sceneId in System.Enum.GetValues(typeof(TallenorSceneID)))
+            {
+                if (dressupData.GetSceneID(sceneId) == themeKey && !Data.NewRewardDressScenes.Contains(sceneId))
+                {
+                    Data.NewRewardDressScenes.Add(sceneId);
+                }
+            }
+            Save(true);
+        }
+
         public void RemoveNewRewardDressItem(string itemId)
         {
             if (Data.NewRewardDressItems.Remove(itemId))

@@ -272,8 +272,8 @@ namespace ZenmeNia
         }
 
         /// <summary>
-        /// The items of the categories the player does not own yet, each once; lockedOnly leaves
-        /// out the free ones.
+        /// The items of the categories the player does not own yet, each once, but for those sold
+        /// only in the store; lockedOnly leaves out the free ones.
         /// </summary>
         public List<TallenorRoleDressItemHolder> GetUnOwnedItemHolders(List<string> categoryIds, bool lockedOnly)
         {
@@ -286,7 +286,7 @@ namespace ZenmeNia
                     foreach (var item in sceneHolder.GetItemHolders(categoryId))
                     {
                         var owned = lockedOnly ? item.IsOwned : TallenorRoot.GetInstance<TallenorDressStateModel>().IsItemPurchased(item.id);
-                        if (!owned && seen.Add(item.id))
+                        if (!owned && item.lockType != TallenorLockType.IAP && seen.Add(item.id))
                         {
                             result.Add(item);
                         }

@@ -72,7 +72,7 @@ namespace ZenmeNia
     /// get-free label for a rewarded-video lock, the lock label for a store lock. TryUnlock plays
     /// the rewarded video or asks the store.
     /// </summary>
-    public class TallenorLockableStateControl : TabTale.GameView
+    public abstract class TallenorLockableStateControl : TabTale.GameView
     {
         public enum LabelState
         {
@@ -120,9 +120,9 @@ namespace ZenmeNia
                     case TallenorLockType.Non:
                         return true;
                     case TallenorLockType.IAP:
-                        return storeControl.IsPurchased(m_StateData.storeProductId) || LockStateModel.IsItemPurchased(m_StateData.itemId);
+                        return storeControl.IsPurchased(m_StateData.storeProductId);
                     default:
-                        return LockStateModel.IsItemPurchased(m_StateData.itemId) || LockStateModel.IsItemTempUnlocked(m_StateData.itemId);
+                        return storeControl.IsPurchased(m_StateData.storeProductId) || LockStateModel.IsItemPurchased(m_StateData.itemId) || LockStateModel.IsItemTempUnlocked(m_StateData.itemId);
                 }
             }
         }
@@ -139,12 +139,7 @@ namespace ZenmeNia
             UpdateState();
         }
 
-        public virtual bool Purchase()
-        {
-            LockStateModel.PurchaseItem(m_StateData.itemId);
-            UpdateState();
-            return true;
-        }
+        public abstract bool Purchase();
 
         public void UpdateState()
         {
