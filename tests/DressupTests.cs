@@ -74,10 +74,11 @@ namespace Game.Tests
                     .Set("m_NewFlagGo", p.Child("New"));
                 LockControl(p);
             });
-            foreach (var effect in new[] { "Particle_suit", "Particle_top", "particle_bottom", "Particle_shoes", "Particle_accessories", "particle_getfree", "SceneLockPopup" })
+            foreach (var effect in new[] { "Particle_suit", "Particle_top", "particle_bottom", "Particle_shoes", "Particle_accessories", "particle_getfree" })
             {
                 World.Prefab(effect);
             }
+            World.SceneLockPopup();
             SceneManager.RegisterScene(scene.ToString(), () =>
             {
                 var canvas = World.Canvas();
@@ -176,14 +177,14 @@ namespace Game.Tests
             Assert.Equal(TallenorStoreID.DivineDU, TallenorMainController.Instance.SceneLockStoreID);
             Assert.Empty(Shown(m_CategoryGrid));
 
-            popups.Top.Close();
+            World.CloseSceneLockPopup();
             EngineLoop.Step();
             Assert.Equal(TallenorSceneID.Map, World.Get<GameGlobalData>().CurSceneID);
 
             TallenorMainController.EnterScene(TallenorSceneID.DressupDivine);
             EngineLoop.Run(0.2f);
             ((BillingService)World.Get<IBillingService>()).TestSetPurchased("DivineDU");
-            popups.Top.Close();
+            World.CloseSceneLockPopup();
             EngineLoop.Run(1f);
             Assert.Equal(TallenorSceneID.DressupDivine, World.Get<GameGlobalData>().CurSceneID);
             Assert.Equal(new[] { "divine_dress_001", "divine_dress_002", "divine_dress_003" }, Shown(m_ItemGrid));

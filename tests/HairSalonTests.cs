@@ -26,7 +26,7 @@ namespace Game.Tests
             HairScene.Enter(false);
             Assert.Equal(TallenorStoreID.HairSalon, TallenorMainController.Instance.SceneLockStoreID);
             ((BillingService)World.Get<IBillingService>()).TestSetPurchased("HairSalon");
-            TallenorMainController.Instance.popManager.Top.Close();
+            World.CloseSceneLockPopup();
             EngineLoop.Step();
             Assert.Equal(TallenorSceneID.Hairsalon, World.Get<GameGlobalData>().CurSceneID);
             Assert.Equal(new[] { "girl_hair_001_001" }, Role.Dress.GetDressIdsByCategory("hair"));

@@ -22,7 +22,7 @@ namespace Game.Tests
             {
                 ((BillingService)World.Get<IBillingService>()).TestSetPurchased("HairSalon");
             }
-            World.Prefab("SceneLockPopup");
+            World.SceneLockPopup();
             World.Prefab("hairParticle", p => p.AddComponent<ParticleSystem>());
             World.Prefab("hair/blow_hair", Blow);
             World.Prefab("hair/blow_water", p =>

@@ -32,11 +32,7 @@ namespace Game.Tests
         public static void Enter(System.Action before = null)
         {
             World.Start();
-            World.Prefab("SceneLockPopup", p =>
-            {
-                p.AddComponent<TallenorSceneLockPopup>().Set("m_TimeText", p.Child("Time", typeof(Text)).GetComponent<Text>());
-                p.Child("btnBuy", typeof(TallenorUINormalButton));
-            });
+            World.SceneLockPopup();
             World.Prefab(GamePersonalStylistConfigData.Effect_LikeDress);
             var item = World.Prefab("test/stylist_item", p => Item<GamePersonalStylistUIDressItem>(p));
             var propItem = World.Prefab("test/stylist_prop_item", p => Item<GamePersonalStylistUIPropItem>(p));

@@ -37,7 +37,7 @@ namespace Game.Tests
             Assert.Empty(StylistScene.Items);
             lockPopup.Find("btnBuy").GetComponent<TallenorUINormalButton>().OnPointerClick(null);
             Assert.NotNull(popups.Top);
-            popups.Top.Close();
+            World.CloseSceneLockPopup();
             EngineLoop.Step();
             Assert.Equal(TallenorSceneID.Map, World.Get<GameGlobalData>().CurSceneID);
 
@@ -51,7 +51,7 @@ namespace Game.Tests
             EnterAgain();
             Assert.Empty(StylistScene.Items);
             ((BillingService)World.Get<IBillingService>()).TestSetPurchased("Stylist");
-            popups.Top.Close();
+            World.CloseSceneLockPopup();
             EngineLoop.Run(5f);
             Assert.Equal(20, StylistScene.Items.Length);
         }

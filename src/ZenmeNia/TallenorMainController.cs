@@ -234,14 +234,13 @@ namespace ZenmeNia
 
         /// <summary>
         /// Opens the lock popup of a scene not bought: it offers the store product and tells when a
-        /// timed scene frees up. Its closing is sent as TallenorPopupClosedSignal(SceneLockPopupKey).
+        /// timed scene frees up.
         /// </summary>
         public static void ShowSceneLockPopup(TallenorStoreID storeId, DateTime unlockTime)
         {
             Instance.SceneLockStoreID = storeId;
             Instance.SceneUnlockTime = unlockTime;
-            ShowPopup(SceneLockPopupKey, IModalMaskType.Masked).CloseCompleteEvent +=
-                handle => TallenorRoot.GetInstance<TallenorPopupClosedSignal>().Dispatch(SceneLockPopupKey);
+            ShowPopup(SceneLockPopupKey, IModalMaskType.Masked);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,9 +7,9 @@ namespace ZenmeNia
     /// <summary>
     /// The lock popup of a scene the player has not bought: it counts down to the time a timed scene
     /// frees up, then closes, and its buy button asks the store for the scene's product. Closing it
-    /// tells the scene, which unlocks if it is free now or else goes back.
+    /// tells the scene, under SceneLockPopupKey, which unlocks if it is free now or else goes back.
     /// </summary>
-    public class TallenorSceneLockPopup : GameView
+    public class TallenorSceneLockPopup : TallenorGenericPopupBase
     {
         public const string BuyButtonKey = "btnBuy";
 
@@ -18,29 +17,17 @@ namespace ZenmeNia
         private Text m_TimeText;
 
         [Inject]
-        public TallenorMainController mainController { get; set; }
-
-        [Inject]
         public TallenorStoreControl storeControl { get; set; }
 
-        [Inject]
-        public TallenorUIButtonClickSignal uiButtonClickSignal { get; set; }
-
-        protected override void AddListeners()
+        protected override void Init()
         {
-            base.AddListeners();
-            uiButtonClickSignal.AddListener(OnButtonClick);
-        }
-
-        protected override void RemoveListeners()
-        {
-            uiButtonClickSignal.RemoveListener(OnButtonClick);
-            base.RemoveListeners();
+            base.Init();
+            m_PopupKey = TallenorMainController.SceneLockPopupKey;
         }
 
         private void Update()
         {
-            var unlockTime = mainController.SceneUnlockTime;
+            var unlockTime = m_MainController.SceneUnlockTime;
             var left = unlockTime - DateTime.Now;
             m_TimeText.gameObject.SetActive(unlockTime != DateTime.MinValue);
             if (unlockTime == DateTime.MinValue)
@@ -49,41 +36,26 @@ namespace ZenmeNia
             }
             if (left <= TimeSpan.Zero)
             {
-                Close();
+                ClosePopup();
                 return;
             }
             m_TimeText.text = string.Format("{0}h {1:D2}min", (int)left.TotalHours, left.Minutes);
         }
 
-        private void OnButtonClick(TallenorUINormalButton button)
+        protected override void OnButtonClickWithButtonName(string buttonName)
         {
-            if (!button.transform.IsChildOf(transform))
+            if (buttonName == BuyButtonKey)
             {
-                return;
-            }
-            if (button.ButtonKey == BuyButtonKey)
-            {
-                storeControl.Purchase(mainController.SceneLockStoreID, success =>
+                storeControl.Purchase(m_MainController.SceneLockStoreID, success =>
                 {
                     if (success)
                     {
-                        Close();
+                        ClosePopup();
                     }
                 });
+                return;
             }
-            else if (button.ButtonKey == TallenorGenericPopupBase.CloseButtonKey)
-            {
-                Close();
-            }
-        }
-
-        private void Close()
-        {
-            var view = GetComponentInParent<AppModalView>();
-            if (view != null)
-            {
-                view.Close();
-            }
+            base.OnButtonClickWithButtonName(buttonName);
         }
     }
 }
