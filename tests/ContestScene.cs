@@ -79,7 +79,11 @@ namespace Game.Tests
                     }).ToArray()));
             });
             World.Prefab("Aside_Prefab", p => Wire(p.AddComponent<AsideControl>()));
-            Popup<TallenorGenericPopupBase>("UIPrefabs/Panel_Bonus", "ContestBonus").Child("btnBounsReady", typeof(TallenorUINormalButton));
+            var bonus = Popup<ContestBonusPanel>("UIPrefabs/Panel_Bonus", "ContestBonus");
+            foreach (var key in new[] { "btnBounsReady", "Hairsalon", "Makeup" })
+            {
+                bonus.Child(key, typeof(TallenorUINormalButton));
+            }
             Popup<TallenorGenericPopupBase>("UIPrefabs/Panel_HowtoPlay", "ContestHowToPlay");
             Popup<TallenorGenericPopupBase>("Panel_RateUSPop", "RateUSPanel");
             Popup<TallenorGenericPopupBase>("Store_Special", "SpecialStore");

@@ -28,6 +28,11 @@ namespace Game.Tests
             return Object.FindObjectsOfType<TallenorGenericPopupBase>().Any(p => p.PopupKey == popupKey);
         }
 
+        private static bool BonusShown
+        {
+            get { return Object.FindObjectOfType<ContestBonusPanel>() != null; }
+        }
+
         private static void NoExceptions()
         {
             Assert.DoesNotContain(EngineLoop.ErrorLog, e => e.Contains("Exception"));
@@ -91,7 +96,7 @@ namespace Game.Tests
             EngineLoop.Run(3f);
             var role = World.Get<TallenorRoleControl>().CurRole;
             Assert.True(role.gameObject.activeSelf);
-            Assert.IsType<ContestAnimationData>(role.Animation.SceneAnimData);
+            Assert.StartsWith("contest_", role.Animation.CurrAnimData.AnimName);
             Assert.Equal(ContestStep.SelectScene, Data.currentStep);
             Assert.NotNull(Card(ContestStageType.VIP));
             Assert.Empty(EngineLoop.ErrorLog);
@@ -120,24 +125,28 @@ namespace Game.Tests
             {
                 Timers.StartTimer(GameGLDTimerID.ContestStageNormal, true);
                 Timers.StartTimer(GameGLDTimerID.ContestStageVIP, true);
-                Data.currentSelectStageInfo = Data.getStageInfoByID(ContestStageID.Trendy);
-                ContestData.InReady = true;
+                HairScene.Register();
             });
-            Assert.True(Shown("ContestBonus") && !ContestData.InReady);
+            Press(Card(ContestStageType.OOTD));
+            Click("Hairsalon");
+            Assert.True(Scene == TallenorSceneID.Hairsalon && ContestData.InReady && !BonusShown);
+            HairScene.Tap(HairScene.Get("Complete"));
+            EngineLoop.Run(0.5f);
+            Assert.True(BonusShown && !ContestData.InReady);
+            Assert.Equal(ContestStageType.Basic, Data.currentSelectStageInfo.type);
             Click("btnClose");
             var video = (RewardedVideoService)World.Get<IRewardedVideoService>();
             foreach (var type in new[] { ContestStageType.VIP, ContestStageType.Normal })
             {
-                Assert.False(Shown("ContestBonus") || video.IsShowing);
+                Assert.False(BonusShown || video.IsShowing);
                 Press(Card(type));
             }
             video.TestComplete(true);
             EngineLoop.Run(0.5f);
-            Assert.True(Shown("ContestBonus"));
+            Assert.True(BonusShown);
             Assert.Equal(ContestStageID.Colorful, Data.currentSelectStageInfo.stageID);
             Assert.False(Timers.GetTimerData(GameGLDTimerID.ContestStageNormal).IsTiming);
-            Press(Card(ContestStageType.OOTD));
-            Assert.Equal(ContestStageType.Basic, Data.currentSelectStageInfo.type);
+            Assert.Empty(EngineLoop.ErrorLog);
         }
 
         [Fact]
@@ -147,6 +156,7 @@ namespace Game.Tests
             Data.signalSelectStage.Dispatch(Data.getStageInfoByID(ContestStageID.Colorful));
             Click("btnBounsReady");
             Assert.Equal(ContestStep.Catwalk, Data.currentStep);
+            Assert.False(BonusShown);
             Assert.True(Timers.GetTimerData(GameGLDTimerID.ContestStageNormal).IsTiming);
             Assert.Equal("LightCamera", Data.SceneLightCamera.name);
             var photos = 0;
@@ -358,13 +368,15 @@ namespace Game.Tests
             EngineLoop.Run(6f);
             Assert.Equal(TallenorSceneID.Map, Scene);
             Assert.True(Data.contestSaveData.isNeedResult);
-            Assert.NotEqual(ContestStageID.Movie, Data.contestSaveData.vipStageID);
+            Assert.Equal(ContestStageID.Movie, Data.contestSaveData.vipStageID);
             Assert.True(Timers.GetTimerData(GameGLDTimerID.ContestStageVIPResult).IsTiming);
 
             ContestData.InDirectResult = true;
             TallenorMainController.EnterScene(TallenorSceneID.Contest);
             EngineLoop.Run(1f);
             Assert.Equal(ContestStep.Result, Data.currentStep);
+            Assert.Equal(ContestStageID.Movie, Data.currentSelectStageInfo.stageID);
+            Assert.NotEqual(ContestStageID.Movie, Data.contestSaveData.vipStageID);
             Assert.Equal(Data.PHOTO_SHOOT_W, Data.playerPhotoDict[0].width);
             Assert.Equal(2, Data.playerFilterType);
             Assert.Equal("sticker_01", Data.playerStickerSaveInfos.Single().fileName);

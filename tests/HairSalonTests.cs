@@ -214,16 +214,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DuringContestPreparationCompleteGoesBackToTheContest()
-        {
-            HairScene.Enter();
-            ContestData.InReady = true;
-            HairScene.Tap(HairScene.Get("Complete"));
-            ContestData.InReady = false;
-            Assert.Equal(TallenorSceneID.Contest, World.Get<GameGlobalData>().CurSceneID);
-        }
-
-        [Fact]
         public void RandomHairIsPutOnAndDyedAllOver()
         {
             HairScene.Enter();

@@ -18,11 +18,21 @@ namespace Game.Tests
         public static void Enter(bool buy = true)
         {
             World.Start();
+            World.Prefab("SceneLockPopup");
+            Register(buy);
+            TallenorMainController.EnterScene(TallenorSceneID.Hairsalon);
+            EngineLoop.Run(1.1f);
+        }
+
+        /// <summary>
+        /// Registers the salon scene, bought unless told otherwise, and what it loads.
+        /// </summary>
+        public static void Register(bool buy = true)
+        {
             if (buy)
             {
                 ((BillingService)World.Get<IBillingService>()).TestSetPurchased("HairSalon");
             }
-            World.Prefab("SceneLockPopup");
             World.Prefab("hairParticle", p => p.AddComponent<ParticleSystem>());
             World.Prefab("hair/blow_hair", Blow);
             World.Prefab("hair/blow_water", p =>
@@ -52,8 +62,6 @@ namespace Game.Tests
             }
             Resources.Register("test/hair_brush_01", Texture2D.whiteTexture);
             SceneManager.RegisterScene("Hairsalon", () => Object.Instantiate(Build()));
-            TallenorMainController.EnterScene(TallenorSceneID.Hairsalon);
-            EngineLoop.Run(1.1f);
         }
 
         public static T Find<T>() where T : Object

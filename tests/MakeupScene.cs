@@ -122,7 +122,7 @@ namespace Game.Tests
             var ui = manager.AddComponent<GameMakeupUIControl>().Set("m_CategoryScroll", Scroll(canvas, out Categories)).Set("m_ItemScroll", Scroll(canvas, out Items));
             ui.Set("m_MakeupControl", manager.AddComponent<MakeupNewControl>().Set("m_EffectControl", effect).Set("m_UIControl", ui));
             manager.AddComponent<GameMakeupFaceAndEyeSceneManage>().Set("m_EffectControl", effect).Set("m_Controller", control)
-                .Set("m_UICollider", uiArea.GetComponent<BoxCollider>())
+                .Set("m_UICollider", uiArea.GetComponent<BoxCollider>()).Set("m_BackButtonImage", canvas.Child("Back", typeof(Image)).GetComponent<Image>())
                 .Set("m_HeadTexture", Fill(128, Skin)).Set("m_HeadDetailLayer", Fill(64, default(Color32)))
                 .Set("m_HeadUV2", Fill(64, default(Color32))).Set("m_EyelashTexture", Fill(32, new Color32(0, 0, 0, 255)));
         }

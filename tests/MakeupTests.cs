@@ -245,17 +245,17 @@ namespace Game.Tests
             Assert.Equal(TallenorSceneID.Map, World.Get<GameGlobalData>().CurSceneID);
 
             new MakeupScene();
-            ContestData.InReady = true;
-            try
-            {
-                Complete();
-                Assert.Equal(TallenorSceneID.Contest, World.Get<GameGlobalData>().CurSceneID);
-                Assert.False(World.Get<GameGLDControl>().StateUnit.IsStylingStateChanged(GameGLDStylingStateType.Makeup));
-            }
-            finally
-            {
-                ContestData.InReady = false;
-            }
+            ContestScene.Register();
+            TallenorMainController.EnterScene(TallenorSceneID.Contest);
+            EngineLoop.Run(0.5f);
+            ContestScene.Data.signalSelectStage.Dispatch(ContestScene.Data.getStageInfoByID(ContestStageID.OOTD));
+            ContestScene.Click("Makeup");
+            EngineLoop.Run(1.5f);
+            Assert.True(ContestData.InReady);
+            Complete();
+            Assert.Equal(TallenorSceneID.Contest, World.Get<GameGlobalData>().CurSceneID);
+            Assert.False(World.Get<GameGLDControl>().StateUnit.IsStylingStateChanged(GameGLDStylingStateType.Makeup));
+            Assert.Empty(EngineLoop.ErrorLog);
         }
 
         [Fact]

@@ -1,8 +1,10 @@
+using System;
 using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
 using ZenmeNia;
+using Random = UnityEngine.Random;
 
 namespace Game.Tests
 {
@@ -111,14 +113,33 @@ namespace Game.Tests
         [Fact]
         public void DislikeTakesTheLookOffLikeSavesItAndPaysOncePerVisitAndEveryThirdVerdictShowsAnAd()
         {
-            StylistScene.Enter(() => World.Get<GameRecordStateModel>().SetData("PersonalStylist_Count", 4));
+            // The salon's hair, restyled and dyed there, is what a dislike leaves.
+            Func<Color32[]> salonHair = () => ((Texture2D)Role.Dress.GetDressItem("girl_hair_004_001").ItemRenderers[0].material.GetTexture("_MainTex")).GetPixels32();
+            Color32[] dyed = null;
+            StylistScene.Enter(() =>
+            {
+                World.Get<GameRecordStateModel>().SetData("PersonalStylist_Count", 4);
+                HairScene.Register();
+                TallenorMainController.EnterScene(TallenorSceneID.Hairsalon);
+                EngineLoop.Run(1.1f);
+                var panel = HairScene.ShowPanel().transform;
+                HairScene.Tap(panel.Find("Grid/4"));
+                HairScene.Tap(panel.Find("ColorTab"));
+                HairScene.Tap(panel.Find("Grid/2"));
+                World.Tap(Camera.main.WorldToScreenPoint(new Vector3(0.5f, 0.5f, 0f)));
+                dyed = salonHair();
+            });
             var profile = World.Get<GameGLDControl>().RoleProfileUnit;
             var gold = profile.MainRoleCurrencyAmount;
             var music = GameObject.Find("TallenorAudio").GetComponent<AudioSource>();
+            Random.InitState(1);
             var dress = StylistScene.TryOn("dress");
             StylistScene.Evaluate(false);
             Assert.DoesNotContain(dress, StylistScene.Worn);
-            Assert.Equal(new[] { "girl_hair_002_001" }, Role.Dress.GetDressIdsByCategory("hair"));
+            Assert.Equal(new[] { "girl_hair_004_001" }, Role.Dress.GetDressIdsByCategory("hair"));
+            Assert.Equal(dyed, salonHair());
+            Assert.Contains(dyed, p => p.r > 200 && p.g < 60);
+            Assert.Empty(EngineLoop.ErrorLog);
 
             StylistScene.TryOn("top");
             var hair = Role.Dress.GetDressIdsByCategory("hair")[0];

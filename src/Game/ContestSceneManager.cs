@@ -588,16 +588,8 @@ namespace Game
 				else
 				{
 					contestData.contestSaveData.isNeedResult = false;
+					ChangeVIPStage();
 				}
-				var oldID = contestData.contestSaveData.vipStageID;
-				// Re-roll until the new VIP stage differs from the saved one, so the next contest
-				// offers a different stage. This loops forever if only one VIP stage exists.
-				var newID = contestData.getRandomStageInfo(ContestStageType.VIP).stageID;//Make sure the two random ID will be different
-				while(oldID == newID)
-				{
-					newID = contestData.getRandomStageInfo(ContestStageType.VIP).stageID;
-				}
-				contestData.contestSaveData.vipStageID = newID;
 			}
 			else if(contestData.currentSelectStageInfo.type == ContestStageType.Normal)
 			{
@@ -618,6 +610,22 @@ namespace Game
 				GuideData.SetGuideFinished("guide_map_contest");
 			}
 			SetTimeOnComplete();
+		}
+		
+		/// <summary>
+		/// The VIP stage played gives way to another once its result is shown.
+		/// </summary>
+		private void ChangeVIPStage()
+		{
+			var oldID = contestData.contestSaveData.vipStageID;
+			// Re-roll until the new VIP stage differs from the saved one, so the next contest
+			// offers a different stage. This loops forever if only one VIP stage exists.
+			var newID = contestData.getRandomStageInfo(ContestStageType.VIP).stageID;//Make sure the two random ID will be different
+			while(oldID == newID)
+			{
+				newID = contestData.getRandomStageInfo(ContestStageType.VIP).stageID;
+			}
+			contestData.contestSaveData.vipStageID = newID;
 		}
 		
 		private void SetTimeOnComplete()
@@ -706,6 +714,7 @@ namespace Game
 			OnRoleAnimation();
 			// Clear the pending flag and save immediately so the result opens only once.
 			contestData.contestSaveData.isNeedResult = false;
+			ChangeVIPStage();
 			contestData.contestSaveData.OnSave();
 			
 			contestData.playerStickerSaveInfos = contestData.contestSaveData.VIPStickerInfos;

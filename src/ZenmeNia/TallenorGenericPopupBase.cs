@@ -5,9 +5,10 @@ namespace ZenmeNia
 {
     /// <summary>
     /// A popup opened through the popup manager. On Start it initializes, then scales its panel in
-    /// and calls OnShowFinished. Clicks on its own buttons come to OnUIButtonClick, then by name
-    /// (the key "btnClose" closes it). CloseBtnClick scales the panel out, then ClosePopup removes
-    /// the popup and dispatches TallenorPopupClosedSignal with its key.
+    /// and calls OnShowFinished. Clicks on its own buttons, also those a scene handled first, come
+    /// to OnUIButtonClick, then by name (the key "btnClose" closes it). CloseBtnClick scales the
+    /// panel out, then ClosePopup removes the popup and dispatches TallenorPopupClosedSignal with
+    /// its key.
     /// </summary>
     public class TallenorGenericPopupBase : GameView
     {
@@ -77,7 +78,7 @@ namespace ZenmeNia
 
         private void OnButtonClick(TallenorUINormalButton button)
         {
-            if (!m_Closed && button.handleClick && button.transform.IsChildOf(transform))
+            if (!m_Closed && button.transform.IsChildOf(transform))
             {
                 OnUIButtonClick(button);
             }

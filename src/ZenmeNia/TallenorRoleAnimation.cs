@@ -26,6 +26,7 @@ namespace ZenmeNia
         private bool m_AutoSwitch;
         private bool m_CrossEnable;
         private bool m_Finished;
+        private bool m_NewData;
         private Animator m_Animator;
 
         public Animator animator
@@ -59,6 +60,7 @@ namespace ZenmeNia
         public void SetAnimationData(ISceneAnimationData sceneAnimData)
         {
             m_SceneAnimData = sceneAnimData;
+            m_NewData = true;
         }
 
         public void SetAutoSwithEnable(bool enable)
@@ -96,6 +98,7 @@ namespace ZenmeNia
         {
             CurrAnimData = animData;
             m_Finished = false;
+            m_NewData = false;
             animator.enabled = true;
             if (m_CrossEnable && !animator.GetCurrentAnimatorStateInfo(0).IsName(animData.AnimName))
             {
@@ -162,6 +165,12 @@ namespace ZenmeNia
 
         private void Update()
         {
+            // With auto switch, new animation data takes over at once from the clip of the data
+            // before, which may loop or be missing from the new controller.
+            if (m_NewData && m_AutoSwitch)
+            {
+                SwitchAnimation();
+            }
             if (CurrAnimData == null || m_Finished || IsLooped(CurrAnimData) || !IsClipEnded(CurrAnimData))
             {
                 return;

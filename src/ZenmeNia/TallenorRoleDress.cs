@@ -22,6 +22,7 @@ namespace ZenmeNia
     public class TallenorRoleDress : MonoBehaviour
     {
         private readonly List<TallenorDressItemModelSet> m_Worn = new List<TallenorDressItemModelSet>();
+        private readonly Dictionary<string, string> m_ReplacedIds = new Dictionary<string, string>();
         private TallenorDressStateModel m_OutfitModel;
         private int m_Loading;
 
@@ -78,7 +79,9 @@ namespace ZenmeNia
             var modelSet = GetDressItem(itemId);
             if (modelSet == null)
             {
-                m_Worn.FindAll(worn => worn.ItemHolder.IsCoverLayerConflicted(itemHolder)).ForEach(TakeOff);
+                var replaced = m_Worn.FindAll(worn => worn.ItemHolder.IsCoverLayerConflicted(itemHolder));
+                replaced.ForEach(TakeOff);
+                m_ReplacedIds[itemId] = replaced.Find(worn => worn.ItemHolder.ParentHolder == itemHolder.ParentHolder)?.ItemHolder.id;
                 modelSet = LoadModel(itemHolder);
                 m_Worn.Add(modelSet);
                 SaveOutfit();
@@ -95,7 +98,8 @@ namespace ZenmeNia
         }
 
         /// <summary>
-        /// Takes the item off; a kept category left empty gets the role's new-game item back.
+        /// Takes the item off; a kept category left empty gets back the item that this one replaced,
+        /// else the role's new-game item.
         /// </summary>
         public void RemoveDressItem(string itemId, Action onDone = null)
         {
@@ -106,10 +110,10 @@ namespace ZenmeNia
                 var category = modelSet.ItemHolder.ParentHolder;
                 if (category.IsKept && GetDressIdsByCategory(category.id).Count == 0 && DressHolder != null)
                 {
-                    var defaultId = DressHolder.DefaultItemIds.Find(id => Config.GetItemHolder(id).ParentHolder == category);
-                    if (defaultId != null)
+                    var backId = m_ReplacedIds.GetValue(itemId) ?? DressHolder.DefaultItemIds.Find(id => Config.GetItemHolder(id).ParentHolder == category);
+                    if (backId != null)
                     {
-                        m_Worn.Add(LoadModel(Config.GetItemHolder(defaultId)));
+                        m_Worn.Add(LoadModel(Config.GetItemHolder(backId)));
                     }
                 }
                 SaveOutfit();

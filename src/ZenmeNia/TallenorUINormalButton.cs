@@ -8,7 +8,8 @@ namespace ZenmeNia
 {
     /// <summary>
     /// Dispatched by a button when it is clicked; a listener that has handled the click may set
-    /// handleClick to false so that the listeners after it leave it alone.
+    /// handleClick to false so that the listeners after it leave it alone (a popup still hears its
+    /// own buttons).
     /// </summary>
     public class TallenorUIButtonClickSignal : Signal<TallenorUINormalButton>
     {
