@@ -23,9 +23,9 @@ namespace Game.Tests
 
         private static TallenorSceneID Scene { get { return World.Get<GameGlobalData>().CurSceneID; } }
 
-        private static bool Shown(string popupKey)
+        private static bool Shown(string path)
         {
-            return Object.FindObjectsOfType<TallenorGenericPopupBase>().Any(p => p.PopupKey == popupKey);
+            return Object.FindObjectsOfType<AppModalView>().Any(view => view.Handle.Path == path);
         }
 
         private static bool BonusShown
@@ -355,10 +355,10 @@ namespace Game.Tests
             Click("btnFilterNext");
             Press(Item("Sticker", 0));
             Click("btnStickerNext");
-            Assert.True(Shown("ContestUploading"));
+            Assert.True(Shown("UIPrefabs/Panel_Uploading"));
             Assert.Contains(GameGLDContestPlaceChanceType.UsingSticker, Gld.StateModel.StylingState.ContestPlaceChances);
             EngineLoop.Run(3f);
-            Assert.True(Shown("PanelPreview") && !Shown("ContestUploading"));
+            Assert.True(Shown("UIPrefabs/Panel_Preview") && !Shown("UIPrefabs/Panel_Uploading"));
             Assert.Equal(10, Data.votePhotoTextureList.Count);
             EngineLoop.Run(5f);
             Assert.Equal(ContestStep.Vote, Data.currentStep);
@@ -389,7 +389,7 @@ namespace Game.Tests
         public void AfterTheRankTheRatingShowsOnceThenTheStoreOfferUnlessBought()
         {
             Enter();
-            foreach (var popup in new[] { "RateUSPanel", "SpecialStore", null })
+            foreach (var popup in new[] { "Panel_RateUSPop", "Store_Special", null })
             {
                 if (popup == null)
                 {

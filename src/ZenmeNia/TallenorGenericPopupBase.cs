@@ -34,11 +34,6 @@ namespace ZenmeNia
 
         private bool m_Closed;
 
-        public string PopupKey
-        {
-            get { return m_PopupKey; }
-        }
-
         protected override void Start()
         {
             base.Start();

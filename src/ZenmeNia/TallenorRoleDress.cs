@@ -24,7 +24,6 @@ namespace ZenmeNia
         private readonly List<TallenorDressItemModelSet> m_Worn = new List<TallenorDressItemModelSet>();
         private readonly Dictionary<string, string> m_ReplacedIds = new Dictionary<string, string>();
         private TallenorDressStateModel m_OutfitModel;
-        private int m_Loading;
 
         private TallenorRoleEntity Role
         {
@@ -41,9 +40,12 @@ namespace ZenmeNia
             get { return Config.GetRoleDressHolder(Role.ConfigId); }
         }
 
+        /// <summary>
+        /// Item models load at once (LoadModel), so the dress is never part-loaded.
+        /// </summary>
         public bool DressIsLoading
         {
-            get { return m_Loading > 0; }
+            get { return false; }
         }
 
         /// <summary>
@@ -163,7 +165,6 @@ namespace ZenmeNia
         /// </summary>
         private TallenorDressItemModelSet LoadModel(TallenorDressItemHolder itemHolder)
         {
-            m_Loading++;
             var model = TallenorLoad.InstantiateOrCreate(itemHolder.ModelPath, transform, TallenorLoad.TransStayOption.Local);
             model.name = itemHolder.id;
             var renderers = new List<SkinnedMeshRenderer>(model.GetComponentsInChildren<SkinnedMeshRenderer>(true));
@@ -181,7 +182,6 @@ namespace ZenmeNia
                     renderer.sharedMaterial.mainTexture = Resources.Load<Texture2D>("Dress/Textures/" + itemHolder.id);
                 }
             }
-            m_Loading--;
             return new TallenorDressItemModelSet { ItemHolder = itemHolder, Model = model, ItemRenderers = renderers };
         }
 
