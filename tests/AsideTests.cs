@@ -11,6 +11,14 @@ namespace Game.Tests
         private void Setup()
         {
             World.Start();
+            Prefab();
+        }
+
+        /// <summary>
+        /// The aside's prefab: the dialog, the guide role's parent, the buttons and the cameras.
+        /// </summary>
+        internal static void Prefab()
+        {
             World.Prefab("Aside_Prefab", root =>
             {
                 var dialog = root.Child("Dialog");

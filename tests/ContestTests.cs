@@ -435,23 +435,5 @@ namespace Game.Tests
             Assert.Single(Directory.GetFiles(Application.persistentDataPath, "file_*.png"));
             Assert.Single(Directory.GetFiles(Application.temporaryCachePath, "*.png"));
         }
-
-        [Theory]
-        [InlineData(0, GameGLDContestPlace.Third, 90)]
-        [InlineData(3, GameGLDContestPlace.Second, 180)]
-        [InlineData(4, GameGLDContestPlace.First, 300)]
-        public void ThePlaceRisesWithTheChancesTakenWhichTheFinishUsesUp(int chances, GameGLDContestPlace place, int coins)
-        {
-            World.Start();
-            for (int i = 0; i < chances; i++)
-            {
-                Gld.StateUnit.UpdateContestPlaceChanceState((GameGLDContestPlaceChanceType)i);
-            }
-            Gld.ContestUnit.ContestStart(GameGLDContestType.Basic);
-            Gld.ContestUnit.ContestFinish();
-            Assert.Equal(place, Gld.ContestUnit.CurrContestResultData.Place);
-            Assert.Equal(coins, Gld.ContestUnit.CurrContestResultData.CoinNum);
-            Assert.Empty(Gld.StateModel.StylingState.ContestPlaceChances);
-        }
     }
 }

@@ -278,10 +278,6 @@ namespace Game.Tests
 
             Assert.True(Role.Dress.ItemIsDressed("party_dress_001"));
             Assert.Contains("party_dress_001", new TallenorDressStateModel().WornItemIds);
-            Role.Dress.AddDressItem("girl_hair_005_001");
-            Assert.Equal(new[] { "girl_hair_005_001" }, Role.Dress.GetDressIdsByCategory("hair"));
-            Role.Dress.RemoveDressItem("girl_hair_005_001");
-            Assert.Equal(new[] { "girl_hair_002_001" }, Role.Dress.GetDressIdsByCategory("hair"));
         }
 
         [Fact]

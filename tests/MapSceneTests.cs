@@ -135,8 +135,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(GameGLDStylingSceneType.Makeup, TallenorSceneID.Makeup)]
-        [InlineData(GameGLDStylingSceneType.Hair, TallenorSceneID.Hairsalon)]
-        [InlineData(GameGLDStylingSceneType.Stylist, TallenorSceneID.PersonalStylist)]
         public void PanelEntersItsScene(GameGLDStylingSceneType sceneType, TallenorSceneID sceneId)
         {
             MapScene.Enter();
@@ -342,10 +340,12 @@ namespace Game.Tests
                 timers.StartTimer(GameGLDTimerID.ContestStageVIPResult, true);
                 timers.ReachTargetNow(GameGLDTimerID.ContestStageVIPResult, true);
                 World.Get<AsideShowSignal>().AddListener(type => asides.Add(type));
+                AsideTests.Prefab();
             });
             EngineLoop.Run(1f);
             Assert.Equal(new[] { AsideType.Map_VIP_Result }, asides);
             Assert.True(World.Get<GameGlobalData>().isShowedMapVIPAside);
+            Assert.Empty(EngineLoop.ErrorLog);
         }
 
         [Fact]

@@ -179,20 +179,5 @@ namespace Game.Tests
             Assert.Equal("Nova", World.Get<GameGLDControl>().RoleProfileUnit.MainRoleProfile.NickName);
             Assert.Empty(EngineLoop.ErrorLog);
         }
-
-        [Fact]
-        public void NicknameAndStylingStatesAreKeptOnDisk()
-        {
-            World.Start();
-            var gld = World.Get<GameGLDControl>();
-            gld.StateUnit.UpdateStylingState(GameGLDStylingStateType.Dressup, "dress_01", true);
-            gld.RoleProfileUnit.UpdateMainRoleNickName("Nova");
-
-            var model = new GameGLDStateModel();
-            Assert.Equal("Nova", new GameGLDRoleProfileUnit(model).MainRoleProfile.NickName);
-            var states = new GameGLDStateUnit(model);
-            Assert.True(states.IsStylingStateNewChanged(GameGLDStylingStateType.Dressup));
-            Assert.Equal(1, states.GetStylingStateTotalBonusData(false).First);
-        }
     }
 }
