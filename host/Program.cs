@@ -6,6 +6,10 @@ using UnityEngine;
 using ZenmeNia;
 
 EngineLoop.DataFolder = Path.Combine(Path.GetTempPath(), "game-host");
+// The age gate popup that the start opens, as the engine's resources would hold it.
+var ageGate = EngineLoop.NewPrefab("GameAgeGatePopup");
+ageGate.AddComponent<GameAgeGatePopup>();
+Resources.Register("GameAgeGatePopup", ageGate);
 var start = new GameObject("MainController");
 start.AddComponent<TallenorMainController>();
 EngineLoop.Run(0.5f);

@@ -93,6 +93,7 @@ public class HairSalonUIControl : TabTale.GameView
             {
                 SetPaint();
             }
+            TallenorRoot.GetInstance<ProcessBarAddSignal>().Dispatch(1);
         }
     }
 

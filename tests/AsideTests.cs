@@ -73,6 +73,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ShowAndHideInOneFrameLeaveNoAside()
+        {
+            Setup();
+            World.Get<AsideShowSignal>().Dispatch(AsideType.Contest_SelectPhoto);
+            World.Get<AsideHideSignal>().Dispatch(true);
+            EngineLoop.Run(1f);
+            Assert.True(Aside == null);
+            Assert.Empty(EngineLoop.ErrorLog);
+        }
+
+        [Fact]
         public void MapResultAsideOpensTheContestResultOrCloses()
         {
             Setup();

@@ -93,7 +93,10 @@ namespace Game.Tests
             Assert.True(role.gameObject.activeSelf);
             Assert.IsType<ContestAnimationData>(role.Animation.SceneAnimData);
             Assert.Equal(ContestStep.SelectScene, Data.currentStep);
-            Assert.NotNull(Card(ContestStageType.VIP));
+            Press(Card(ContestStageType.OOTD));
+            Assert.Equal(ContestStageType.Basic, Data.currentSelectStageInfo.type);
+            Press(Manager.transform.parent.Find("Canvas/Back"));
+            Assert.Equal(TallenorSceneID.Map, Scene);
             Assert.Empty(EngineLoop.ErrorLog);
         }
 

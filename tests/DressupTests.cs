@@ -13,7 +13,7 @@ namespace Game.Tests
     public class DressupTests
     {
         private GameObject m_CategoryGrid;
-        private GameObject m_ItemGrid;
+        internal GameObject m_ItemGrid;
         private Transform m_CameraRig;
         private readonly List<string> m_Played = new List<string>();
 
@@ -55,9 +55,10 @@ namespace Game.Tests
 
         /// <summary>
         /// Registers the dress-up scene (manager and UI on one object, the camera rig, the tabs and
-        /// item grids, the role's touch collider on the left of the screen) and the prefabs it loads.
+        /// item grids, the role's touch collider on the left of the screen, and what the build adds to
+        /// the canvas) and the prefabs it loads.
         /// </summary>
-        private void RegisterScene(TallenorSceneID scene)
+        private void RegisterScene(TallenorSceneID scene, System.Action<GameObject> build = null)
         {
             World.Prefab("prefabs/Dressup_Category", p =>
             {
@@ -108,14 +109,15 @@ namespace Game.Tests
                     .Set("m_CameraControl", cameraControl)
                     .Set("m_RorateCollider", roleCollider.GetComponent<BoxCollider>())
                     .Set("m_UICollider", uiCollider.GetComponent<BoxCollider>());
+                build?.Invoke(canvas);
             });
         }
 
-        private void Enter(TallenorSceneID scene, GPType group = GPType.Normal)
+        internal void Enter(TallenorSceneID scene, GPType group = GPType.Normal, System.Action<GameObject> build = null)
         {
             World.Start();
             World.Get<TallenorGlobalRecordModel>().CurGPType = group;
-            RegisterScene(scene);
+            RegisterScene(scene, build);
             Role.Animation.m_OnPlayAnimation = data => m_Played.Add(data.AnimName);
             TallenorMainController.EnterScene(scene);
             EngineLoop.Run(1f);

@@ -41,27 +41,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AgeGateAllowsSignInOnlyAboveTwelve()
+        public void FirstStartAsksTheAgeAndOverTwelveSignsInAtThisAndEveryLaterStart()
         {
-            World.Start();
-            World.Prefab("GameAgeGatePopup");
-            var social = (SocialService)World.Get<ISocialService>();
+            World.Start(answerAgeGate: false);
             var popups = TallenorMainController.Instance.popManager;
-            var service = TallenorGcGpgsService.Instance;
-
-            service.ShowAgeGatePopup();
-            Assert.Equal("GameAgeGatePopup", popups.Top.Path);
-            service.SetAgeGateAge(10);
-            popups.Close(popups.Top);
-            Assert.False(service.IsGcGpgsAllowed);
-            Assert.Equal(0, social.InitCount);
-
-            service.SetAgeGateAge(20);
-            service.ShowAgeGatePopup();
+            popups.Top.Parent.GetComponentsInChildren<GameAgeGateDragView>()[1].OnPointerClick(Pointer());
+            EngineLoop.Step();
             Assert.Equal(0, popups.Count);
+            Assert.Equal(1, ((SocialService)World.Get<ISocialService>()).InitCount);
+            Assert.Equal(new[] { "Initialize social service", "SocialService.Init", "onAuthenticateEvent False" }, EngineLoop.ErrorLog);
+
+            EngineLoop.Reset();
+            new GameObject("MainController").AddComponent<TallenorMainController>();
+            EngineLoop.Step();
+            var social = (SocialService)World.Get<ISocialService>();
+            Assert.Equal(0, TallenorMainController.Instance.popManager.Count);
             Assert.Equal(1, social.InitCount);
-            Assert.False(service.IsGcGpgsReady);
-            service.SetLeaderboardScoreByName("best_look", 7);
+            TallenorGcGpgsService.Instance.SetLeaderboardScoreByName("best_look", 7);
             Assert.Equal(7, social.Scores["best_look"]);
         }
 

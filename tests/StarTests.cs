@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using ZenmeNia;
@@ -64,15 +63,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ProgressBarFillsFromTheScenesConfigAndCompletesAtHundred()
+        public void PuttingOnADressFillsTheProgressBarFromTheScenesConfigAndCompletesAtHundred()
         {
-            var controller = World.Start();
-            StarPrefab("processbar_movestar_makeup");
-            World.Prefab("SkillLevelPopup");
+            var dressup = new DressupTests();
             GameProcessBarManager bar = null;
-            SceneManager.RegisterScene("Makeup", () =>
+            dressup.Enter(TallenorSceneID.DressupParty, build: canvas =>
             {
-                var canvas = World.Canvas();
+                StarPrefab("processbar_movestar_dressup");
+                World.Prefab("SkillLevelPopup");
                 var slider = canvas.Child("Slider", typeof(Image)).GetComponent<Image>();
                 bar = canvas.Child("ProcessBar").AddComponent<GameProcessBarManager>()
                     .Set("Title_Star", canvas.Child("Title_Star"))
@@ -81,17 +79,20 @@ namespace Game.Tests
                     .Set("processPar", canvas.Child("Particle", typeof(ParticleSystem)).GetComponent<ParticleSystem>())
                     .Set("effectSlider", canvas.Child("Effect", typeof(Image)).GetComponent<Image>());
             });
-            TallenorMainController.EnterScene(TallenorSceneID.Makeup);
-            EngineLoop.Step();
-            EngineLoop.Step();
             var miniGame = World.Get<GameGLDControl>().MiniGameUnit;
-            var config = miniGame.GetSceneProgressConfigData(TallenorSceneID.Makeup);
+            var config = miniGame.GetSceneProgressConfigData(TallenorSceneID.DressupParty);
             var starRoot = bar.transform.parent.Find("StarTempRoot").gameObject;
+            var dress = dressup.m_ItemGrid.transform.Find("party_dress_001").GetComponent<TallenorUINormalButton>();
 
             var rounds = 0;
             while (bar.StatusValue < 100)
             {
-                World.Get<ProcessBarAddSignal>().Dispatch(0);
+                // From the second round on, the dress is taken off to be put on again.
+                if (rounds > 0)
+                {
+                    dress.OnPointerClick(null);
+                }
+                dress.OnPointerClick(null);
                 EngineLoop.Run(config.GetIconCount(0) * 0.4f + 0.1f);
                 Assert.Equal(config.GetIconCount(0), Stars(starRoot).Length);
                 foreach (var star in Stars(starRoot))
@@ -105,6 +106,7 @@ namespace Game.Tests
             Assert.Equal(1f, bar.transform.parent.Find("Slider").GetComponent<Image>().fillAmount, 3);
             Assert.Equal(1, miniGame.GetSceneFinishCount(config.SceneType));
             Assert.NotNull(GameObject.FindWithTag("Canvas_UI").transform.Find("SkillLevelPopup"));
+            Assert.Empty(EngineLoop.ErrorLog);
         }
     }
 }

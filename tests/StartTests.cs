@@ -22,6 +22,21 @@ namespace Game.Tests
             Assert.Equal(TallenorSceneID.Map, globalData.CurSceneID);
             Assert.Equal("Map", SceneManager.GetActiveScene().name);
             Assert.Equal(TallenorSceneID.Map, World.Get<TallenorSceneModuleBase>().Data.sceneId);
+            Assert.Equal(0, ((TabTale.SocialService)World.Get<TabTale.ISocialService>()).InitCount);
+            Assert.Empty(EngineLoop.ErrorLog);
+        }
+
+        [Fact]
+        public void ASecondMainControllerChangesNothing()
+        {
+            var controller = World.Start();
+            var module = World.Get<TallenorSceneModuleBase>();
+            var second = new GameObject("MainController").AddComponent<TallenorMainController>();
+            EngineLoop.Step();
+            EngineLoop.Step();
+            Assert.Same(controller, TallenorMainController.Instance);
+            Assert.True(second == null);
+            Assert.Same(module, World.Get<TallenorSceneModuleBase>());
             Assert.Empty(EngineLoop.ErrorLog);
         }
 

@@ -265,8 +265,12 @@ namespace Game
             TallenorAudio.PlayOnTarget(gameObject, TallenorAudioID.Contest_Cards_In, false);
 
             yield return new WaitForSeconds(0.3f);
-            m_CurRole.Animation.Stop();
-            m_CurRole.gameObject.SetActive(false);
+            // A hide in the frame of the show comes before the role is created.
+            if (m_CurRole != null)
+            {
+                m_CurRole.Animation.Stop();
+                m_CurRole.gameObject.SetActive(false);
+            }
             CameraPlayer.gameObject.SetActive(false);
             CameraUI.gameObject.SetActive(false);
             ForDestory();

@@ -339,6 +339,7 @@ namespace Game
             }
 
             gldControl.StateUnit.UpdateContestPlaceChanceState(GameGLDContestPlaceChanceType.ChangeStylingItem, true);
+            TallenorRoot.GetInstance<ProcessBarAddSignal>().Dispatch(1);
         }
 
         #endregion

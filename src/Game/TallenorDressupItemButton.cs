@@ -285,6 +285,7 @@ namespace Game
             }
             // Changing an item is always recorded, on top of any RV or IAP usage noted above.
             gldControl.StateUnit.UpdateContestPlaceChanceState(GameGLDContestPlaceChanceType.ChangeStylingItem);
+            TallenorRoot.GetInstance<ProcessBarAddSignal>().Dispatch(1);
         }
 
         private void InitNewFlag()

@@ -78,6 +78,7 @@ namespace ZenmeNia
         {
             if (Instance != null && Instance != this)
             {
+                enabled = false;
                 Destroy(gameObject);
                 return;
             }
@@ -151,6 +152,7 @@ namespace ZenmeNia
         private void Start()
         {
             EnterScene(FirstSceneID);
+            TallenorGcGpgsService.Instance.ShowAgeGatePopup();
         }
 
         private void OnApplicationPause(bool paused)
@@ -220,6 +222,7 @@ namespace ZenmeNia
             m_GlobalData.BackToSceneID = m_GlobalData.CurSceneID;
             m_GlobalData.CurSceneID = id;
             m_GlobalData.ClearRvRelease();
+            TouchEnable = true;
             if (m_SceneModule != null)
             {
                 DestroyModule(m_SceneModule);
