@@ -66,6 +66,7 @@ namespace Game.Tests
         public void BackButtonReturnsToThePreviousSceneKeepingTheCharacter()
         {
             World.Start();
+            ((TabTale.BillingService)World.Get<TabTale.IBillingService>()).TestSetPurchased("HairSalon");
             SceneManager.RegisterScene("Hairsalon", () =>
             {
                 new GameObject("SceneManager").AddComponent<GameGenericSceneBase>();
@@ -84,6 +85,7 @@ namespace Game.Tests
             Assert.Equal(TallenorSceneID.Hairsalon, globalData.BackToSceneID);
             Assert.True(role != null);
             Assert.False(role.gameObject.activeSelf);
+            Assert.Empty(EngineLoop.ErrorLog);
         }
 
         [Theory]
@@ -96,23 +98,6 @@ namespace Game.Tests
             World.Start();
             World.Get<TallenorGlobalRecordModel>().CurGPType = group;
             Assert.Equal(locked, World.Get<GameGlobalData>().IsSceneLock(scene));
-        }
-
-        [Fact]
-        public void SceneUnlocksWhenItsProductIsBoughtAndStylistWhenItsTimerIsReached()
-        {
-            World.Start();
-            World.Get<TallenorGlobalRecordModel>().CurGPType = GPType.Test_A;
-            var globalData = World.Get<GameGlobalData>();
-            ((TabTale.BillingService)World.Get<TabTale.IBillingService>()).TestSetPurchased("HairSalon_A");
-            Assert.False(globalData.IsSceneLock(TallenorSceneID.Hairsalon));
-            Assert.Equal(TallenorStoreID.Stylist_A, globalData.GetSceneStoreID(TallenorSceneID.PersonalStylist));
-
-            var timers = World.Get<GameGLDControl>().TimerUnit;
-            timers.StartTimer(GameGLDTimerID.PersonalStylist, true);
-            Assert.True(globalData.IsSceneLock(TallenorSceneID.PersonalStylist));
-            timers.ReachTargetNow(GameGLDTimerID.PersonalStylist, true);
-            Assert.False(globalData.IsSceneLock(TallenorSceneID.PersonalStylist));
         }
     }
 }

@@ -5,10 +5,10 @@ using UnityEngine;
 namespace ZenmeNia
 {
     /// <summary>
-    /// The global record of the player: the test group, whether the first-time flow is over, and
-    /// how often and how long the game was played. It is read from global_record.json under the persistent data
-    /// path on first access (a missing file gives the defaults) and saved on each
-    /// set.
+    /// The global record of the player: the test group, whether the first-time flow is over, how
+    /// often the game was started and how long this run has lasted. It is read from
+    /// global_record.json under the persistent data path on first access (a missing file gives
+    /// the defaults) and saved on each change.
     /// </summary>
     public class TallenorGlobalRecordModel
     {
@@ -19,7 +19,6 @@ namespace ZenmeNia
             public GPType CurGPType { get; set; } = GPType.Normal;
             public bool FirstTimeFlowOver { get; set; }
             public int SessionNumber { get; set; }
-            public float GameDuration { get; set; }
         }
 
         private RecordData m_Data;
@@ -64,11 +63,11 @@ namespace ZenmeNia
         }
 
         /// <summary>
-        /// The seconds played in all, this run included.
+        /// The seconds played since this start.
         /// </summary>
         public float GameDuration
         {
-            get { return Data.GameDuration + Time.realtimeSinceStartup - m_PlayStart; }
+            get { return Time.realtimeSinceStartup - m_PlayStart; }
         }
 
         /// <summary>
@@ -77,16 +76,6 @@ namespace ZenmeNia
         public void CountGameStart()
         {
             Data.SessionNumber++;
-            m_PlayStart = Time.realtimeSinceStartup;
-            Save();
-        }
-
-        /// <summary>
-        /// Keeps the time played so far, when the game pauses or quits.
-        /// </summary>
-        public void RecordGameDuration()
-        {
-            Data.GameDuration = GameDuration;
             m_PlayStart = Time.realtimeSinceStartup;
             Save();
         }

@@ -155,19 +155,6 @@ namespace ZenmeNia
             TallenorGcGpgsService.Instance.ShowAgeGatePopup();
         }
 
-        private void OnApplicationPause(bool paused)
-        {
-            if (paused)
-            {
-                TallenorRoot.GetInstance<TallenorGlobalRecordModel>().RecordGameDuration();
-            }
-        }
-
-        private void OnApplicationQuit()
-        {
-            TallenorRoot.GetInstance<TallenorGlobalRecordModel>().RecordGameDuration();
-        }
-
         public T AddModule<T>() where T : TallenorModuleBase
         {
             TallenorModuleBase module;
