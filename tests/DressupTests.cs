@@ -271,7 +271,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OutfitOutlivesTheSceneAndTheHairIsNeverLeftOff()
+        public void OutfitOutlivesTheScene()
         {
             Enter(TallenorSceneID.DressupParty);
             Tap(m_ItemGrid, "party_dress_001");
