@@ -12,7 +12,6 @@ public enum ContinuousGesturePhase { None, Started, Updated, Ended }
 public abstract class Gesture
 {
     public Vector2 Position { get; set; }
-    public Vector2 StartPosition { get; set; }
     public GestureRecognitionState State { get; set; }
 }
 
@@ -46,7 +45,6 @@ public class DragGesture : ContinuousGesture
 public class PinchGesture : ContinuousGesture
 {
     public float Delta { get; set; }
-    public float Gap { get; set; }
 }
 
 public abstract class FingerEvent
@@ -57,10 +55,7 @@ public abstract class FingerEvent
 
 public class FingerDownEvent : FingerEvent { }
 
-public class FingerUpEvent : FingerEvent
-{
-    public float TimeHeldDown { get; set; }
-}
+public class FingerUpEvent : FingerEvent { }
 
 // The fingers of the current frame, read once per frame from Input.
 public static class FingerGestures
@@ -148,7 +143,7 @@ public class FingerUpDetector : FingerEventDetector<FingerUpEvent>
     {
         foreach (var f in FingerGestures.Fingers)
         {
-            if (!f.IsDown && f.WasDown) Raise(new FingerUpEvent { Finger = f.Index, Position = f.Position, TimeHeldDown = Time.time - f.StarTime });
+            if (!f.IsDown && f.WasDown) Raise(new FingerUpEvent { Finger = f.Index, Position = f.Position });
         }
     }
 }
@@ -176,7 +171,7 @@ public class TapRecognizer : GestureRecognizer<TapGesture>
             if ((f.Position - f.StartPosition).magnitude > MoveTolerance) m_Moved.Add(f.Index);
             if (!f.IsDown && f.WasDown && !m_Moved.Contains(f.Index) && Time.time - f.StarTime <= MaxDuration)
             {
-                Raise(new TapGesture { Position = f.Position, StartPosition = f.StartPosition, State = GestureRecognitionState.Recognized });
+                Raise(new TapGesture { Position = f.Position, State = GestureRecognitionState.Recognized });
             }
         }
     }
@@ -220,7 +215,7 @@ public class DragRecognizer : GestureRecognizer<DragGesture>
             m_Finger = finger.Index;
             m_Current = new DragGesture
             {
-                StartPosition = finger.StartPosition, Position = finger.Position,
+                Position = finger.Position,
                 DeltaMove = finger.Position - finger.PreviousPosition, State = GestureRecognitionState.Started
             };
             Raise(m_Current);
@@ -264,13 +259,12 @@ public class PinchRecognizer : GestureRecognizer<PinchGesture>
                 m_StartGap = gap;
                 return;
             }
-            m_Current = new PinchGesture { StartPosition = center, Position = center, Gap = gap, Delta = gap - previous, State = GestureRecognitionState.Started };
+            m_Current = new PinchGesture { Position = center, Delta = gap - previous, State = GestureRecognitionState.Started };
             Raise(m_Current);
             return;
         }
         if (gap == previous) return;
         m_Current.Delta = gap - previous;
-        m_Current.Gap = gap;
         m_Current.Position = center;
         m_Current.State = GestureRecognitionState.InProgress;
         Raise(m_Current);

@@ -73,8 +73,6 @@ namespace UnityEngine
         public AnimationClip(float length) { m_Length = Math.Max(0f, length); }
 
         public float length { get { return m_Length; } }
-        public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
     }
 
     public class AnimationState
@@ -93,15 +91,9 @@ namespace UnityEngine
             m_Owner = owner;
             m_Clip = clip;
             m_Name = name;
-            m_WrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
         }
 
         internal int m_Layer;
-
-        public string name { get { return m_Name; } }
-        public AnimationClip clip { get { return m_Clip; } }
-        public float length { get { return m_Clip != null ? m_Clip.length : 0f; } }
-        public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 
         public bool enabled
         {
@@ -120,24 +112,6 @@ namespace UnityEngine
         {
             get { Refresh(); return RawTime(); }
             set { Refresh(); m_Time = value; m_Clock = m_Owner.LocalTime; }
-        }
-
-        public float normalizedTime
-        {
-            get { float l = length; return l > 0f ? time / l : 0f; }
-            set { time = value * length; }
-        }
-
-        public float speed
-        {
-            get { return m_Speed; }
-            set { Refresh(); m_Time = RawTime(); m_Clock = m_Owner.LocalTime; m_Speed = value; }
-        }
-
-        public float weight
-        {
-            get { Refresh(); return WeightAt(m_Owner.LocalTime); }
-            set { Refresh(); m_WeightFrom = m_WeightTo = value; m_FadeLength = 0f; m_StopWhenFaded = false; }
         }
 
         internal WrapMode EffectiveWrap
@@ -192,7 +166,7 @@ namespace UnityEngine
             if ((mode == WrapMode.Once) && m_Speed != 0f)
             {
                 float t = RawTime();
-                if (m_Speed > 0f ? t >= length : t <= 0f)
+                if (m_Speed > 0f ? t >= m_Clip.length : t <= 0f)
                 {
                     StopNow();
                     return;
@@ -202,7 +176,7 @@ namespace UnityEngine
         }
     }
 
-    public class Animation : Behaviour, IEnumerable, IActivationWatched
+    public class Animation : Behaviour, IActivationWatched
     {
         private AnimationClip m_Clip;
         private List<AnimationClip> m_Clips = new List<AnimationClip>();
@@ -428,13 +402,6 @@ namespace UnityEngine
 
         // Applies the current state times to the object; without curves there is nothing to apply.
         public void Sample() { }
-
-        public IEnumerator GetEnumerator()
-        {
-            Sync();
-            foreach (var s in States) s.Refresh();
-            return States.ToArray().GetEnumerator();
-        }
     }
 
     public class RuntimeAnimatorController : Object
@@ -531,17 +498,6 @@ namespace UnityEngine
             m_State = clips.Length > 0 && clips[0] != null ? clips[0].name : null;
             m_Next = null;
             m_StateStart = m_Running ? LocalTime : m_ClockBase;
-        }
-
-        public static int StringToHash(string name)
-        {
-            uint crc = 0xFFFFFFFFu;
-            foreach (var b in System.Text.Encoding.UTF8.GetBytes(name ?? ""))
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
-            }
-            return (int)(crc ^ 0xFFFFFFFFu);
         }
 
         private static string ShortName(string stateName)

@@ -132,7 +132,7 @@ namespace UnityEngine
             };
             s_Placeholders[typeof(Material)] = path => new Material(Shader.Find("Standard"));
             s_Placeholders[typeof(AudioClip)] = path => AudioClip.Create(Path.GetFileName(path), 44100, 1, 44100, false);
-            s_Placeholders[typeof(AnimationClip)] = path => new AnimationClip(1f) { legacy = true };
+            s_Placeholders[typeof(AnimationClip)] = path => new AnimationClip(1f);
             s_Placeholders[typeof(RuntimeAnimatorController)] = path => new RuntimeAnimatorController();
         }
 

@@ -72,7 +72,6 @@ namespace strange.extensions.signal.impl
 
         public void AddListener(Action listener) { m_Listeners.Add(listener); }
         public void RemoveListener(Action listener) { m_Listeners.Remove(listener); }
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
         public override Type[] GetTypes() { return Type.EmptyTypes; }
 
         public void Dispatch()
@@ -116,7 +115,6 @@ namespace strange.extensions.signal.impl
 
         public void AddListener(Action<T, U> listener) { m_Listeners.Add(listener); }
         public void RemoveListener(Action<T, U> listener) { m_Listeners.Remove(listener); }
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T), typeof(U) }; }
 
         public void Dispatch(T a, U b)
@@ -138,7 +136,6 @@ namespace strange.extensions.signal.impl
 
         public void AddListener(Action<T, U, V> listener) { m_Listeners.Add(listener); }
         public void RemoveListener(Action<T, U, V> listener) { m_Listeners.Remove(listener); }
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
         public override Type[] GetTypes() { return new[] { typeof(T), typeof(U), typeof(V) }; }
 
         public void Dispatch(T a, U b, V c)
@@ -150,28 +147,6 @@ namespace strange.extensions.signal.impl
             if (HasRawListeners)
             {
                 DispatchRaw(new object[] { a, b, c });
-            }
-        }
-    }
-
-    public class Signal<T, U, V, W> : BaseSignal
-    {
-        private readonly ListenerList<Action<T, U, V, W>> m_Listeners = new ListenerList<Action<T, U, V, W>>();
-
-        public void AddListener(Action<T, U, V, W> listener) { m_Listeners.Add(listener); }
-        public void RemoveListener(Action<T, U, V, W> listener) { m_Listeners.Remove(listener); }
-        public void RemoveAllListeners() { m_Listeners.Clear(); }
-        public override Type[] GetTypes() { return new[] { typeof(T), typeof(U), typeof(V), typeof(W) }; }
-
-        public void Dispatch(T a, U b, V c, W d)
-        {
-            foreach (Action<T, U, V, W> listener in m_Listeners.TakeSnapshot())
-            {
-                listener(a, b, c, d);
-            }
-            if (HasRawListeners)
-            {
-                DispatchRaw(new object[] { a, b, c, d });
             }
         }
     }
