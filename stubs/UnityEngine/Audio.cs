@@ -7,7 +7,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         private int m_Samples;
-        private int m_Channels = 1;
         private int m_Frequency = 44100;
 
         private AudioClip() { }
@@ -15,7 +14,7 @@ namespace UnityEngine
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             if (lengthSamples <= 0 || channels <= 0 || frequency <= 0) throw new ArgumentException("AudioClip.Create: length, channels and frequency must be positive.");
-            return new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency };
+            return new AudioClip { name = name, m_Samples = lengthSamples, m_Frequency = frequency };
         }
 
         public float length { get { return (float)m_Samples / m_Frequency; } }
@@ -24,20 +23,14 @@ namespace UnityEngine
     public class AudioSource : Behaviour, IActivationWatched
     {
         private AudioClip m_Clip;
-        private float m_Volume = 1f;
         private bool m_Loop;
-        private bool m_Mute;
-        private bool m_PlayOnAwake = true;
-        [NonSerialized] private bool m_WasActive, m_Playing, m_Paused;
-        [NonSerialized] private float m_StartClock, m_StartOffset, m_PausedAt, m_OneShotEnd;
+        [NonSerialized] private bool m_WasActive, m_Playing;
+        [NonSerialized] private float m_StartClock, m_StartOffset, m_OneShotEnd;
 
         public AudioSource() { ActivationWatch.Add(this); }
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
-        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public bool loop { get { return m_Loop; } set { Rebase(); m_Loop = value; } }
-        public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-        public bool playOnAwake { get { return m_PlayOnAwake; } set { m_PlayOnAwake = value; } }
 
         void IActivationWatched.SyncActivation()
         {
@@ -46,7 +39,7 @@ namespace UnityEngine
             m_WasActive = active;
             if (active)
             {
-                if (m_PlayOnAwake && m_Clip != null) Play();
+                if (m_Clip != null) Play();
             }
             else Stop();
         }
@@ -59,7 +52,6 @@ namespace UnityEngine
         private float RawPosition()
         {
             if (!m_Playing) return 0f;
-            if (m_Paused) return m_PausedAt;
             return m_StartOffset + (Now - m_StartClock);
         }
 
@@ -74,14 +66,13 @@ namespace UnityEngine
             if (Ended())
             {
                 m_Playing = false;
-                m_Paused = false;
             }
         }
 
         private void Rebase()
         {
             Refresh();
-            if (!m_Playing || m_Paused) return;
+            if (!m_Playing) return;
             m_StartOffset = RawPosition();
             m_StartClock = Now;
         }
@@ -92,29 +83,7 @@ namespace UnityEngine
             {
                 Refresh();
                 if (!ActivationWatch.IsLive(this)) return false;
-                return (m_Playing && !m_Paused) || Now < m_OneShotEnd;
-            }
-        }
-
-        public float time
-        {
-            get
-            {
-                Refresh();
-                if (!m_Playing || m_Clip == null || m_Clip.length <= 0f) return 0f;
-                float p = RawPosition();
-                return m_Loop ? p % m_Clip.length : Math.Min(p, m_Clip.length);
-            }
-            set
-            {
-                Refresh();
-                float p = m_Clip == null ? 0f : Mathf.Clamp(value, 0f, m_Clip.length);
-                if (m_Paused) m_PausedAt = p;
-                else
-                {
-                    m_StartOffset = p;
-                    m_StartClock = Now;
-                }
+                return m_Playing || Now < m_OneShotEnd;
             }
         }
 
@@ -130,7 +99,6 @@ namespace UnityEngine
         {
             if (!CanPlay() || m_Clip == null) return;
             m_Playing = true;
-            m_Paused = false;
             m_StartOffset = 0f;
             m_StartClock = Now;
         }
@@ -138,25 +106,7 @@ namespace UnityEngine
         public void Stop()
         {
             m_Playing = false;
-            m_Paused = false;
             m_OneShotEnd = 0f;
-        }
-
-        public void Pause()
-        {
-            Refresh();
-            if (!m_Playing || m_Paused) return;
-            m_PausedAt = RawPosition();
-            m_Paused = true;
-        }
-
-        public void UnPause()
-        {
-            Refresh();
-            if (!m_Paused) return;
-            m_Paused = false;
-            m_StartOffset = m_PausedAt;
-            m_StartClock = Now;
         }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }

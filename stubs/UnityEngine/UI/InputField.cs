@@ -20,13 +20,6 @@ namespace UnityEngine.UI
 
         public void OnDeselect(BaseEventData eventData) { m_Focused = false; }
 
-        // Stand-in only: a test gives or takes the focus as a tap on the field or elsewhere would.
-        public void SetFocused(bool focused)
-        {
-            if (focused) OnSelect(null);
-            else OnDeselect(null);
-        }
-
         protected override void OnDisable()
         {
             m_Focused = false;

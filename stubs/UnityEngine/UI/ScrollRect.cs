@@ -35,23 +35,15 @@ namespace UnityEngine.UI
         [NonSerialized] private Vector2? m_LastFrameMin;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; m_HasPrev = false; Remember(); } }
-        public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-        public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-
 
         public Vector2 normalizedPosition
         {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
+            get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
             set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
         }
-
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
-        public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 
         private RectTransform ViewRect { get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; } }
 

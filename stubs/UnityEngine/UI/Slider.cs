@@ -1,42 +1,7 @@
-// Stand-in for UnityEngine.UI's Slider (Unity does not run here): a value kept between minValue and
-// maxValue; a change raises onValueChanged.
-using System;
-using UnityEngine.Events;
-
+// Stand-in for UnityEngine.UI's Slider (Unity does not run here): the game only names the type.
 namespace UnityEngine.UI
 {
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float> { }
-
-        [SerializeField] private float m_MinValue;
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private float m_Value;
-        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } }
-        }
-
-        public float value { get { return m_Value; } set { Set(value); } }
-
-        private void Set(float input)
-        {
-            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_Value == v) return;
-            m_Value = v;
-            m_OnValueChanged.Invoke(v);
-        }
     }
 }
