@@ -456,10 +456,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; } = 1f / 30f;
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        private static float s_LevelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -471,11 +469,9 @@ namespace UnityEngine
             realtimeSinceStartup += dt;
         }
 
-        internal static void LevelLoaded() { s_LevelLoadTime = time; }
-
         internal static void ResetTime()
         {
-            time = unscaledTime = realtimeSinceStartup = s_LevelLoadTime = 0f;
+            time = unscaledTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
             deltaTime = unscaledDeltaTime = 1f / 30f;

@@ -17,7 +17,6 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static string persistentDataPath { get { return Folder("persistent"); } }
         public static string temporaryCachePath { get { return Folder("cache"); } }
 
@@ -79,7 +78,6 @@ namespace UnityEngine
         }
 
         public static string GetString(string key, string defaultValue = "") { return Get(key, "s:") ?? defaultValue; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
     }
 
     public static class Debug
@@ -103,10 +101,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private readonly byte[] m_Bytes;
-        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         public TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_Bytes); } }
-        public byte[] bytes { get { return m_Bytes; } }
     }
 
     // Resources.Load: an asset registered under the path (Register is stand-in-only), else a file

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
 
     public struct Scene
     {
@@ -21,13 +20,9 @@ namespace UnityEngine.SceneManagement
         private static string s_Pending;
         private static AsyncOperation s_PendingOp;
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-
         public static void RegisterScene(string name, Action build) { s_Builders[name] = build; }
 
         public static Scene GetActiveScene() { return s_Active; }
-
-        public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
@@ -48,10 +43,8 @@ namespace UnityEngine.SceneManagement
                 if (!go.m_DontDestroyOnLoad) EngineLoop.DestroyNow(go);
             }
             s_Active = new Scene { name = name };
-            Time.LevelLoaded();
             if (s_Builders.TryGetValue(name, out var build)) build();
             op.Complete();
-            sceneLoaded?.Invoke(s_Active, LoadSceneMode.Single);
         }
 
         internal static void ResetScenes()
@@ -60,7 +53,6 @@ namespace UnityEngine.SceneManagement
             s_Pending = null;
             s_PendingOp = null;
             s_Active = new Scene { name = "" };
-            sceneLoaded = null;
         }
     }
 }
