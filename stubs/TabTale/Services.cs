@@ -34,7 +34,6 @@ namespace TabTale
 
     public interface IRewardedVideoService
     {
-        bool IsShowing { get; }
         void Show(string placement, Action<bool> onDone);
     }
 
@@ -102,26 +101,15 @@ namespace TabTale
         public void ReportProgress(string achievementId, int progress) { Progress[achievementId] = progress; }
     }
 
+    // The game-service configs: each leaderboard and achievement is known here by its own name.
     public class LeaderboardConfigModel
     {
-        public readonly Dictionary<string, string> Ids = new Dictionary<string, string>();
-
-        public string GetLeaderboardId(string name)
-        {
-            string id;
-            return Ids.TryGetValue(name, out id) ? id : name;
-        }
+        public string GetLeaderboardId(string name) { return name; }
     }
 
     public class AchievementsConfigModel
     {
-        public readonly Dictionary<string, string> Ids = new Dictionary<string, string>();
-
-        public string GetAchievementId(string name)
-        {
-            string id;
-            return Ids.TryGetValue(name, out id) ? id : name;
-        }
+        public string GetAchievementId(string name) { return name; }
     }
 
     // The network check shows its popups through the modality manager.
