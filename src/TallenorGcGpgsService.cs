@@ -97,6 +97,7 @@ public class TallenorGcGpgsService : GameView
     override protected void OnDestroy()
     {
         base.OnDestroy();
+        socialService.onAuthenticateEvent -= onAuthenticateEvent;
         instance = null;
     }
 
@@ -216,8 +217,9 @@ public class TallenorGcGpgsService : GameView
         if (IsGcGpgsAllowed)
         {
             Debug.LogError("Initialize social service");
-            // Each allowed call adds the handler again and re-runs Init, so repeated calls leave
-            // duplicate subscriptions.
+            // Each allowed call re-runs Init; the handler is taken off first so it stays
+            // subscribed once.
+            socialService.onAuthenticateEvent -= onAuthenticateEvent;
             socialService.onAuthenticateEvent += onAuthenticateEvent;
 
             Debug.LogError("SocialService.Init");

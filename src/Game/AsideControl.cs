@@ -31,7 +31,7 @@ namespace Game
 
         /// <summary>
         /// Localized text per aside type, filled once in Awake; Map_VIP_Result's entry is
-        /// overwritten with its formatted result on first show.
+        /// a template formatted with the stage title on each show.
         /// </summary>
         private Dictionary<AsideType, string> m_AsideLanguage = new Dictionary<AsideType, string>();
 
@@ -169,17 +169,18 @@ namespace Game
                 }
 
                 m_btnOK.gameObject.SetActive(type == AsideType.Map_VIP_Result);
+                string text = m_AsideLanguage[type];
                 if (type == AsideType.Map_VIP_Result)
                 {
                     ContestStageID stageID = ContestData.Instance.contestSaveData.vipStageID;
                     ContestStageInfo info = ContestData.Instance.getStageInfoByID(stageID);
-                    // Formats the stored template with the stage title and writes the result back,
-                    // so only the first call finds the format placeholder.
-                    m_AsideLanguage[type] = string.Format(m_AsideLanguage[type], info.titleName);
+                    // Formats the stored template with the stage title, leaving the template for
+                    // the next show.
+                    text = string.Format(text, info.titleName);
 
                     TallenorFlurry.LogEvent("Contest_Event_A_Results_Ready", "Location", "Map");
                 }
-                txtDialog.text = m_AsideLanguage[type];
+                txtDialog.text = text;
 
                 m_ShowCoroutine = StartCoroutine(ShowAside());
             }
