@@ -92,8 +92,7 @@ public class HairMoveAnimationControl : GameView
         }
         
 
-        // m_CurrAnimData is never assigned here, so the guards against repeats compare against
-        // null unless something else sets it.
+        m_CurrAnimData = pAnimData;
         m_animation.Stop();
         m_animation.wrapMode = pAnimData.mWrapMode;
         m_animation.CrossFade(pAnimData.AnimName, 0.1f);

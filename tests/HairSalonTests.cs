@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using TabTale;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using ZenmeNia;
 
@@ -111,6 +112,15 @@ namespace Game.Tests
             HairScene.Next(HairsalonCategory.Shower);
             var played = new List<string>();
             Role.Animation.m_OnPlayAnimation = data => played.Add(data.AnimName);
+            var direr = HairScene.Find<HairSalonDirerView>();
+            var blow = HairScene.Get("HairRoot").GetComponentInChildren<HairMoveAnimationControl>().m_animation;
+            direr.OnBeginDrag(new PointerEventData(null));
+            EngineLoop.Run(0.3f);
+            // A second finger on the dryer leaves the blow running: it loops once its start is over.
+            direr.OnBeginDrag(new PointerEventData(null));
+            EngineLoop.Run(0.3f);
+            Assert.True(blow.IsPlaying("blow_loop"));
+            direr.OnEndDrag(null);
             var items = HairScene.Items.Take(2).ToArray();
             HairScene.Drag(HairScene.Find<HairSalonDirerView>(), 0.9f, items.Select(item => item.transform).ToArray());
             EngineLoop.Run(1.1f);
