@@ -86,9 +86,8 @@ public class HairPaintColorControl : TabTale.GameView
             // texture stays alive while in use.
             Resources.UnloadAsset(m_PatternTexture);
             m_PatternTexture = pattern;
-
-            m_PaintKit.CurrentPattern = new ZenmeNia.TallenorMakeupPattern(m_PatternTexture, ZenmeNia.TallenorMakeupPattern.FillMode.CanvasArea);
         }
+        m_PaintKit.CurrentPattern = new ZenmeNia.TallenorMakeupPattern(m_PatternTexture, ZenmeNia.TallenorMakeupPattern.FillMode.CanvasArea);
         
     }
 
