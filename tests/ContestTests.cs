@@ -374,6 +374,15 @@ namespace Game.Tests
             Assert.Equal(ContestStageID.Movie, Data.contestSaveData.vipStageID);
             Assert.True(Timers.GetTimerData(GameGLDTimerID.ContestStageVIPResult).IsTiming);
 
+            // A normal contest uploaded meanwhile leaves the pending result's stickers and filter.
+            TallenorMainController.EnterScene(TallenorSceneID.Contest);
+            EngineLoop.Run(0.5f);
+            PlayToPhotos(ContestStageID.Colorful);
+            Click("btnFilterNext");
+            Press(Item("Sticker", 1));
+            Click("btnStickerNext");
+            EngineLoop.Run(3f);
+
             ContestData.InDirectResult = true;
             TallenorMainController.EnterScene(TallenorSceneID.Contest);
             EngineLoop.Run(1f);

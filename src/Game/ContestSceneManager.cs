@@ -509,9 +509,12 @@ namespace Game
 			
 			Resources.UnloadUnusedAssets();
 			
-			// The save data keeps a copy of the stickers and the filter.
-			contestData.contestSaveData.VIPStickerInfos = contestData.playerStickerSaveInfos;
-			contestData.contestSaveData.VIPFilterType = contestData.playerFilterType;
+			// A VIP contest's save data keeps a copy of the stickers and the filter for its result.
+			if(contestData.currentSelectStageInfo.type == ContestStageType.VIP)
+			{
+				contestData.contestSaveData.VIPStickerInfos = contestData.playerStickerSaveInfos;
+				contestData.contestSaveData.VIPFilterType = contestData.playerFilterType;
+			}
 
 			if(contestData.Stickers.Count > 0)
 			{
