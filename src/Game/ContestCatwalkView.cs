@@ -135,8 +135,9 @@ namespace Game
 			m_Timer.StartRotate();
 
             isCanCreatePhoto = true;
-            StartCoroutine(OnLoop());
-            // The round length is driven by this tween; its completion ends the round, not the
+            IEnumerator loop = OnLoop();
+            StartCoroutine(loop);
+            // The round length is driven by this tween; its completion ends the round and the
             // loop.
             LeanTween.value(gameObject, OnUpdateProgress, 0, 1, m_miniGameDuration)
                 .setOnComplete(
@@ -144,7 +145,7 @@ namespace Game
                     {
 
 						m_Timer.StopRotate();
-						StopCoroutine(OnLoop());
+						StopCoroutine(loop);
                         CheckFullPhoto();
                     });
         }
