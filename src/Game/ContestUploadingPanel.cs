@@ -32,6 +32,7 @@ namespace Game
 		#endregion
 
 		private readonly int PRO_IMG_W = 600;
+		private IEnumerator m_UpdateText;
 
 		protected override void Start ()
 		{
@@ -46,7 +47,8 @@ namespace Game
 				m_ContentImage.SetMaterialDirty ();
 			}
 
-			StartCoroutine (UpdateText ());
+			m_UpdateText = UpdateText ();
+			StartCoroutine (m_UpdateText);
 
 			m_ProgressMask.fillAmount = 0f;
 			m_ProImg1.transform.SetLocal_X(-900f);
@@ -93,14 +95,14 @@ namespace Game
 		private void createPhotoHandler(float val) {
 			LeanTween.cancel (m_ProgressMask.gameObject);
 			// Each progress report tweens the fill over 1 s from where it currently is.
-			LeanTween.value (this.gameObject, updateProgress, m_ProgressMask.fillAmount, val, 1f);
+			LeanTween.value (m_ProgressMask.gameObject, updateProgress, m_ProgressMask.fillAmount, val, 1f);
 			if (val >= 1f) {
 				LeanTween.delayedCall (1.5F, Finish);
 			}
 		}
 
 		private void Finish(){
-			StopCoroutine (UpdateText ());
+			StopCoroutine (m_UpdateText);
 			ClosePopup ();
 			LeanTween.cancel (m_ProgressMask.gameObject);
 		}
