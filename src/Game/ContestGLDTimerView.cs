@@ -72,12 +72,11 @@ namespace Game
 
             if (_timerData != null && _timerData.IsTargetReached == false)
             {
-                // Only Hours is shown, not total hours, so over a day left the days are dropped,
-                // e.g. 1 day 2 h shows as 2h.
+                // Whole hours count the days too, e.g. 1 day 2 h shows as 26h.
                 TimeSpan _timer = (_timerData.TargetTime - System.DateTime.Now);
-                if (_timer.Hours > 0)
+                if ((int)_timer.TotalHours > 0)
                 {
-                    m_TxtTime.text = string.Format("{0}h {1}min", _timer.Hours, _timer.Minutes);
+                    m_TxtTime.text = string.Format("{0}h {1}min", (int)_timer.TotalHours, _timer.Minutes);
                 }
                 else
                 {
