@@ -108,6 +108,7 @@ namespace Game
                 m_BadEffect.Play();
                 contestData.signalRolePlayLoser.Dispatch();
                 ZenmeNia.TallenorAudio.PlayOnTarget(this.gameObject, TallenorAudioID.Contest_Miss, false);
+                UnityEngine.Object.Destroy(this.gameObject, 1);
             }
         }
 
