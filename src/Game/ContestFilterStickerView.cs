@@ -55,6 +55,7 @@ namespace Game
         [SerializeField]
         Transform m_EndPos;
         List<GameObject> filterList;
+        Material m_FilterMaterial;
 
         protected override void Awake()
         {
@@ -233,13 +234,16 @@ namespace Game
         /// </summary>
         private void OnChangeFilterHandler(int index)
         {
+            // The material of the filter picked before goes.
+            Destroy(m_FilterMaterial);
             if (index != -1)
             {
                 GameInstaFilterType filterType = (GameInstaFilterType)index;
 
                 GameInstaFilterData filterdata = contestData.FilterDataDic[filterType];
 
-                m_ContentImage.material = filterdata.GenerateFilterMaterial();
+                m_FilterMaterial = filterdata.GenerateFilterMaterial();
+                m_ContentImage.material = m_FilterMaterial;
                 m_ContentImage.SetMaterialDirty();
             }
             else
