@@ -313,7 +313,7 @@ namespace Game
                 yield return new WaitForSeconds(1f);
                 TallenorAudio.PlaySound(TallenorAudioID.Box_Open, false);
 
-                GameObject.Destroy(tmpHeart);
+                GameObject.Destroy(tmpHeart.gameObject);
 
                 items[1].AddBonus(bonus);
                 score = score * (1 + bonus);
