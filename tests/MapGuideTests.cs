@@ -22,6 +22,19 @@ namespace Game.Tests
             });
         }
 
+        /// <summary>
+        /// The dress chooser with items that hold no lock state.
+        /// </summary>
+        private static void ChooserPrefabs()
+        {
+            World.Prefab("map/ui_dressup_store_popup", root => root.AddComponent<GameMapUIStylingMultiScenePopup>().Set("m_ScaleParent", root.Child("Panel")));
+            World.Prefab("map/ui_dressup_store_item", root =>
+            {
+                root.AddComponent<Image>();
+                root.AddComponent<GameMapUIStylingMultiSceneButton>().Set("m_NewFlagGo", root.Child("New"));
+            });
+        }
+
         private static string Bubble(string item)
         {
             var bubble = MapScene.Find("Canvas/Story/" + item);
@@ -68,6 +81,7 @@ namespace Game.Tests
             MapScene.Enter(guideOver: false, before: () =>
             {
                 StoryPrefabs();
+                ChooserPrefabs();
                 GuideData.SetGuideFinished(GuideKey.Map_Story);
             });
             var popups = TallenorMainController.Instance.popManager;
@@ -91,6 +105,16 @@ namespace Game.Tests
             Assert.Null(MapScene.Find("Canvas/UI/Panel_Makeup/GuideManager"));
             Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), MapScene.Find<Text>("Canvas/UI/Panel_Makeup/Message").color);
 
+            // In the dress chooser only the party theme has a hand; the others are dimmed.
+            MapScene.Click("Canvas/UI/Panel_Dressup/Icon");
+            // The map logs the picked activity as an error.
+            EngineLoop.ErrorLog.Clear();
+            var buttons = popups.Top.Parent.GetComponentsInChildren<GameMapUIStylingMultiSceneButton>();
+            Assert.NotNull(buttons[0].transform.Find("GuideManager"));
+            Assert.False(buttons[1].enabled);
+            Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), buttons[1].MainImage.color);
+            popups.CloseAllModals();
+
             // Back from dressing up, the contest guide points at the door.
             GuideData.SetGuideFinished(GuideKey.Map_Dressup);
             TallenorMainController.EnterScene(TallenorSceneID.Map);
@@ -106,6 +130,26 @@ namespace Game.Tests
             Assert.True(GuideData.IsGuideOver);
             Assert.NotNull(MapScene.Find("Canvas/UI/Panel_Stylist/GuideManager"));
             Assert.NotEmpty(World.Get<LocalNotificationService>().Scheduled);
+            Assert.Empty(EngineLoop.ErrorLog);
+        }
+
+        [Fact]
+        public void ContestGuideAfterTheHeartsFlyShowsTheDoor()
+        {
+            MapScene.Enter(guideOver: false, before: () =>
+            {
+                GuideData.SetGuideFinished(GuideKey.Map_Story);
+                var gld = World.Get<GameGLDControl>();
+                gld.TimerUnit.StartTimer(GameGLDTimerID.DailyGift, true);
+                gld.StateUnit.UpdateStylingState(GameGLDStylingStateType.Makeup, string.Empty, true);
+            });
+            // The new heart flies, the role goes back and the contest guide circles the door.
+            EngineLoop.Run(4f);
+            Assert.True(MapScene.Find("Canvas/GuidePanel/CircleContest").gameObject.activeInHierarchy);
+            Assert.True(MapScene.Find("ContestDoor").gameObject.activeSelf);
+            MapScene.TapWorld(new Vector3(1.2f, 1f, 0f));
+            EngineLoop.Run(2.2f);
+            Assert.Equal(TallenorSceneID.Contest, World.Get<GameGlobalData>().CurSceneID);
             Assert.Empty(EngineLoop.ErrorLog);
         }
     }

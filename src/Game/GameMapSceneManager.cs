@@ -581,6 +581,8 @@ namespace Game
             }
             m_InGuide = true;
             m_InContestGuide = true;
+            // The dress guide may have hidden the contest door; the contest guide needs it back.
+            m_ContestButton.gameObject.SetActive(true);
             m_GuidePanel.SetActive(true);
             m_GuideCircleContest.gameObject.SetActive(true);
 

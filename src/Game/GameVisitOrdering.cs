@@ -117,7 +117,7 @@ namespace Game
         {
             // Locked buttons keep their own look; only unlocked ones are dimmed to half
             // brightness.
-            if (!m_StateControl.IsLocked)
+            if (m_StateControl == null || !m_StateControl.IsLocked)
             { 
                 MainImage.color = new Color(0.5f, 0.5f, 0.5f, 1f);
             }
