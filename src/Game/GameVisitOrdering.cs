@@ -108,9 +108,9 @@ namespace Game
 
             }
             m_StateControl.InitState(playItemData, null);
-            // The state control's release calls OnClick, so the same single-dispatch rule applies
-            // to both input paths.
-            m_StateControl.OnReleased = OnClick;
+            // The state control's release calls OnClick only while this button is enabled, as a
+            // tap does, so the same guide and single-dispatch rules apply to both input paths.
+            m_StateControl.OnReleased = () => { if (enabled) OnClick(); };
         }
 
         public void SetGuideState()
