@@ -149,6 +149,7 @@ namespace Game
             UpdateHeartText(heartCount);
 
             m_HeartText.transform.localScale = Vector3.one;
+            m_HeartImage.transform.localScale = Vector3.one;
             LeanTween.scale(m_HeartText.gameObject, Vector3.one * 1.3f, 0.15f).setRepeat(2).setLoopPingPong();
             LeanTween.scale(m_HeartImage.gameObject, Vector3.one * 1.3f, 0.15f).setRepeat(2).setLoopPingPong();
         }
