@@ -88,7 +88,7 @@ public class RankPopupControl : TallenorGenericPopupBase
 		maxY = mScrollContentSize.y - showItemPanelSize.y;
 		cellSize = mContent.GetComponent<GridLayoutGroup>().cellSize;
 		// Content starts at the top, then OnShow tweens it to the player's row.
-		mContent.transform.SetLocal_Y(-mScrollContentSize.y / 2);
+		mContent.transform.SetLocal_Y(minY);
 		// Scrolling stays off until the opening tween ends, so dragging cannot fight it.
 		mRankScroll.enabled = false;
 		closeCloseAnim.enabled = false;
