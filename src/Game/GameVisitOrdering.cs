@@ -108,16 +108,16 @@ namespace Game
 
             }
             m_StateControl.InitState(playItemData, null);
-            // The state control's release calls OnClick, so the same single-dispatch rule applies
-            // to both input paths.
-            m_StateControl.OnReleased = OnClick;
+            // The state control's release calls OnClick only while this button is enabled, as a
+            // tap does, so the same guide and single-dispatch rules apply to both input paths.
+            m_StateControl.OnReleased = () => { if (enabled) OnClick(); };
         }
 
         public void SetGuideState()
         {
             // Locked buttons keep their own look; only unlocked ones are dimmed to half
             // brightness.
-            if (!m_StateControl.IsLocked)
+            if (m_StateControl == null || !m_StateControl.IsLocked)
             { 
                 MainImage.color = new Color(0.5f, 0.5f, 0.5f, 1f);
             }
