@@ -30,12 +30,12 @@ public class GameMakeupFaceData : ITallenorMakeupData
     }
 
     /// <summary>
-    /// Reads m_CategoryList directly, so GetCategoryList must have run first; otherwise the foreach
-    /// throws on a null list. Returns null when no category matches.
+    /// Builds the category list on first call, as GetCategoryList does. Returns null when no
+    /// category matches.
     /// </summary>
     public virtual TallenorMakeupCategoryData GetCategoryData(TallenorMakeupCategory pCategory)
     {
-        foreach (var v in this.m_CategoryList)
+        foreach (var v in this.GetCategoryList())
         {
             if (v.Category == pCategory)
             {
