@@ -114,6 +114,7 @@ namespace Game
         {
             // Starts from a large sentinel so the first button always wins; an empty list returns
             // null.
+            itemDataList = GetComponentInParent<GameMakeupUIControl>().ButtonList;
             float value = 1000000f;
             Transform ft = null;
             foreach(MakeupItemButton tf in itemDataList)
