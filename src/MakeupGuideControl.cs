@@ -32,6 +32,7 @@ public class MakeupGuideControl : GameView
 		GameObject m_PattingUp;
 
 		GameObject m_GuideTarget;
+		Coroutine blink;
 
 		# region //Cameraguide
 		[SerializeField] CCGuideManager m_GuideManager;
@@ -90,6 +91,11 @@ public class MakeupGuideControl : GameView
 		/// </summary>
 		public void PlayPosGuide(TallenorMakeupCategory category, int index = -1)
 		{
+				if(blink != null)
+				{
+						StopCoroutine(blink);
+						m_GuideTarget.SetActive(false);
+				}
 				switch(category)
 				{
 				case TallenorMakeupCategory.Painting:
@@ -126,7 +132,7 @@ public class MakeupGuideControl : GameView
 				}
 
 			
-				StartCoroutine(Play());
+				blink = StartCoroutine(Play());
 
 		}
 
