@@ -73,9 +73,15 @@ public class MakeupGestureMove : MonoBehaviour
     public void StartGesture(bool _yield = false)
     {
         
-        // Any running loop is stopped first so only one hint coroutine runs at a time.
+        // Any running loop is stopped first so only one hint coroutine runs at a time; a round
+        // still showing has its slide cancelled and the hand put back at that round's origin.
         if (hand != null)
+        {
             StopCoroutine(hand);
+            LeanTween.cancel(gameObject);
+            if (m_Image.enabled)
+                transform.position = oriPos;
+        }
         hand = StartCoroutine(PlayAnimation(_yield));
     }
 
