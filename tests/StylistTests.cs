@@ -205,13 +205,23 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HorizontalDragTurnsTheRoleAndAVerticalOneDoesNot()
+        public void HorizontalDragTurnsTheRoleAVerticalOneDoesNotAndNoneStopsTheWalkToTheProps()
         {
             StylistScene.Enter();
             Drag(new Vector2(20f, 0f));
             Assert.Equal(-20f, Mathf.DeltaAngle(0f, Role.transform.eulerAngles.y), 1);
             Drag(new Vector2(0f, 20f));
             Assert.Equal(-20f, Mathf.DeltaAngle(0f, Role.transform.eulerAngles.y), 1);
+
+            // A drag while Next turns the role back does not stop its walk to the props.
+            StylistScene.TryOn();
+            StylistScene.Evaluate(true);
+            StylistScene.Click("Buttons/Next");
+            Drag(new Vector2(20f, 0f));
+            EngineLoop.Run(3f);
+            Assert.Equal(0.42f, Role.transform.localPosition.z, 3);
+            Assert.True(StylistScene.Find("Buttons/Complete").gameObject.activeSelf);
+            Assert.Empty(EngineLoop.ErrorLog);
         }
 
         /// <summary>

@@ -750,6 +750,9 @@ namespace Game
             ShowButtonInGroup(TallenorUIButtonID.None);
             uiShowDressPanelSignal.Dispatch(false);
             uiShowDressLeverSignal.Dispatch(false);
+            // The role counts as moving from here, so a drag or another Next during the turn back
+            // cannot cancel it or start a second walk.
+            m_RoleStatus = RoleStatus.Move;
             ResetRoleRotation(() =>
             {
                 RoleMoveToPos(m_RoleFrontPos, m_CameraFrontPos, () =>
