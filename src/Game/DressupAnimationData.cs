@@ -73,6 +73,9 @@ namespace Game
                             index = 0;
                         else
                             index = 2;
+                        // The swapped pose may be the last one, which is then drawn again.
+                        if (index == oldIndex)
+                            return GetRandomIndex();
                     }
                 }
 
