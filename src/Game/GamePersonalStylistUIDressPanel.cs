@@ -177,12 +177,13 @@ namespace Game
 
 			var propItems = new List<GamePersonalStylistUIPropItem>(itemTotalCount);
 			// Round-robin: takes the i-th item of each prop in turn, so props alternate in the
-			// list. A prop with fewer items just drops out of later rounds.
+			// list. A prop with fewer items just drops out of later rounds; the list stops at
+			// itemTotalCount.
 			for (int i = 0; i < categoryItemCount; i++)
 			{
 				propDressItemHolders.ForEach((propId, itemHolders) =>
 				{
-					if (i < itemHolders.Count)
+					if (i < itemHolders.Count && propItems.Count < itemTotalCount)
 					{
 						propItems.Add(GeneratePropItem(propId, itemHolders[i]));
 					}
