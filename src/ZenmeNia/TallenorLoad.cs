@@ -30,7 +30,7 @@ namespace ZenmeNia
 
         public static GameObject Instantiate(GameObject prefab, Transform parent, TransStayOption option = TransStayOption.Non)
         {
-            var instance = (GameObject)Object.Instantiate(prefab, parent, false);
+            var instance = Object.Instantiate(prefab, parent, false);
             instance.name = prefab.name;
             if (option == TransStayOption.Local)
             {
