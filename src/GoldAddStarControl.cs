@@ -69,10 +69,10 @@ public class GoldAddStarControl : TabTale.GameView {
     /// Ignored while a drop is running, so the callback and count from a second call are lost
     /// rather than queued.
     /// </summary>
-    protected void CreateStar( int startCount, int targetScore, System.Action<int> onAddScore ) {
+    protected void CreateStar( int starCount, int targetScore, System.Action<int> onAddScore ) {
         if( IsPlayStar ) return;
         AddScore = onAddScore;                                          //分數變化消息
-        StartCoroutine( StartPlayStar( startCount, targetScore ) );     //掉落星星數量、增加的分數
+        StartCoroutine( StartPlayStar( starCount, targetScore ) );     //掉落星星數量、增加的分數
     }
 
     int GetRandomIndex() {
@@ -174,8 +174,8 @@ public class GoldAddStarControl : TabTale.GameView {
             case ContinuousGesturePhase.Updated://正在ing
                         
                 // Every star under the pointer is sent, so one drag can collect several.
-                List<GameMoveStar> sars = CCCollider.GetComponents<GameMoveStar>( renderCamera, Input.mousePosition );
-                foreach( GameMoveStar star in sars ) {
+                List<GameMoveStar> stars = CCCollider.GetComponents<GameMoveStar>( renderCamera, Input.mousePosition );
+                foreach( GameMoveStar star in stars ) {
                     star.MoveToEnd();
                 }
                 break;
