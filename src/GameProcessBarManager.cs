@@ -94,8 +94,7 @@ public class GameProcessBarManager : TabTale.GameView
 		{
 			StatusValue = 100;
 		}
-		var showValue = (float)StatusValue / 100f;
-		slider.fillAmount = showValue;
+		slider.fillAmount = StatusValue / 100f;
 	}
 
 	void PlaySliderAnim(int beforeValue)
@@ -108,10 +107,10 @@ public class GameProcessBarManager : TabTale.GameView
 		LeanTween.cancel(effectSlider.gameObject);
 		// Duration scales with the remaining fill, 5 seconds per full bar, clamped to 0.15-0.8s; a
 		// 10% gain gives 0.5s.
-		var delta = (float)StatusValue / 100f - slider.fillAmount;
+		var delta = StatusValue / 100f - slider.fillAmount;
 		var time = 5f * delta;
 		time = Mathf.Clamp(time,0.15f,0.8f);
-		var targetPercent = (float)StatusValue / 100f;
+		var targetPercent = StatusValue / 100f;
 
 		// At full the particle target goes 5% past the top so it clears the end of the bar; the
 		// fill lambdas cap the value at 1 so the bar itself never overshoots.
@@ -177,10 +176,10 @@ public class GameProcessBarManager : TabTale.GameView
 		if (curStatusValue < 100) {
 			PlaySliderAnim(curStatusValue);
 		}
-		StarItweenScale();
+		StarTweenScale();
 	}
 
-	void StarItweenScale()
+	void StarTweenScale()
 	{
 		TallenorLoad.InstantiateOrCreate(mStarParticleName, Title_Star.transform, TallenorLoad.TransStayOption.Non);
 		LeanTween.scale(Title_Star, this.m_TitleStarScale * 1.3f, 0.08f).setOnComplete(()=>
