@@ -290,12 +290,12 @@ namespace Game
 		public static string GetCoinsBallance(int coins)
 		{
 			int eachCoins = 50;
-			int denominator = 500;
+			int bandCount = 500;
 			if (coins <= eachCoins)
 			{
 				return string.Format("0_{0}", eachCoins);
 			}
-			int max = eachCoins * denominator;
+			int max = eachCoins * bandCount;
 			if (coins > max)
 			{
 				return string.Format("{0}+", max);
