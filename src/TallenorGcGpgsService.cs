@@ -245,8 +245,7 @@ public class TallenorGcGpgsService : GameView
     {
         get
         {
-            bool isAuthenticated = socialService.IsAuthenticated;
-            return isAuthenticated;
+            return socialService.IsAuthenticated;
         }
     }
            

@@ -45,8 +45,7 @@ namespace Game
 
         private int getRandomIndex()
         {
-            var index = Random.Range(0, m_PoseData.Count);
-            return index;
+            return Random.Range(0, m_PoseData.Count);
         }
     }
 }
