@@ -28,7 +28,7 @@ public class HairPaintGuide : MonoBehaviour
         //해당 객체의 LeanTween 정보 정지
         LeanTween.cancel(m_MoveHand);
         //손의 움직이는 경로 초기화
-        Vector3[] ayyay =
+        Vector3[] path =
         {
             m_PathTrans[0].position,
             m_PathTrans[1].position,
@@ -47,30 +47,30 @@ public class HairPaintGuide : MonoBehaviour
             StopCoroutine(m_GuideCoroutine);
         }
         //다시 실행
-        m_GuideCoroutine = StartCoroutine(Guide(ayyay));
+        m_GuideCoroutine = StartCoroutine(Guide(path));
     }
 
     /// <summary>
     /// 움직이는 설명 코루틴
     /// </summary>
-    /// <param name="ayyay">손 이동 경로</param>
-    private IEnumerator Guide(Vector3[] ayyay)
+    /// <param name="path">손 이동 경로</param>
+    private IEnumerator Guide(Vector3[] path)
     {
         //손의 위치를 경로 첫 부분으로 이동
-        m_MoveHand.transform.position = ayyay[0];
+        m_MoveHand.transform.position = path[0];
         //이동할 손 활성화
         m_MoveHand.gameObject.SetActive(true);
         //손을 이동시킴
-        LeanTween.move(m_MoveHand, ayyay, time);
+        LeanTween.move(m_MoveHand, path, time);
         //이동 시간 만큼 기다림
         yield return new WaitForSeconds(time);
         //0.3초 기다림
         yield return new WaitForSeconds(0.3f);
         //손을 경로의 초기 위치로 이동
-        m_MoveHand.transform.position = ayyay[0];
+        m_MoveHand.transform.position = path[0];
 
         //손을 다시 이동시킴
-        LeanTween.move(m_MoveHand, ayyay, time);
+        LeanTween.move(m_MoveHand, path, time);
         //이동 시간 만큼 기다림
         yield return new WaitForSeconds(time);
         //0.3초 기다림
