@@ -26,7 +26,7 @@ public class HairPaintTool
 
     private HairPaintingData m_PaintingData;
 
-    private TallenorRoleEntity m_RoleControl;
+    private TallenorRoleEntity m_Role;
 
 
     /// <summary>
@@ -40,7 +40,7 @@ public class HairPaintTool
 
     public void SetRoleHair(TallenorRoleEntity role, int shapeIndex, int colorIndex)
     {
-        m_RoleControl = role;
+        m_Role = role;
         TallenorAssetControl assetControl = TallenorRoot.GetInstance<TallenorAssetControl>();
         TallenorDressCategoryHolder categoryHolder = assetControl.ConfigHolder.GetCategoryHolder("hair");
         // shapeIndex is 1-based, so shape 1 is itemHolders[0].

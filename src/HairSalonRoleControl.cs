@@ -18,8 +18,8 @@ public class HairSalonRoleControl : TabTale.GameView
 
 	private HairMoveAnimationControl m_MoveHair;
 	private HairMoveAnimationControl m_MoveWater;
-	private HairSalonDyeWaterHideControl m_DropWater;
-	public HairSalonDyeWaterHideControl HeadWater {get {return m_DropWater;}}
+	private HairSalonDyeWaterHideControl m_HeadWater;
+	public HairSalonDyeWaterHideControl HeadWater {get {return m_HeadWater;}}
 	private ParticleSystem m_HairParticle;
 
 
@@ -125,7 +125,7 @@ public class HairSalonRoleControl : TabTale.GameView
 	{
 		var go = TallenorLoad.Instantiate("hair/blow_water",m_HairRoot,TallenorLoad.TransStayOption.Local);
 		m_MoveWater = go.GetComponentInChildren<HairMoveAnimationControl>();
-		m_DropWater = go.GetComponentInChildren<HairSalonDyeWaterHideControl>();
+		m_HeadWater = go.GetComponentInChildren<HairSalonDyeWaterHideControl>();
 	}
 
 

@@ -32,7 +32,7 @@ public class HairSalonShowerView : HairSalonBaseItem
 
     private bool isPlayPar = false;
 
-    private void showPaoHandler()
+    private void clearPaoHandler()
     {
         if (m_Finished)
         {
@@ -73,7 +73,7 @@ public class HairSalonShowerView : HairSalonBaseItem
 
         CheckSplash();
 
-        m_WaterControl.RemovePao(Trigger.position, showPaoHandler);
+        m_WaterControl.RemovePao(Trigger.position, clearPaoHandler);
 
     }
 
