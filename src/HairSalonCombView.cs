@@ -20,7 +20,7 @@ public class HairSalonCombView : HairSalonBaseItem
     private Camera UICamera;
     private float value;
     private bool isCanDrag = true;
-    private int tempValue = 1;
+    private int targetValue = 1;
     private float speed = 1;
     private bool m_SoundInPlay;
 
@@ -63,15 +63,15 @@ public class HairSalonCombView : HairSalonBaseItem
     {
         // With speed 1 and a target of 1, about one second of dragging over the hair completes it.
         value += speed * Time.deltaTime;
-        value = Mathf.Clamp(value, 0, tempValue);
+        value = Mathf.Clamp(value, 0, targetValue);
         // The clamp makes the value exactly equal the target, so this equality check is reliable.
-        if (value == tempValue)
+        if (value == targetValue)
         {
-            ShowBugPop();
+            FinishComb();
         }
     }
 
-    private void ShowBugPop()
+    private void FinishComb()
     {
         value = 0;
         isCanDrag = false;

@@ -97,12 +97,12 @@ public class HairSalonDirerView : HairSalonBaseItem
         base.OnCCDragStart(eventData);
 
         TallenorAudio.PlayOnTarget(gameObject, TallenorAudioID.Hair_Salon_Blower, true);
-        AudioSource closerSource = this.moveTarget.GetComponentInChildren<AudioSource>();
+        AudioSource blowerSource = this.moveTarget.GetComponentInChildren<AudioSource>();
         // When the game's audio is off, any looping source under the move target is silenced as
         // well.
-        if (closerSource != null && !TallenorAudio.IsOn)
+        if (blowerSource != null && !TallenorAudio.IsOn)
         {
-            closerSource.Stop();
+            blowerSource.Stop();
         }
 
         baseImg.enabled = false;
@@ -158,7 +158,7 @@ public class HairSalonDirerView : HairSalonBaseItem
         TallenorAudio.StopOnTarget(gameObject);
     }
 
-    private bool IsOutFrame()
+    private bool IsInFrame()
     {
         return CCCollider.GetHitEnable(m_Collider, Input.mousePosition, this.m_UICamera);
     }
