@@ -152,7 +152,7 @@ public class HairPaintColorControl : TabTale.GameView
         if (pMaskAlpha == 0) return pLayerColor;
 
         // NOTE: 颜色加深后
-        float realAlpha = (float)pBrushAlpha / 255.0f;
+        float realAlpha = pBrushAlpha / 255.0f;
         // Sharpness above 1 saturates soft brush edges; with 2.31 a brush alpha of 128 becomes 255
         // after clamping.
         realAlpha *= BrushSharpness;

@@ -34,8 +34,7 @@ public class HairPaintTool
     /// </summary>
     public static void SetHair(TallenorRoleEntity role, int shapeIndex, int colorIndex)
     {
-        HairPaintTool tool = new HairPaintTool();
-        tool.SetRoleHair(role, shapeIndex, colorIndex);
+        new HairPaintTool().SetRoleHair(role, shapeIndex, colorIndex);
     }
 
     public void SetRoleHair(TallenorRoleEntity role, int shapeIndex, int colorIndex)
@@ -111,7 +110,7 @@ public class HairPaintTool
         if (pMaskAlpha == 0) return pLayerColor;
 
         // NOTE: 颜色加深后
-        float realAlpha = (float)pBrushAlpha / 255.0f;
+        float realAlpha = pBrushAlpha / 255.0f;
         realAlpha *= BrushSharpness;
         realAlpha = Mathf.Clamp01(realAlpha);
         pBrushAlpha = (byte)(realAlpha * 255.0f);

@@ -60,7 +60,6 @@ public class HairSalonDyeWaterHideControl : MonoBehaviour
         System.Collections.Generic.List<SkinnedMeshRenderer> list = dic[index];
         SkinnedMeshRenderer sr = list[0];
 
-        Color origColor = Color.white;
         Color changeColor = Color.white;
 
         changeColor.a = 0;
