@@ -42,7 +42,7 @@ public class MakeupGuideControl : GameView
 		[SerializeField] Transform m_CheekPos;
 		[SerializeField] Transform m_PaintPos;
 		TallenorMakeupCategory category;
-		List<MakeupItemButton> itemDataList; 
+		List<MakeupItemButton> itemButtonList; 
 		[InjectAttribute]
 		public DownEventSignal m_DownSingal { get;  set; }
 		[InjectAttribute]
@@ -62,7 +62,7 @@ public class MakeupGuideControl : GameView
 		{
 				base.AddListeners ();
 
-				m_CategoryBtnClickSignal.AddListener(getMakeupCategoryButton);
+				m_CategoryBtnClickSignal.AddListener(OnMakeupCategoryClick);
 				m_ItemDragStartSignal.AddListener (OnMakeupItemStartDrag);
 				m_PaintEndSignal.AddListener(OnItemEndDrag);
 				m_DownSingal.AddListener(OnSceneDown);
@@ -73,7 +73,7 @@ public class MakeupGuideControl : GameView
 		protected override void RemoveListeners ()
 		{
 				base.RemoveListeners ();
-				m_CategoryBtnClickSignal.RemoveListener(getMakeupCategoryButton);
+				m_CategoryBtnClickSignal.RemoveListener(OnMakeupCategoryClick);
 				m_ItemDragStartSignal.RemoveListener (OnMakeupItemStartDrag);
 				m_PaintEndSignal.RemoveListener(OnItemEndDrag);
 				m_DownSingal.RemoveListener(OnSceneDown);
@@ -184,21 +184,21 @@ public class MakeupGuideControl : GameView
 		/// Releasing the finger restarts the idle countdown (5 s), so the hint only returns after a
 		/// pause.
 		/// </summary>
-		void OnSceneUP(FingerUpEvent downEvent)
+		void OnSceneUP(FingerUpEvent upEvent)
 		{
 				hand = StartCoroutine(StartKeepTime());
 		}
 
-		bool One = true;
+		bool m_FirstCategoryClick = true;
 	/// <summary>
 	/// Only the first category click of this view waits 1.5 s. Later clicks wait 5 s.
 	/// </summary>
-	void getMakeupCategoryButton(MakeupCategoryButton pButton)
+	void OnMakeupCategoryClick(MakeupCategoryButton pButton)
 		{
 				category = pButton.CategoryData.Category;
-			if(One)
+			if(m_FirstCategoryClick)
 				{
-					One = false;
+					m_FirstCategoryClick = false;
 					hand = StartCoroutine(StartKeepTime(true));
 				}
 			else
@@ -234,7 +234,7 @@ public class MakeupGuideControl : GameView
 				// Repeats every 14 s until a touch or a category click stops this coroutine.
 				while(true)
 				{
-						m_GuideManager.Drag.Play(InitStartPosition().position, endPos, false);
+						m_GuideManager.Drag.Play(GetNearestItemButton().position, endPos, false);
 						yield return new WaitForSeconds(14f);
 				}
 
@@ -305,18 +305,18 @@ public class MakeupGuideControl : GameView
 		/// buttons at 1.5 and 3, the distances are 0.5 and 1, so the first wins. Returns null for
 		/// an empty list.
 		/// </summary>
-		Transform InitStartPosition()
+		Transform GetNearestItemButton()
 		{
-					itemDataList = GetComponentInParent<GameMakeupUIControl>().ButtonList;
+					itemButtonList = GetComponentInParent<GameMakeupUIControl>().ButtonList;
 
-					float CurrentDis = 1000000;
+					float nearestDistance = 1000000;
 					 Transform target = null;
-					foreach (var item in itemDataList)
+					foreach (var item in itemButtonList)
 					{
-						var diss = Mathf.Abs(AbsPos.position.y - item.transform.position.y);
-						if(diss < CurrentDis)
+						var distance = Mathf.Abs(AbsPos.position.y - item.transform.position.y);
+						if(distance < nearestDistance)
 						{
-							 CurrentDis = diss;
+							 nearestDistance = distance;
 							target = item.transform;
 						}
 				 	}
@@ -343,7 +343,7 @@ public class MakeupGuideControl : GameView
 		public void PlayFinger(Transform start)
 		{
 				InitTargetPosition(category, true);
-				finger = StartCoroutine(PlayFignerEffect(start));
+				finger = StartCoroutine(PlayFingerEffect(start));
 				m_InFingerGuide = true;
 		}
 		Coroutine finger;
@@ -352,7 +352,7 @@ public class MakeupGuideControl : GameView
 		/// keepTime is reset to 3 whenever it reaches 0, so every pass shows the finger. One cycle
 		/// is 2 s plus 5 s, which is 7 s.
 		/// </summary>
-		IEnumerator PlayFignerEffect(Transform start)
+		IEnumerator PlayFingerEffect(Transform start)
 		{
 				int keepTime = 3;
 				while (true)

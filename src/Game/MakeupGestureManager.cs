@@ -32,7 +32,7 @@ namespace Game
 
         TallenorMakeupCategory category;
 
-        List<MakeupItemButton> itemDataList;
+        List<MakeupItemButton> itemButtonList;
 
 
         protected override void AddListeners()
@@ -44,7 +44,7 @@ namespace Game
             base.RemoveListeners();
         }
 
-        void getMakeupCategoryButton(MakeupCategoryButton pButton)
+        void OnMakeupCategoryClick(MakeupCategoryButton pButton)
         {
             category = pButton.CategoryData.Category;
             InitTargetPosition(category);
@@ -55,7 +55,7 @@ namespace Game
             makeupGestureMove.stop();
         }
 
-        private void OnSceneUP(FingerUpEvent downEvent)
+        private void OnSceneUP(FingerUpEvent upEvent)
         {
             StartCoroutine(StartKeepTime());
         }
@@ -65,7 +65,7 @@ namespace Game
             makeupGestureMove.StartGesture(true);
             yield return new WaitForSeconds(3f);
             // After 3 s the hand returns to the item button closest in height to this object.
-            makeupGestureMove.transform.position = InitStartPosition().position;
+            makeupGestureMove.transform.position = GetNearestItemButton().position;
         }
 
 
@@ -110,23 +110,23 @@ namespace Game
 	        }
         }
 
-        Transform InitStartPosition()
+        Transform GetNearestItemButton()
         {
             // Starts from a large sentinel so the first button always wins; an empty list returns
             // null.
-            itemDataList = GetComponentInParent<GameMakeupUIControl>().ButtonList;
-            float value = 1000000f;
-            Transform ft = null;
-            foreach(MakeupItemButton tf in itemDataList)
+            itemButtonList = GetComponentInParent<GameMakeupUIControl>().ButtonList;
+            float nearestDistance = 1000000f;
+            Transform nearest = null;
+            foreach(MakeupItemButton button in itemButtonList)
             {
-                float ng = Mathf.Abs(transform.position.y - tf.transform.position.y);
-                if (ng < value)
+                float distance = Mathf.Abs(transform.position.y - button.transform.position.y);
+                if (distance < nearestDistance)
                 {
-                    value = ng;
-                    ft = tf.transform;              
+                    nearestDistance = distance;
+                    nearest = button.transform;              
                 }
             }
-            return ft;
+            return nearest;
         }
     }
 }
