@@ -15,9 +15,9 @@ public class MakeupClearTool : MonoBehaviour
 	public static bool IsTouchCollider(MakeupClearTag tag)
 	{
         List<MakeupClearColliderTag> datas = CCCollider.GetComponents<MakeupClearColliderTag>(Camera.main, Input.mousePosition);
-        foreach(MakeupClearColliderTag mcct in datas)
+        foreach(MakeupClearColliderTag colliderTag in datas)
         {
-            if(mcct.tag==tag)
+            if(colliderTag.tag==tag)
             {
                 return true;
             }
@@ -32,11 +32,11 @@ public class MakeupClearTool : MonoBehaviour
         // Unlike IsTouchCollider, this uses the caller's screen position and returns the first
         // matching component, or null when none matches.
         List<MakeupClearColliderTag> datas = CCCollider.GetComponents<MakeupClearColliderTag>(Camera.main, pos);
-        foreach (MakeupClearColliderTag mcct in datas)
+        foreach (MakeupClearColliderTag colliderTag in datas)
         {
-            if (mcct.tag == tag)
+            if (colliderTag.tag == tag)
             {
-                return mcct;
+                return colliderTag;
             }
         }
         return null;
