@@ -30,12 +30,12 @@ public class MakeupAnimationData : ISceneAnimationData
         };
     }
 
-    bool back;
+    bool m_SwitchDisabled;
     // 获取下一个动作数据
     public CCAnimationData GetNextAnimData()
     {
         //默认返回站姿动画
-        if (back)
+        if (m_SwitchDisabled)
         {
             return m_StandbyData;
         }
@@ -59,7 +59,7 @@ public class MakeupAnimationData : ISceneAnimationData
     /// </summary>
     public void SetEnableSwitch(bool OnOff)
     {
-        back = !OnOff;
+        m_SwitchDisabled = !OnOff;
     }
 }
 
