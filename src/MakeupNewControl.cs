@@ -120,20 +120,20 @@ public class MakeupNewControl : TallenorMakeupControl
                         }
                         // Key such as "Cheek_3" for category Cheek, index 3. The same key feeds
                         // the achievement and the history.
-                        string str = m_CurrItemData.Category.ToString() + "_" + m_CurrItemData.m_Index.ToString();
+                        string lookKey = m_CurrItemData.Category.ToString() + "_" + m_CurrItemData.m_Index.ToString();
                         
                         int money  = 0;
                         // Coins are dispatched only when the achievement call reports a reward
                         // through money.
-                        if (GameCenterData.Instance.SetMakeUpAchievements(str, out money))
+                        if (GameCenterData.Instance.SetMakeUpAchievements(lookKey, out money))
                         {
                             goldUpdateSignal.Dispatch(money, false);
                         }
 
                         // The history holds each look once.
-                        if(!MakeupHistory.Contains(str))
+                        if(!MakeupHistory.Contains(lookKey))
                         {
-                            MakeupHistory.Add(str);
+                            MakeupHistory.Add(lookKey);
                         }
         }
 
