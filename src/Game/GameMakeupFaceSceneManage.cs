@@ -22,7 +22,7 @@ namespace Game
         /// Holds the last child renderer whose name contains "glasses"; it is hidden while making
         /// up and shown again in PlayEnd.
         /// </summary>
-        SkinnedMeshRenderer HideGO;
+        SkinnedMeshRenderer m_HiddenGlasses;
 
         [SerializeField]
         Vector3 m_CameraNearPos = new Vector3(-0.06f, 1.57f, 0.51f);
@@ -84,7 +84,7 @@ namespace Game
             {
                 if (renders[i].name.Contains("glasses"))
                 {
-                    HideGO = renders[i];
+                    m_HiddenGlasses = renders[i];
                     renders[i].gameObject.SetActive(false);
                 }
             }
@@ -156,11 +156,11 @@ namespace Game
         {
             base.PlayEnd();
             m_MainController.popManager.CloseAllModals();
-            // HideGO is null when no renderer name contains "glasses", so showing it again is
+            // m_HiddenGlasses is null when no renderer name contains "glasses", so showing it again is
             // skipped.
-            if (HideGO != null)
+            if (m_HiddenGlasses != null)
             {
-                HideGO.gameObject.SetActive(true);
+                m_HiddenGlasses.gameObject.SetActive(true);
             }
             m_MakeupControl.Clear();
             // The styling state is set as done only when makeup was actually applied; an untouched
@@ -217,9 +217,9 @@ namespace Game
                         // The step runs along the far-minus-near axis, scaled by pinch delta,
                         // frame time and 0.15, so a positive delta moves toward the near position.
                         v -= (m_CameraFarPos - m_CameraNearPos) * pPinchGesture.Delta * Time.deltaTime * 0.15f;
-                        v.x = CheckValue(v.x, m_CameraNearPos.x, m_CameraFarPos.x);
-                        v.y = CheckValue(v.y, m_CameraNearPos.y, m_CameraFarPos.y);
-                        v.z = CheckValue(v.z, m_CameraNearPos.z, m_CameraFarPos.z);
+                        v.x = ClampBetween(v.x, m_CameraNearPos.x, m_CameraFarPos.x);
+                        v.y = ClampBetween(v.y, m_CameraNearPos.y, m_CameraFarPos.y);
+                        v.z = ClampBetween(v.z, m_CameraNearPos.z, m_CameraFarPos.z);
                         // The clamped value comes from localPosition but is written to world
                         // position; the two agree only while the camera has no transformed parent.
                         Camera.main.transform.position = v;
@@ -231,21 +231,21 @@ namespace Game
         }
 
         /// <summary>
-        /// Clamps value between x and y in either order; with the defaults z stays in 0.51..0.81
+        /// Clamps value between a and b in either order; with the defaults z stays in 0.51..0.81
         /// and x and y stay fixed.
         /// </summary>
-        float CheckValue(float value, float x, float y)
+        float ClampBetween(float value, float a, float b)
         {
             float min, max;
-            if (x > y)
+            if (a > b)
             {
-                min = y;
-                max = x;
+                min = b;
+                max = a;
             }
             else
             {
-                min = x;
-                max = y;
+                min = a;
+                max = b;
             }
             value = Mathf.Clamp(value, min, max);
             return value;
@@ -339,9 +339,9 @@ namespace Game
                     case TallenorMakeupCategory.Eyeline:
                     case TallenorMakeupCategory.Eyeshadow:
                         {
-                            // close marks that the eyes were shut here, so the end of the drag
+                            // m_EyesClosed marks that the eyes were shut here, so the end of the drag
                             // opens them only once and only if this path closed them.
-                            close = true;
+                            m_EyesClosed = true;
                             m_CurRole.Animation.Play(FaceActionName.face_eyes_close);
                             m_CurRole.Animation.SetAutoSwithEnable(false);
                             break;
@@ -371,9 +371,9 @@ namespace Game
                     case TallenorMakeupCategory.Eyeline:
                     case TallenorMakeupCategory.Eyeshadow:
                         {
-                            if (close)
+                            if (m_EyesClosed)
                             {
-                                close = false;
+                                m_EyesClosed = false;
                                 m_CurRole.Animation.Play(FaceActionName.face_eyes_open);
                             }
                             m_CurRole.Animation.SetAutoSwithEnable(true);
@@ -463,7 +463,7 @@ namespace Game
 
         #region Clean
 
-        bool close = false;
+        bool m_EyesClosed = false;
 
         TallenorMakeupCategory category;
 
