@@ -206,10 +206,10 @@ public class GameMakeupFaceData : ITallenorMakeupData
             _item.m_Index = i;
             _item.Category = TallenorMakeupCategory.Cheek;
             string iconNormalPath = string.Format("Sprite/cheek/makeup_cheek_{0:D3}", i + 1);
-            string iconSelectePath = string.Format("Sprite/cheek/makeup_cheek_shua_{0:D3}", i + 1);
+            string iconSelectedPath = string.Format("Sprite/cheek/makeup_cheek_shua_{0:D3}", i + 1);
             // Index 0 holds the normal icon and index 1 the selected icon. Lipstick, eyebrow,
             // eyecolor and eyeline have only one icon path.
-            _item.m_IconPaths = new string[] { iconNormalPath, iconSelectePath };
+            _item.m_IconPaths = new string[] { iconNormalPath, iconSelectedPath };
             _item.m_TexturePath = string.Format("texture/cheek/cheek_{0:D3}", i + 1);
             cheeks.Add(_item);
         }
@@ -222,9 +222,9 @@ public class GameMakeupFaceData : ITallenorMakeupData
             _item.m_Index = i;
             _item.Category = TallenorMakeupCategory.Lipgloss;
 
-            string iconNoamlPath = string.Format("Sprite/lipgloss/makeup_lipgloss_{0:D3}", i + 1);
+            string iconNormalPath = string.Format("Sprite/lipgloss/makeup_lipgloss_{0:D3}", i + 1);
             string iconSelectedPath = string.Format("Sprite/lipgloss/makeup_lipgloss_shua_{0:D3}", i + 1);
-            _item.m_IconPaths = new string[] { iconNoamlPath, iconSelectedPath };
+            _item.m_IconPaths = new string[] { iconNormalPath, iconSelectedPath };
             _item.m_TexturePath = string.Format("texture/lipgloss/lipgloss_{0:D3}", i + 1);
             lipglosss.Add(_item);
         }
@@ -270,8 +270,7 @@ public class GameMakeupFaceData : ITallenorMakeupData
             string iconPath = string.Format("Sprite/eyebrow/facemorph_eyebrow_{0:D3}", i + 1);
             _item.m_IconPaths = new string[] { iconPath };
             // Lower-case "d3" pads numbers the same way as "D3", so 1 becomes 001.
-            string texturePath = string.Format("texture/eyebrow/eyebrow_{0:d3}", i + 1);
-            _item.m_TexturePath = texturePath;
+            _item.m_TexturePath = string.Format("texture/eyebrow/eyebrow_{0:d3}", i + 1);
             eyebrows.Add(_item);
         }
         this.m_ItemDatas.Add(TallenorMakeupCategory.Eyebrow, eyebrows);
@@ -286,8 +285,7 @@ public class GameMakeupFaceData : ITallenorMakeupData
             string iconPath = string.Format("Sprite/eyecolor/facemorph_eyecolor_{0:d3}", i + 1);
             _item.m_IconPaths = new string[] { iconPath };
             // Eyecolor textures sit in the texture/eye folder, not texture/eyecolor.
-            string texturePath = string.Format("texture/eye/eyecolor_{0:d3}", i + 1);
-            _item.m_TexturePath = texturePath;
+            _item.m_TexturePath = string.Format("texture/eye/eyecolor_{0:d3}", i + 1);
             eyecolors.Add(_item);
         }
         this.m_ItemDatas.Add(TallenorMakeupCategory.Eyecolor, eyecolors);
@@ -302,8 +300,7 @@ public class GameMakeupFaceData : ITallenorMakeupData
             string iconNormalPath = string.Format("Sprite/eyelash/eyelash_{0:d3}", i + 1);
             string iconSelectedPath = string.Format("Sprite/eyelash/eyelash_brush_{0:d3}", i + 1);
             _item.m_IconPaths = new string[] { iconNormalPath, iconSelectedPath };
-            string texturePath =string.Format("texture/eyelash/eyelash_{0:d3}", i + 1);
-            _item.m_TexturePath = texturePath;
+            _item.m_TexturePath = string.Format("texture/eyelash/eyelash_{0:d3}", i + 1);
             eyelashes.Add(_item);
         }
         this.m_ItemDatas.Add(TallenorMakeupCategory.Eyelash, eyelashes);
@@ -317,8 +314,7 @@ public class GameMakeupFaceData : ITallenorMakeupData
             _item.Category = TallenorMakeupCategory.Eyeline;
             string iconNormalPath = string.Format("Sprite/eyeline/makeup_eyeline_{0:d3}", i + 1);
             _item.m_IconPaths = new string[] { iconNormalPath};
-            string texturePath = string.Format("texture/eyeline/eyeline_{0:d3}", i + 1);
-            _item.m_TexturePath = texturePath;
+            _item.m_TexturePath = string.Format("texture/eyeline/eyeline_{0:d3}", i + 1);
             eyelines.Add(_item);
         }
         this.m_ItemDatas.Add(TallenorMakeupCategory.Eyeline, eyelines);
@@ -333,8 +329,7 @@ public class GameMakeupFaceData : ITallenorMakeupData
             string iconNormalPath = string.Format("Sprite/eyeshadow/makeup_eyeshadow_{0:d3}", i + 1);
             string iconSelectedPath = string.Format("Sprite/eyeshadow/makeup_eyeshadow_shua_{0:d3}", (i + 1));
             _item.m_IconPaths = new string[] { iconNormalPath, iconSelectedPath };
-            string texturePath = string.Format("texture/eyeshadow/eyeshadow_{0:d3}", i + 1);
-            _item.m_TexturePath = texturePath;
+            _item.m_TexturePath = string.Format("texture/eyeshadow/eyeshadow_{0:d3}", i + 1);
             eyeshadows.Add(_item);
         }
         // Items are already added in index order, so this sort leaves the order as it is.
