@@ -14,8 +14,7 @@ public class MakeupClearButton : ZenmeNia.TallenorScrollDragButton
     Game.GameMakeupFaceAndEyeSceneManage manager = null;
     public static MakeupClearButton CreateClearButton(Transform parent)
 	{
-		var item = TallenorLoad.InstantiateOrCreate<MakeupClearButton>("prefabs/makeup_item_clear",parent,TallenorLoad.TransStayOption.Non);
-		return item;
+		return TallenorLoad.InstantiateOrCreate<MakeupClearButton>("prefabs/makeup_item_clear",parent,TallenorLoad.TransStayOption.Non);
 	}
 
     public void SetData(TallenorMakeupCategory category)

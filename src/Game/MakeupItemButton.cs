@@ -60,12 +60,11 @@ namespace Game
 
         public static MakeupItemButton Create(string prefabsPath, UnityEngine.Transform parent)
         {
-            var item = TallenorLoad.Instantiate<MakeupItemButton>(
+            return TallenorLoad.Instantiate<MakeupItemButton>(
                 prefabsPath,
                 parent,
                 TallenorLoad.TransStayOption.Non
             );
-            return item;
         }
 
         public void InitInfo(TallenorMakeupItemData data)
@@ -284,7 +283,7 @@ namespace Game
             // The paint point is turned into screen space through the UI camera because the brush
             // is a UI element.
             Vector3 pos = TallenorMainController.UICamera.WorldToScreenPoint(m_PaintTrans.position);
-            makeupPaintSignal.Dispatch((Vector2)pos, m_ItemData.Category);
+            makeupPaintSignal.Dispatch(pos, m_ItemData.Category);
         }
 
         protected override void OnCCDragEnd(PointerEventData eventData)
