@@ -88,16 +88,16 @@ public class MakeupRoleData
     }
 
     // 记录画布上少数几种特效的妆效信息的数据
-    Dictionary<TallenorMakeupCategory, int> m_SavaData;
+    Dictionary<TallenorMakeupCategory, int> m_TextureIndices;
     /// <summary>
     /// Eyebrow and eyecolor start at index 0, so the default item of each counts as already saved.
     /// </summary>
     public MakeupRoleData()
     {
-        m_SavaData = new Dictionary<TallenorMakeupCategory, int>();
+        m_TextureIndices = new Dictionary<TallenorMakeupCategory, int>();
         // 眼珠和眉毛默认是有标志位的
-        m_SavaData.Add(TallenorMakeupCategory.Eyebrow, 0);
-        m_SavaData.Add(TallenorMakeupCategory.Eyecolor, 0);
+        m_TextureIndices.Add(TallenorMakeupCategory.Eyebrow, 0);
+        m_TextureIndices.Add(TallenorMakeupCategory.Eyecolor, 0);
     }
 
     // 保存妆效数据
@@ -110,13 +110,13 @@ public class MakeupRoleData
         {
             return;
         }
-        if (m_SavaData.ContainsKey(category))
+        if (m_TextureIndices.ContainsKey(category))
         {
-            m_SavaData[category] = textureIndex;
+            m_TextureIndices[category] = textureIndex;
         }
         else
         {
-            m_SavaData.Add(category, textureIndex);
+            m_TextureIndices.Add(category, textureIndex);
         }
     }
 
@@ -130,12 +130,12 @@ public class MakeupRoleData
             return false;
         }
 
-        if (!m_SavaData.ContainsKey(category))
+        if (!m_TextureIndices.ContainsKey(category))
         {
             return false;
         }
 
-        return m_SavaData[category] == textureIndex;
+        return m_TextureIndices[category] == textureIndex;
     }
 
     /// <summary>
@@ -160,11 +160,11 @@ public class MakeupRoleData
     /// </summary>
     public int GetTextureIndex(TallenorMakeupCategory category)
     {
-        if (!m_SavaData.ContainsKey(category))
+        if (!m_TextureIndices.ContainsKey(category))
         {
             return -1;
         }
-        return m_SavaData[category];
+        return m_TextureIndices[category];
     }
 }
 }
