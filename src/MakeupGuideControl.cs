@@ -132,7 +132,7 @@ public class MakeupGuideControl : GameView
 				}
 
 			
-				blink = StartCoroutine(Play());
+				blink = StartCoroutine(Blink());
 
 		}
 
@@ -141,7 +141,7 @@ public class MakeupGuideControl : GameView
 		/// Six toggles 0.35 s apart give about 2.1 s of blinking. The final SetActive(false) leaves
 		/// the marker hidden whatever state it started in.
 		/// </summary>
-		IEnumerator Play()
+		IEnumerator Blink()
 		{
 				int n = 0;
 				while(n < 6)
