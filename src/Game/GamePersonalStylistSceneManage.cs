@@ -61,7 +61,7 @@ namespace Game
         [SerializeField] private Animation m_CurtainAnim;
         private ParticleSystem m_CurtainEffect;
         private Dictionary<Behaviour, GamePersonalStylistSceneElementData> m_SceneElementDic;
-        private bool isAdded = false;
+        private bool m_IsStylistRewardTried = false;
 
         [Header("Element")]
         [SerializeField] private Vector3 m_RoleInitPos = new Vector3(2f, 0f, 0.5f);
@@ -205,7 +205,6 @@ namespace Game
             }
 
             m_CurrDressItemIds = collocatedItemIds;
-            TallenorDressItemHolder itemHolder = m_AssetConfigHolder.GetItemHolder(uiDressItem.ButtonKey);
 
             /// 复制 Icon 播放飞行动画
             Image flyIcon = TallenorLoad.Instantiate<Image>(uiDressItem.IconImage.gameObject, uiDressItem.IconImage.transform.parent);
@@ -262,15 +261,15 @@ namespace Game
                 }
 
                 var randomIndex = UnityEngine.Random.Range(0, roleItemHolders.Count);
-                TallenorDressItemHolder destinatsionItemHolder = roleItemHolders[randomIndex].LinkedDressItemHolder;
+                TallenorDressItemHolder companionItemHolder = roleItemHolders[randomIndex].LinkedDressItemHolder;
                 // A companion item that shares a cover layer with the picked item is skipped. The
                 // outfit can then hold fewer pieces than the set lists.
-                if (destinatsionItemHolder.IsCoverLayerConflicted(mainItemHolder))
+                if (companionItemHolder.IsCoverLayerConflicted(mainItemHolder))
                 {
                     return;
                 }
 
-                randomItemIds.Add(destinatsionItemHolder.id);
+                randomItemIds.Add(companionItemHolder.id);
             });
 
             return randomItemIds;
@@ -643,9 +642,9 @@ namespace Game
             gldControl.StateUnit.UpdateContestPlaceChanceState(GameGLDContestPlaceChanceType.UsingPersonalStylist, true);
 
             // The coin reward is tried at most once per visit, no matter how many looks are liked.
-            if (!isAdded)
+            if (!m_IsStylistRewardTried)
             {
-                isAdded = true;
+                m_IsStylistRewardTried = true;
                 int gold;
 
                 /// 加上个人造型师奖励的金币
@@ -654,14 +653,13 @@ namespace Game
             }
 
             Transform effectParent = m_CurRole.Body.GetBone(TallenorRoleBoneID.Root);
-            GameObject effect = TallenorLoad.Instantiate("effect/effect_personal_dress_like", effectParent);
+            GameObject effect = TallenorLoad.Instantiate(GamePersonalStylistConfigData.Effect_LikeDress, effectParent);
             effect.transform.SetSelfAndChildLayer(9);
             TallenorAudio.PlaySound(TallenorAudioID.Button_Click_07);
             
             PlayElementAnim(m_Stylist, GamePersonalStylistElementAnimID.Stylist_Praise);
             yield return PlayElementAnimCoroutine(m_CurRole, GamePersonalStylistElementAnimID.Tallenor_Like);
-            GamePersonalStylistElementAnimID animId = GamePersonalStylistElementAnimID.Tallenor_ShowClothes;
-            PlayElementAnim(m_CurRole, animId);
+            PlayElementAnim(m_CurRole, GamePersonalStylistElementAnimID.Tallenor_ShowClothes);
 
             yield return TryToShowInSceneInterstitial();
             uiShowDressPanelSignal.Dispatch(true);
@@ -939,8 +937,8 @@ namespace Game
             // together. The scene music is restarted afterwards.
             if ((m_DressupTimes % 3) == 0)
             {
-                ApplicationLocation localtion = ApplicationLocation.NameToEvent("inScene");
-                yield return TallenorMainController.AdsControl.showInterstitial(localtion, null);
+                ApplicationLocation location = ApplicationLocation.NameToEvent("inScene");
+                yield return TallenorMainController.AdsControl.showInterstitial(location, null);
 
                 TallenorAudio.PlayBgMusic(TallenorAudioID.outfit_of_the_day_activites_music);
             }
