@@ -89,7 +89,6 @@ namespace Game
 
 			//Prop
 			m_PropConfigData = new GamePersonalStylistPropConfigData();
-			GameGlobalData cGlobalData = TallenorRoot.GetInstance<GameGlobalData>();
 
 			// Prop elements come from the prop config and share this dictionary, so GetElementData
 			// serves props and scene elements alike; a null from GetPropData would make the Add
