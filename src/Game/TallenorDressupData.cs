@@ -174,18 +174,18 @@ namespace Game
         /// <returns></returns>
         virtual protected GridInfo GetGridInfo(string categoryID)
         {
-            var web = new GridInfo();
+            var gridInfo = new GridInfo();
             switch (categoryID)
             {
                 default:
-                    web.padding = new RectOffset(0, 0, 20, 20);
-                    web.cellSize = new Vector2(140, 140);
+                    gridInfo.padding = new RectOffset(0, 0, 20, 20);
+                    gridInfo.cellSize = new Vector2(140, 140);
                     // The negative horizontal spacing makes neighbouring 140-wide cells overlap by
                     // 10 units, so one row step is 130.
-                    web.spacing = new Vector2(-10, 30);
+                    gridInfo.spacing = new Vector2(-10, 30);
                     break;
             }
-            return web;
+            return gridInfo;
         }
     }
 }

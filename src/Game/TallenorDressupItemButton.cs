@@ -186,7 +186,7 @@ namespace Game
                 PlayEffect(m_DressItemData.id);
                 // Must run after adding the item, since a new piece can hide the current profile
                 // prop.
-                ProcessConfilctWithPersonalProp();
+                ProcessConflictWithPersonalProp();
                 UpdateStylingItemContestPlaceChanceState(m_DressItemData.lockType);
                 CancelNewFlag();
             }
@@ -258,15 +258,15 @@ namespace Game
         /// <summary>
         /// 查看表情解锁状态，如果表情处于锁定状态，则取消
         /// </summary>
-        private void ProcessConfilctWithPersonalProp()
+        private void ProcessConflictWithPersonalProp()
         {
-            var roInfo = gldControl.RoleProfileUnit.CurrPropData;
-            if (roInfo == null || string.IsNullOrEmpty(roInfo.PropId) || string.IsNullOrEmpty(roInfo.PropItemId)) { return; }
-            var di = assetControl.ConfigHolder.GetItemHolder(roInfo.PropItemId);
-            if (di == null) { return; }
+            var propData = gldControl.RoleProfileUnit.CurrPropData;
+            if (propData == null || string.IsNullOrEmpty(propData.PropId) || string.IsNullOrEmpty(propData.PropItemId)) { return; }
+            var propItemHolder = assetControl.ConfigHolder.GetItemHolder(propData.PropItemId);
+            if (propItemHolder == null) { return; }
             // The active prop is dropped when the new item shares its cover layer, so the two
             // never show together.
-            if (m_DressItemData.LinkedDressItemHolder.IsCoverLayerConflicted(di))
+            if (m_DressItemData.LinkedDressItemHolder.IsCoverLayerConflicted(propItemHolder))
             {
                 gldControl.RoleProfileUnit.CurrPropData = null;
             }
