@@ -326,20 +326,20 @@ namespace Game
 			{
 				for (int i = 0; i < itemCategoryIds.Length; i++)
 				{
-					string categroyId = itemCategoryIds[i];
+					string categoryId = itemCategoryIds[i];
 
-					List<TallenorRoleDressItemHolder> itemHolders = sceneHolder.GetItemHolders(categroyId);
+					List<TallenorRoleDressItemHolder> itemHolders = sceneHolder.GetItemHolders(categoryId);
 
 					if (itemHolders == null || itemHolders.Count <= 0)
 						continue;
 					
-					if (categoryItemHolders.ContainsKey(categroyId))
+					if (categoryItemHolders.ContainsKey(categoryId))
 					{
-						categoryItemHolders[categroyId].AddRange(itemHolders);
+						categoryItemHolders[categoryId].AddRange(itemHolders);
 					}
 					else
 					{
-						categoryItemHolders.Add(categroyId, new List<TallenorRoleDressItemHolder>(itemHolders));
+						categoryItemHolders.Add(categoryId, new List<TallenorRoleDressItemHolder>(itemHolders));
 					}
 				}
 			});
