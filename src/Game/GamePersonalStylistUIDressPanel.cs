@@ -212,7 +212,7 @@ namespace Game
 		{
 			// If there are fewer items than itemDisplayCount, the upper bound falls below 0 and
 			// the result is clamped there.
-			firstItemIndex = Mathf.Clamp(firstItemIndex, 0.0f, (float)(m_Items.Length - itemDisplayCount));
+			firstItemIndex = Mathf.Clamp(firstItemIndex, 0.0f, m_Items.Length - itemDisplayCount);
 
 			// Blocks button clicks and scroll-driven updates while the tween runs, because the
 			// tween itself moves the grid and would fire OnPanelScrolled.
@@ -305,7 +305,7 @@ namespace Game
 			int totalMoveRange = m_Items.Length - itemDisplayCount;
 			// pos.y is 1 at the top, so it maps to index 0, and 0 at the bottom maps to the last
 			// page.
-			float firstItemIndex = Mathf.Clamp(totalMoveRange * (1.0f - pos.y), 0.0f, (float)totalMoveRange);
+			float firstItemIndex = Mathf.Clamp(totalMoveRange * (1.0f - pos.y), 0.0f, totalMoveRange);
 			if (TallenorMath.Approximately(firstItemIndex, m_FirstItemIndex, 0.0001f))
 			{
 				return;
