@@ -173,8 +173,8 @@ namespace Game
             // button.
             btnNext.GetComponent<TallenorUITweenScaleButton>().PlayTweenScale();
 
-            var guild = CCGuideManager.Create(btnNext.transform.parent);
-            guild.ShowHandClick(btnNext.transform.position);
+            var guideManager = CCGuideManager.Create(btnNext.transform.parent);
+            guideManager.ShowHandClick(btnNext.transform.position);
 
             switch(globalRecordModel.CurGPType)
             {
@@ -244,10 +244,10 @@ namespace Game
     {
       // The big heart is created at runtime under the content panel and destroyed once it reaches
       // its progress slot.
-      var ps = TallenorLoad.InstantiateOrCreate<Image>(string.Empty, m_ContentPanel.transform, ZenmeNia.TallenorLoad.TransStayOption.Non);
-      ps.sprite = isWin ? m_SpriteBigHeatFull : m_SpriteBigHeatEmpty;
-		  ps.SetNativeSize();
-      ps.transform.localPosition = isLeft ? m_Left.localPosition : m_Right.localPosition;
+      var heart = TallenorLoad.InstantiateOrCreate<Image>(string.Empty, m_ContentPanel.transform, ZenmeNia.TallenorLoad.TransStayOption.Non);
+      heart.sprite = isWin ? m_SpriteBigHeatFull : m_SpriteBigHeatEmpty;
+		  heart.SetNativeSize();
+      heart.transform.localPosition = isLeft ? m_Left.localPosition : m_Right.localPosition;
 
       // Convert the slot's world position into the content panel's local space, so moveLocal
       // targets it correctly.
@@ -257,7 +257,7 @@ namespace Game
       {
         var parent = isLeft ? m_Left.transform : m_Right.transform;
         TallenorAudio.PlayOnTarget(gameObject, TallenorAudioID.Contest_Cheering, false);
-        parent.GetComponentsInChildren<ParticleSystem>().ForEach(ps1=>ps1.Play());
+        parent.GetComponentsInChildren<ParticleSystem>().ForEach(particle=>particle.Play());
       }
       else
       {
@@ -267,16 +267,16 @@ namespace Game
       float time = 0.5f;
       // The heart pops from zero to twice its size, then shrinks to half size while it flies, over
       // about 1 second in total.
-      ps.transform.localScale = Vector3.zero;
-      LeanTween.scale(ps.gameObject, Vector3.one * 2, time).setEase(LeanTweenType.easeOutBack);
+      heart.transform.localScale = Vector3.zero;
+      LeanTween.scale(heart.gameObject, Vector3.one * 2, time).setEase(LeanTweenType.easeOutBack);
       yield return new WaitForSeconds(time);
 
       time = 0.5f;
-      LeanTween.moveLocal(ps.gameObject, toPos, time);
-      LeanTween.scale(ps.gameObject, Vector3.one * 0.5f, time);
+      LeanTween.moveLocal(heart.gameObject, toPos, time);
+      LeanTween.scale(heart.gameObject, Vector3.one * 0.5f, time);
       yield return new WaitForSeconds(time);
 
-      Object.Destroy(ps.gameObject);
+      Object.Destroy(heart.gameObject);
       m_ProgressImages[index].sprite = isWin ? m_SpriteHeartFull : m_SpriteHeartEmpty;
     }
 
@@ -352,14 +352,14 @@ namespace Game
       m_LeftImage.transform.RemoveAllChildren();
       contestData.CreateStickers(m_LeftImage.transform, null);
       // Each photo gets a random filter, picked separately for each side.
-      var guild = contestData.FilterDataDic[contestData.getRandomFilterType()];
-      m_LeftImage.material = guild.GenerateFilterMaterial();
+      var filterData = contestData.FilterDataDic[contestData.getRandomFilterType()];
+      m_LeftImage.material = filterData.GenerateFilterMaterial();
       m_LeftImage.SetMaterialDirty();
 
       m_RightImage.transform.RemoveAllChildren();
       contestData.CreateStickers(m_RightImage.transform, null);
-      guild = contestData.FilterDataDic[contestData.getRandomFilterType()];
-      m_RightImage.material = guild.GenerateFilterMaterial();
+      filterData = contestData.FilterDataDic[contestData.getRandomFilterType()];
+      m_RightImage.material = filterData.GenerateFilterMaterial();
       m_RightImage.SetMaterialDirty();
 
       m_Left.gameObject.SetActive(true);
