@@ -35,7 +35,7 @@ namespace Game
 
         List<ContestStageID> stageIDList = new List<ContestStageID>();
         ContestStageID[] stageIDs;
-        private int MAX_PHOTO_COUNT = 10;
+        private int m_PhotoCount = 10;
 
         ContestPhotoFactoryType m_type;
         string m_PoseName;
@@ -82,28 +82,28 @@ namespace Game
             }
 
             stageIDList.Clear();
-            int minCount = 0;
+            int newPhotoCount = 0;
             if (type == ContestPhotoFactoryType.MainRole)
             {
-                minCount = count;
+                newPhotoCount = count;
             }
             else
             {
-                minCount = count - contestData.votePhotoTextureList.Count;
+                newPhotoCount = count - contestData.votePhotoTextureList.Count;
             }
 
-            if (minCount > 0)
+            if (newPhotoCount > 0)
             {
                 if (type == ContestPhotoFactoryType.MainRole)
                 {
-                    for (int i = 0; i < minCount; i++)
+                    for (int i = 0; i < newPhotoCount; i++)
                     {
                         stageIDList.Add(contestData.currentSelectStageInfo.stageID);
                     }
                 }
                 else
                 {
-                    for (int i = 0; i < minCount; i++)
+                    for (int i = 0; i < newPhotoCount; i++)
                     {
                         if (i < stageIDs.Length)
                             stageIDList.Add(stageIDs[i]);
@@ -143,7 +143,7 @@ namespace Game
                 m_CurRole.transform.SetSelfAndChildLayer(RoleParent.gameObject.layer);
 
                 // Sets the progress denominator to the number of shots actually queued.
-                MAX_PHOTO_COUNT = stageIDList.Count;
+                m_PhotoCount = stageIDList.Count;
                 StartCoroutine(OnTakePhoto(type));
             }
             else
@@ -167,8 +167,8 @@ namespace Game
             {
                 var id = stageIDList.GetRandomItem();
                 stageIDList.Remove(id);
-                ContestAnimationData m_AnimationData = ((ContestAnimationData)m_CurRole.Animation.SceneAnimData);
-                CCAnimationData animationData = m_AnimationData.GetNPCRandomAnimData();
+                ContestAnimationData sceneAnimData = (ContestAnimationData)m_CurRole.Animation.SceneAnimData;
+                CCAnimationData animationData = sceneAnimData.GetNPCRandomAnimData();
 
                 if (type == ContestPhotoFactoryType.Random)
                 {
@@ -178,7 +178,7 @@ namespace Game
                 }
                 else if (type == ContestPhotoFactoryType.MainRole)
                 {
-                    animationData = m_AnimationData.GetNPCAnimDataByName(m_PoseName);
+                    animationData = sceneAnimData.GetNPCAnimDataByName(m_PoseName);
                 }
 
                 m_CurRole.Animation.Play(animationData);
@@ -213,9 +213,9 @@ namespace Game
                     }
                     else
                     {
-                        if (m_AnimationData.GetPhoneIndex(animationData) != -1)
+                        if (sceneAnimData.GetPhoneIndex(animationData) != -1)
                         {
-                            int phoneindex = m_AnimationData.GetPhoneIndex(animationData);
+                            int phoneindex = sceneAnimData.GetPhoneIndex(animationData);
                             Vector3[] posinfos = contestData.getCameraPosRotationByPhoneIndex(phoneindex);
                             CameraPhoto.transform.localPosition = posinfos[0];
                             CameraPhoto.transform.localEulerAngles = posinfos[1];
@@ -262,7 +262,7 @@ namespace Game
                 progress++;
 
                 // For example, the 3rd of 6 shots reports 0.5.
-                float val = (float)progress / (float)MAX_PHOTO_COUNT;
+                float val = (float)progress / m_PhotoCount;
 
                 contestData.signalCreateFactoryPhotoProgress.Dispatch(val);
             }
@@ -282,16 +282,16 @@ namespace Game
         {
             if (curVal == -1)
                 curVal = UnityEngine.Random.Range(0.1f, 0.95f);
-            GameObject curPos = null;
+            GameObject aimBone = null;
             if (m_type == ContestPhotoFactoryType.Random)
-                curPos = m_CurRole.Body.GetBone(TallenorRoleBoneID.Body).gameObject;
+                aimBone = m_CurRole.Body.GetBone(TallenorRoleBoneID.Body).gameObject;
             else
-                curPos = m_CurRole.Animation.animator.gameObject.transform.Find("Bip001/Bip001 Pelvis/Bip001 Spine").gameObject;
+                aimBone = m_CurRole.Animation.animator.gameObject.transform.Find("Bip001/Bip001 Pelvis/Bip001 Spine").gameObject;
             CameraPhoto.transform.localEulerAngles = new Vector3(11.56f, 180, 0f);
-            Vector3 starPos = CameraPhoto.transform.position;
-            Vector3 leng = curPos.transform.position - starPos;
-            leng.y += 0.25f;
-            Quaternion q = Quaternion.LookRotation(leng);
+            Vector3 cameraPos = CameraPhoto.transform.position;
+            Vector3 lookDir = aimBone.transform.position - cameraPos;
+            lookDir.y += 0.25f;
+            Quaternion q = Quaternion.LookRotation(lookDir);
             // Keeps 99% of the fixed tilt and turns only 1% toward the body, a slight aim.
             Quaternion qq = Quaternion.Lerp(q, CameraPhoto.transform.rotation, 0.99f);
             CameraPhoto.transform.rotation = qq;
