@@ -345,7 +345,7 @@ namespace Game
         /// Counts coin and fan arrivals together; ShowRank starts once both batches of count items
         /// have arrived.
         /// </summary>
-        int index = 0;
+        int m_ArrivedCount = 0;
 
         IEnumerator showGoldFans()
         {
@@ -370,9 +370,9 @@ namespace Game
                     goldSignal.Dispatch(value, false);
                     goldControl.PlayGoldArrive();
 
-                    index ++;
+                    m_ArrivedCount ++;
 
-                    if(index >= count * 2)
+                    if(m_ArrivedCount >= count * 2)
                     {
                         StartCoroutine(ShowRank());
                     }
@@ -382,9 +382,9 @@ namespace Game
             fansAddSignal.Dispatch(count, m_ResultData.FansNum, (value) => {
                 rankControl.PlayArrive();
 
-                index ++;
+                m_ArrivedCount ++;
 
-                if(index >= count * 2)
+                if(m_ArrivedCount >= count * 2)
                 {
                     StartCoroutine(ShowRank());
                 }
@@ -428,14 +428,14 @@ namespace Game
         /// </summary>
         List<int> getRankList(List<int> scores)
         {
-            var scores2 = new List<int>(scores);
-            scores2.Sort();
-            scores2.Reverse();
+            var sortedScores = new List<int>(scores);
+            sortedScores.Sort();
+            sortedScores.Reverse();
 
             var ranks = new List<int>();
-            for(int i = 0; i < scores2.Count; ++i)
+            for(int i = 0; i < sortedScores.Count; ++i)
             {
-                int rank = scores2.IndexOf(scores[i]);
+                int rank = sortedScores.IndexOf(scores[i]);
                 ranks.Add(rank);
             }
 
