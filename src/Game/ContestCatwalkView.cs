@@ -120,11 +120,11 @@ namespace Game
         {
             StartCoroutine(MoveCamera());
 
-            float toalTime = 2.0f;
+            float totalTime = 2.0f;
             float proMoveTime = 0.5f;
             // The progress bar slides in during the last proMoveTime of the 2s camera move, so the
             // timer starts exactly when both end.
-            yield return new WaitForSeconds(toalTime - proMoveTime);
+            yield return new WaitForSeconds(totalTime - proMoveTime);
 
             GameObject ProgressParent = CatwalkProgressImage.transform.parent.gameObject;
             ProgressParent.SetActive(true);
@@ -240,12 +240,12 @@ namespace Game
                 }
 
                 GameObject go = TallenorLoad.InstantiateOrCreate("UIPrefabs/ContestCatwalkItem", CatwalkParent.transform, TallenorLoad.TransStayOption.Non);
-                bool isPostive = Random.value > shootData.BadRatio;
+                bool isPositive = Random.value > shootData.BadRatio;
                 bool isFirst = m_CatwalkItemCount < 2;
                 // During the first guide the first two prompts are always positive, and each is
                 // followed by an extra 0.5s wait.
-                isPostive = InFirstGuide && isFirst ? true : isPostive;
-                go.GetComponent<ContestCatwalkItemView>().SetData(contestData.getCatwalkRandomPostion(false), isPostive, m_GoldTarget, false, isFirst);
+                isPositive = InFirstGuide && isFirst ? true : isPositive;
+                go.GetComponent<ContestCatwalkItemView>().SetData(contestData.getCatwalkRandomPostion(false), isPositive, m_GoldTarget, false, isFirst);
                 yield return new WaitForSeconds(shootData.IntervalTime + 1.2f);
                 if (InFirstGuide && isFirst)
                 {
@@ -280,8 +280,8 @@ namespace Game
             // Hit rate over all catwalk effects; e.g. 10 effects with 3 misses gives 0.7, which
             // passes the 0.6 bar. With no effects totalCount is 0 and the float division yields
             // NaN, which fails the comparison.
-            float bonus = (float)(totalCount - missCount) / (float)totalCount;
-            if (bonus > 0.6f)
+            float hitRate = (float)(totalCount - missCount) / totalCount;
+            if (hitRate > 0.6f)
             {
                 gldControl.StateUnit.UpdateContestPlaceChanceState(GameGLDContestPlaceChanceType.WinMiniGame, true);
             }
@@ -382,8 +382,8 @@ namespace Game
             {
                 for( int i = 0; i < m_BigPhotos.Length; i++ )
                 {
-                    TallenorUISelectableButton selcet = m_BigPhotos[i].GetComponent<TallenorUISelectableButton>();
-                    selcet.IsSelected = index == i;
+                    TallenorUISelectableButton selectButton = m_BigPhotos[i].GetComponent<TallenorUISelectableButton>();
+                    selectButton.IsSelected = index == i;
                 }
 
                 // Slot 0 of playerPhotoDict holds the chosen shot; the three shots sit at keys 1
