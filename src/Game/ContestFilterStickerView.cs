@@ -300,8 +300,8 @@ namespace Game
         void AddStickerHandler(int index, Vector3 worldPos)
         {
             Vector3 pos = contestData.getRandomStickerPostion();
-            bool isOut = !worldPos.Equals(Vector3.zero);
-            if (isOut)
+            bool isDropped = !worldPos.Equals(Vector3.zero);
+            if (isDropped)
             {
                 pos = m_ContentImage.transform.parent.InverseTransformPoint(worldPos);
 
