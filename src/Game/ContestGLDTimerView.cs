@@ -63,24 +63,24 @@ namespace Game
         /// </summary>
         void Update()
         {
-            Launch();
+            RefreshTime();
         }
 
-        private void Launch()
+        private void RefreshTime()
         {
             ITallenorTimerData _timerData = gldControll.TimerUnit.GetTimerData(m_TimeID);
 
             if (_timerData != null && _timerData.IsTargetReached == false)
             {
                 // Whole hours count the days too, e.g. 1 day 2 h shows as 26h.
-                TimeSpan _timer = (_timerData.TargetTime - System.DateTime.Now);
-                if ((int)_timer.TotalHours > 0)
+                TimeSpan timeLeft = (_timerData.TargetTime - System.DateTime.Now);
+                if ((int)timeLeft.TotalHours > 0)
                 {
-                    m_TxtTime.text = string.Format("{0}h {1}min", (int)_timer.TotalHours, _timer.Minutes);
+                    m_TxtTime.text = string.Format("{0}h {1}min", (int)timeLeft.TotalHours, timeLeft.Minutes);
                 }
                 else
                 {
-                    m_TxtTime.text = string.Format("{0}m {1}sec", _timer.Minutes, _timer.Seconds);
+                    m_TxtTime.text = string.Format("{0}m {1}sec", timeLeft.Minutes, timeLeft.Seconds);
                 }
 
                 if (m_isRotating == false)
