@@ -416,32 +416,32 @@ namespace Game
 		/// </summary>
 		private void AddFlurrySelected(ContestStageType type){
 			ContestStageInfo info = null;
-			string isAvailable = string.Empty;
+			string lockStatus = string.Empty;
 			ITallenorTimerData tallenorTimerData = null;
 			if (type == ContestStageType.OOTD) {
 				info = contestData.getStageInfoByID (ContestStageID.OOTD);
-				isAvailable = "available";
+				lockStatus = "available";
 			} else if (type == ContestStageType.Normal) {
 				info = contestData.getStageInfoByID (contestData.contestSaveData.normalStageID);
 				tallenorTimerData = GLDControl.TimerUnit.GetTimerData (GameGLDTimerID.ContestStageNormal);
-				isAvailable = (tallenorTimerData.IsTargetReached) ? "available" : "time_locked";
+				lockStatus = (tallenorTimerData.IsTargetReached) ? "available" : "time_locked";
 
 			} else if (type == ContestStageType.VIP) {
 				info = contestData.getStageInfoByID (contestData.contestSaveData.vipStageID);
 				tallenorTimerData = GLDControl.TimerUnit.GetTimerData (GameGLDTimerID.ContestStageVIP);
 				if(!tallenorTimerData.IsTargetReached){
-					isAvailable = "time_locked";
+					lockStatus = "time_locked";
 				}else{
 					tallenorTimerData = GLDControl.TimerUnit.GetTimerData(GameGLDTimerID.ContestStageVIPResult);
 					if(!tallenorTimerData.IsTargetReached){
-						isAvailable = "disabled";
+						lockStatus = "disabled";
 					}else{
-						isAvailable = "available";
+						lockStatus = "available";
 					}
 				}
 			}
 			if (info != null) {
-				TallenorFlurry.LogEvent ("Contest_Event_Selected", "Event", info.titleName + "_" + isAvailable );
+				TallenorFlurry.LogEvent ("Contest_Event_Selected", "Event", info.titleName + "_" + lockStatus );
 			}
 		}
 	}
