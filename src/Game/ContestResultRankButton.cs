@@ -96,10 +96,10 @@ namespace Game
                     isPlaying = false;
                 });
 
-            var paricleSys = m_AvatarImage.GetComponentInChildren<ParticleSystem>();
+            var particles = m_AvatarImage.GetComponentInChildren<ParticleSystem>();
             // The particle effect is optional and not restarted if it is already playing.
-            if (paricleSys != null && !paricleSys.isPlaying)
-                paricleSys.Play();
+            if (particles != null && !particles.isPlaying)
+                particles.Play();
         }
 
         #endregion
