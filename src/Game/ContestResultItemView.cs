@@ -192,7 +192,7 @@ namespace Game
             yield return new WaitForEndOfFrame();
             // Progress maps the score onto RESULT_RANGS[0]..[3]; e.g. ranges 0..1000 and score 500
             // give 0.5. It can fall outside 0..1 if the score lies outside that span.
-            float progress = (float)(m_Score - contestData.RESULT_RANGS[0]) / (float)(contestData.RESULT_RANGS[3] - contestData.RESULT_RANGS[0]);
+            float progress = (float)(m_Score - contestData.RESULT_RANGS[0]) / (contestData.RESULT_RANGS[3] - contestData.RESULT_RANGS[0]);
 
             if(time == 0)
             {

@@ -230,8 +230,7 @@ namespace Game
 				contestData.isShowedRateUS = true;
 				// The cast requires the injected service to be the concrete RateUsService.
 				RateUsService rateUsService = (RateUsService)this.rateUsService;
-				bool toShows = !rateUsService.NeverShow;
-				if(toShows)
+				if(!rateUsService.NeverShow)
 				{
 					TallenorMainController.ShowPopup("Panel_RateUSPop", IModalMaskType.NonMasked);
 					return;
