@@ -27,7 +27,7 @@ namespace Game
         UnityEngine.Vector3 m_targetPos;
         UnityEngine.Vector3 m_GoldTargetPos;
 
-        UnityEngine.GameObject m_Icon;
+        UnityEngine.GameObject m_GoldIcon;
         ContestCatwalkEffectType effectType;
 
         [UnityEngine.SerializeField]
@@ -118,13 +118,13 @@ namespace Game
             StartCoroutine(OnShow());
         }
 
-        public void SetData(UnityEngine.Vector3 targetPos, bool isPositive, UnityEngine.GameObject pIcon, bool isPhoto, bool isFirst)
+        public void SetData(UnityEngine.Vector3 targetPos, bool isPositive, UnityEngine.GameObject goldIcon, bool isPhoto, bool isFirst)
         {
             m_targetPos = targetPos;
             m_isPositive = isPositive;
 
-            m_Icon = pIcon;
-            m_GoldTargetPos = m_Icon.transform.position;
+            m_GoldIcon = goldIcon;
+            m_GoldTargetPos = m_GoldIcon.transform.position;
             m_isPhoto = isPhoto;
             m_isFirst = isFirst;
 
@@ -272,7 +272,7 @@ namespace Game
                 int coinNum = gldControl.MiniGameUnit.GetRewardCoinNumForTapGoodButton();
                 gldControl.RoleProfileUnit.IncreaseMainRoleCurrency(coinNum, true, "Contest_Minigame");
                 goldSignal.Dispatch(coinNum, false);
-                m_Icon.transform.parent.GetComponentInParent<GameGoldPlayControl>().PlayGoldArrive();
+                m_GoldIcon.transform.parent.GetComponentInParent<GameGoldPlayControl>().PlayGoldArrive();
 
                 yield return new UnityEngine.WaitForSeconds(1.2f - moveTime);
             }
@@ -281,7 +281,7 @@ namespace Game
                 yield return new UnityEngine.WaitForSeconds(1.2f);
             }
 
-			m_Icon = null;
+			m_GoldIcon = null;
 			UnityEngine.Object.Destroy(this.gameObject);
         }
 
