@@ -58,7 +58,7 @@ namespace Game
 		{
 			base.Start ();
 			
-			// A VIP result is still pending from an earlier session. The scene reports init as not
+			// A VIP result is still pending from an earlier run. The scene reports init as not
 			// finished and regenerates 2 random factory photos. OnCreatePhotoHandler dispatches
 			// the finished signal once progress reaches 1.
 			if(contestData.contestSaveData.isNeedResult)
