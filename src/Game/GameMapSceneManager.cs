@@ -513,7 +513,7 @@ namespace Game
 
             base.OnPopupClose(key);
 
-            if (key == "DailyBonus")
+            if (key == GameMapConfigData.PopupKey_DailyBonus)
             {
                 PlayGuide();
             }

@@ -175,7 +175,7 @@ namespace Game
                 return;
             }
 
-            m_PopupKey = "popup_key_styling_multi_scene";
+            m_PopupKey = GameMapConfigData.PopupKey_StylingMultiScene;
 
             if (m_ButtonParent == null)
             {
