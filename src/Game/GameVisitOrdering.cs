@@ -15,7 +15,7 @@ namespace Game
     public class GameMapUIStylingMultiSceneButton : TallenorUINormalButton
     {
         GameMapStylingMultiSceneItemConfigData m_ConfigData = null;
-        Coroutine temp;
+        Coroutine m_DispatchCoroutine;
 
         [Inject]
         public GameMapUIStylingMultiSceneButtonClickSignal uiStylingMultiSceneButtonClickSignal { get; set; }
@@ -43,15 +43,15 @@ namespace Game
 
         protected override void OnClick()
         {
-            // Once the coroutine is stored in temp it is never cleared, so only the first tap
+            // Once stored in m_DispatchCoroutine the coroutine is never cleared, so only the first tap
             // dispatches; later taps on this button do nothing.
-            if (temp == null)
+            if (m_DispatchCoroutine == null)
             {
-                temp = StartCoroutine(DalayDispatch());
+                m_DispatchCoroutine = StartCoroutine(DelayDispatch());
             }
         }
 
-        IEnumerator DalayDispatch()
+        IEnumerator DelayDispatch()
         {
             TallenorLoad.Instantiate("contest_entereffect", this.transform, TallenorLoad.TransStayOption.Non);
             TallenorAudio.PlaySound(TallenorAudioID.Open_Fans, false);
