@@ -97,7 +97,7 @@ namespace Game
             }
             if (heartCount >= 2)
             {
-                ShowBreacheEffect();
+                ShowBreatheEffect();
             }
         }
         #endregion
@@ -115,7 +115,7 @@ namespace Game
             OnStylingSceneStateBonusFlyEnd(totalBonusData.First);
         }
 
-        private void ShowBreacheEffect()
+        private void ShowBreatheEffect()
         {
             m_BreatheEffect.enabled = true;
         }

@@ -386,7 +386,7 @@ namespace Game
                     m_Status = SceneStatus.Idle;
                     sceneIdleSignal.Dispatch(true);
 
-                    PlayGuideContset();
+                    PlayGuideContest();
                 }));
             });
         }
@@ -499,7 +499,7 @@ namespace Game
             {
                 m_InGuide = false;
                 if (!PlayGuideDressupCharacter())
-                    if (!PlayGuideContset())
+                    if (!PlayGuideContest())
                         PlayGuideStylist();
             }
         }
@@ -573,7 +573,7 @@ namespace Game
             return true;
         }
 
-        bool PlayGuideContset()
+        bool PlayGuideContest()
         {
             if (false == GuideData.GetGuideEnable("guide_map_contest"))
             {
