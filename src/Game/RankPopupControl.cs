@@ -18,7 +18,7 @@ public class RankPopupControl : TallenorGenericPopupBase
 
 	[SerializeField]
 	GameObject startPos;
-	Vector3 startPostion;
+	Vector3 startLocalPosition;
 	[SerializeField]
 	Transform grid;
 
@@ -34,7 +34,7 @@ public class RankPopupControl : TallenorGenericPopupBase
 	[SerializeField]
 	TallenorUINormalButton m_MaskButton;
 
-	bool needShowEffect;
+	bool rankWentUp;
 
 	bool rankIsChange;
 	int curRank;
@@ -79,7 +79,7 @@ public class RankPopupControl : TallenorGenericPopupBase
 	protected override void Init()
 	{
 		base.Init();
-		startPostion = m_ScaleParent.transform.localPosition;
+		startLocalPosition = m_ScaleParent.transform.localPosition;
 		showItemPanelSize = mRankScroll.GetComponent<RectTransform>().GetSize();
 		mContent=mRankScroll.content.gameObject;
 		mScrollContentSize = mContent.GetComponent<RectTransform>().GetSize();
@@ -96,7 +96,7 @@ public class RankPopupControl : TallenorGenericPopupBase
 		
 		if (gldControl.RoleProfileUnit.ShouldShowRanking)
 		{
-			needShowEffect = gldControl.RoleProfileUnit.MainRoleProfile.RankingChange > 0;
+			rankWentUp = gldControl.RoleProfileUnit.MainRoleProfile.RankingChange > 0;
 			rankIsChange = true;
 			curRank = gldControl.RoleProfileUnit.MainRoleProfile.Ranking;
 			// RankingChange is old minus new rank, so a positive change means moving up; e.g. rank
@@ -105,7 +105,7 @@ public class RankPopupControl : TallenorGenericPopupBase
 			// Cleared here so the rank animation plays only once per change.
 			gldControl.RoleProfileUnit.ShouldShowRanking = false;
 
-			string tag = needShowEffect ? "Up" : "Down";
+			string tag = rankWentUp ? "Up" : "Down";
 			Dictionary<string, object> parameters = new Dictionary<string, object>();
 			parameters.Add(tag,gldControl.RoleProfileUnit.MainRoleProfile.Ranking);
 			TallenorFlurry.LogEvent("Ranking_Reached",parameters);
@@ -135,7 +135,7 @@ public class RankPopupControl : TallenorGenericPopupBase
 		if (StartFromOther)
 		{
 			m_ScaleParent.transform.position = startPos.transform.position;
-			LeanTween.moveLocal(m_ScaleParent, startPostion, mNormalAniTime).setIgnoreTimeScale(true);
+			LeanTween.moveLocal(m_ScaleParent, startLocalPosition, mNormalAniTime).setIgnoreTimeScale(true);
 		}
 
 		if (GlobalData.CurSceneID == TallenorSceneID.Contest)
@@ -265,8 +265,8 @@ public class RankPopupControl : TallenorGenericPopupBase
 				{
 					// Moving up, rows between shift down one id; moving down, they shift up one
 					// id.
-					int repair = needShowEffect ? 1 : -1;
-					rankItem.SetData(gldControl.RoleProfileUnit.GetRoleProfile(idList[i + repair]), index);
+					int shift = rankWentUp ? 1 : -1;
+					rankItem.SetData(gldControl.RoleProfileUnit.GetRoleProfile(idList[i + shift]), index);
 				}
 				else
 				{
@@ -293,14 +293,13 @@ public class RankPopupControl : TallenorGenericPopupBase
 	{
 		int max = Mathf.Max(curRank, lastRank);
 		int min = Mathf.Min(curRank, lastRank);
-		bool ret = rank != lastRank && rank <= max && rank >= min;
-		return ret;
+		return rank != lastRank && rank <= max && rank >= min;
 	}
 
 	protected override void OnShowFinished()
 	{
 		base.OnShowFinished();
-		if (needShowEffect)
+		if (rankWentUp)
 		{
 			TallenorAudio.PlaySound(TallenorAudioID.Fireworks, false);
 			rankUpEffect.Play();
@@ -322,32 +321,32 @@ public class RankPopupControl : TallenorGenericPopupBase
 		}
 		yield return new WaitForSeconds(0.2f);
 		var roleIds = gldControl.RoleProfileUnit.RankingRoleIds;
-		int childenCount = grid.childCount;
+		int childCount = grid.childCount;
 		Dictionary<int,RankItemControl> needUpdateIndexItems = new Dictionary<int,RankItemControl>();
 		// The player's row is at the old rank because InitRankItemList placed it there.
-		var myRank = grid.GetChild(lastRank - 1).GetComponent<RankItemControl>();
+		var myRankItem = grid.GetChild(lastRank - 1).GetComponent<RankItemControl>();
 		// Local Y grows upward, so moving up by (last - cur) rows raises the row that many cell
 		// heights.
-		float mposy = myRank.transform.localPosition.y + (lastRank - curRank) * cellSize.y;
-		needUpdateIndexItems.Add(curRank, myRank);
+		float myRankEndY = myRankItem.transform.localPosition.y + (lastRank - curRank) * cellSize.y;
+		needUpdateIndexItems.Add(curRank, myRankItem);
 		// 0.1 s per rank moved; e.g. 8 to 5 takes 0.3 s.
 		float animtime = Mathf.Abs(curRank - lastRank) * 0.1f;
-		LeanTween.scale(myRank.gameObject, Vector3.one * 1.05f, 0.3f);
+		LeanTween.scale(myRankItem.gameObject, Vector3.one * 1.05f, 0.3f);
 		yield return new WaitForSeconds(0.3f);
-		LeanTween.moveLocalY(myRank.gameObject, mposy, animtime).setEase(LeanTweenType.easeInOutQuart).setOnComplete(()=> 
+		LeanTween.moveLocalY(myRankItem.gameObject, myRankEndY, animtime).setEase(LeanTweenType.easeInOutQuart).setOnComplete(()=> 
 		{
-			LeanTween.scale(myRank.gameObject, Vector3.one, 0.06f);
+			LeanTween.scale(myRankItem.gameObject, Vector3.one, 0.06f);
 		});
-		for (int i = 0; i < childenCount; i++)
+		for (int i = 0; i < childCount; i++)
 		{
 			var showIndex = i + 1; //because i start from 0;
 			if (RankInRange(showIndex))
 			{
 				var item = grid.GetChild(i).GetComponent<RankItemControl>();
-				int repair = needShowEffect ? 1 : -1;
+				int shift = rankWentUp ? 1 : -1;
 				// Pushed rows move one cell opposite to the player and take the next index.
-				var posy = item.transform.localPosition.y - repair * cellSize.y;
-				int index = showIndex + repair;
+				var posy = item.transform.localPosition.y - shift * cellSize.y;
+				int index = showIndex + shift;
 				needUpdateIndexItems.Add(index, item);
 				LeanTween.moveLocalY(item.gameObject, posy, animtime);
             }
