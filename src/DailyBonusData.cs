@@ -99,7 +99,7 @@ public class DailyBonusData
         AllRewardItemDatas_Dress = new List<DailyRewardItemData>();
         AllRewardItemDatas_Coin = new List<DailyRewardItemData>();
 
-        List<TallenorRoleDressItemHolder> dressItemHolders = GetAvialeDressItem();
+        List<TallenorRoleDressItemHolder> dressItemHolders = GetUnownedDressItems();
 
         foreach (TallenorRoleDressItemHolder itemHolder in dressItemHolders)
         {
@@ -120,7 +120,7 @@ public class DailyBonusData
   
     }
 
-    private List<TallenorRoleDressItemHolder> GetAvialeDressItem()
+    private List<TallenorRoleDressItemHolder> GetUnownedDressItems()
     {
 
         List<string> dressGroups = new List<string>() { "dress", "top", "bottom", "shoes", "sock", "accessories" };
@@ -224,7 +224,7 @@ public class DailyBonusData
     /// <returns></returns>
     public bool CalculationTimeOverDays(string unixtime,int overDays)
     {
-        System.DateTime lastActiveTime = StringConverToDateTime(unixtime);
+        System.DateTime lastActiveTime = UnixTimeToDateTime(unixtime);
         System.DateTime currentTime = DateTime.Now;
         // A time in the future never counts as elapsed.
         if(System.DateTime.Compare(lastActiveTime,currentTime)>0)
@@ -243,7 +243,7 @@ public class DailyBonusData
         return false;
     }
 
-    public System.DateTime StringConverToDateTime(string unixTime)
+    public System.DateTime UnixTimeToDateTime(string unixTime)
     {
         if (string.IsNullOrEmpty(unixTime))
         {
@@ -271,17 +271,17 @@ public class DailyBonusData
     {
 
 
-        bool Gold = true;//是否为金币奖励
+        bool isGold = true;//是否为金币奖励
         // Draws a type and removes it, so each entry in dailyRewardRate is used once; an empty
         // list throws.
         int randomIndex= UnityEngine.Random.Range(0, dailyRewardRate.Count);
 
-        Gold = dailyRewardRate[randomIndex] == DailyRewardType.Gold;
+        isGold = dailyRewardRate[randomIndex] == DailyRewardType.Gold;
 
         //从奖励类型表中移除一次
         dailyRewardRate.RemoveAt(randomIndex);
 
-        if (Gold)
+        if (isGold)
         {
             //金币奖励
             if(CoinDatasTemp==null||CoinDatasTemp.Count<=0)
