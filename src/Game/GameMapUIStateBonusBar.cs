@@ -27,7 +27,7 @@ namespace Game
 
         #region - Private Attributes -
         private int m_CurrHeartCount;
-        private float m_CurrBonusRatio;
+        private float m_CurrBonusPercent;
         #endregion
 
         #region - Init & Release -
@@ -104,9 +104,9 @@ namespace Game
             var pair = gldControl.StateUnit.GetStylingStateTotalBonusData(false);
             var heartCount = pair.First;
             // Rounded to a whole percent before tweening, so 0.255 becomes 26.
-            var bonusRatio = Mathf.RoundToInt(pair.Second * 100);
+            var bonusPercent = Mathf.RoundToInt(pair.Second * 100);
             UpdateHeart(heartCount);
-            UpdateBonus(bonusRatio);
+            UpdateBonus(bonusPercent);
 
             m_HeartExplosionEffect.Play();
             // Sends the count just stored by UpdateHeart, which is the same as heartCount.
@@ -117,17 +117,17 @@ namespace Game
             }
         }
 
-        private void UpdateBonus(float bonusRatio)
+        private void UpdateBonus(float bonusPercent)
         {
             // Cancelling first restarts the count-up from the currently displayed value rather
             // than stacking tweens.
             LeanTween.cancel(m_StateText.gameObject);
-            LeanTween.value(m_StateText.gameObject, (ratio) =>
+            LeanTween.value(m_StateText.gameObject, (percent) =>
             {
-                UpdateBonusText(ratio);
-            }, m_CurrBonusRatio, bonusRatio, 1f).onComplete = () =>
+                UpdateBonusText(percent);
+            }, m_CurrBonusPercent, bonusPercent, 1f).onComplete = () =>
             {
-                UpdateBonusText(bonusRatio);
+                UpdateBonusText(bonusPercent);
             };
             // The scale is reset before pulsing so an interrupted pulse does not leave the text
             // enlarged.
@@ -135,11 +135,11 @@ namespace Game
             LeanTween.scale(m_StateText.gameObject, Vector3.one * 1.3f, 0.5f).setRepeat(2).setLoopPingPong();
         }
 
-        private void UpdateBonusText(float bonusRatio)
+        private void UpdateBonusText(float bonusPercent)
         {
             // The displayed value is stored so the next tween starts from what is on screen.
-            m_CurrBonusRatio = bonusRatio;
-            m_StateText.text = string.Format("Bonus {0:N0}%", m_CurrBonusRatio);
+            m_CurrBonusPercent = bonusPercent;
+            m_StateText.text = string.Format("Bonus {0:N0}%", m_CurrBonusPercent);
         }
 
         private void UpdateHeart(int heartCount)
