@@ -121,7 +121,7 @@ namespace Game
             Animation rolePhone = TallenorLoad.Instantiate<Animation>("map_story_phone", m_PlayerRole.transform, TallenorLoad.TransStayOption.Local);
             m_RolePhone = rolePhone;
 
-            // The role parent starts lowered; IEnumeratorPlay raises it to 0, PlayEnd lowers it
+            // The role parent starts lowered; PlayOpening raises it to 0, PlayEnd lowers it
             // back to -0.8.
             m_RoleParent.SetLocal_Y(-0.8f);
 
@@ -138,18 +138,18 @@ namespace Game
         public void Play()
         {
             Init();
-            StartCoroutine(IEnumeratorPlay());
+            StartCoroutine(PlayOpening());
         }
 
         /// <summary>
         /// Order: selfie pose, standby, answer the phone, raise the roles, then the first line.
         /// </summary>
-        public IEnumerator IEnumeratorPlay()
+        public IEnumerator PlayOpening()
         {
-            Animation phone_animation = TallenorLoad.Instantiate<Animation>("map_story_phone_self",
+            Animation selfiePhone = TallenorLoad.Instantiate<Animation>("map_story_phone_self",
                                                                         m_PlayerRole.transform,
                                                                         TallenorLoad.TransStayOption.Local);
-            phone_animation.Play();
+            selfiePhone.Play();
             // Cross-fade and auto switching are off only during the selfie so it plays through,
             // then restored for the phone call.
             m_PlayerRole.Animation.SetCrossEnable(true);
@@ -157,7 +157,7 @@ namespace Game
             yield return m_PlayerRole.Animation.StartPlay("selfies_pose01");
 
             // The selfie phone is only needed for the selfie pose and is destroyed right after it.
-            GameObject.Destroy(phone_animation.gameObject);
+            GameObject.Destroy(selfiePhone.gameObject);
             m_PlayerRole.Animation.Play(new CCAnimationData("standby", string.Empty, WrapMode.Loop));
 
             yield return new WaitForSeconds(1f);
