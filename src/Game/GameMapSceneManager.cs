@@ -115,14 +115,14 @@ namespace Game
         {
             // The UI is hidden before base.Start so that the story flow can slide it in later
             // through m_UIControl.Show.
-            m_InStoryGuide = GuideData.GetGuideEnable("guide_map_story");
+            m_InStoryGuide = GuideData.GetGuideEnable(GuideKey.Map_Story);
             if (m_InStoryGuide)
             {
                 m_UIControl.Hide();
             }
 
             // hide contest button in main flow
-            if (GuideData.GetGuideEnable("guide_map_dressup"))
+            if (GuideData.GetGuideEnable(GuideKey.Map_Dressup))
             {
                 m_ContestButton.gameObject.SetActive(false);
             }
@@ -521,7 +521,7 @@ namespace Game
 
         bool PlayGuideDressupCharacter()
         {
-            if (false == GuideData.GetGuideEnable("guide_map_dressup"))
+            if (false == GuideData.GetGuideEnable(GuideKey.Map_Dressup))
             {
                 return false;
             }
@@ -575,7 +575,7 @@ namespace Game
 
         bool PlayGuideContest()
         {
-            if (false == GuideData.GetGuideEnable("guide_map_contest"))
+            if (false == GuideData.GetGuideEnable(GuideKey.Map_Contest))
             {
                 return false;
             }
@@ -601,7 +601,7 @@ namespace Game
 
         bool PlayGuideStylist()
         {
-            if (false == GuideData.GetGuideEnable("guide_map_stylist"))
+            if (false == GuideData.GetGuideEnable(GuideKey.Map_Stylist))
             {
                 return false;
             }
@@ -609,7 +609,7 @@ namespace Game
             // The whole guide is marked over here, at its last step, so later visits skip the
             // automatic daily bonus.
             GuideData.SetGuideOver();
-            GuideData.SetGuideFinished("guide_map_stylist");
+            GuideData.SetGuideFinished(GuideKey.Map_Stylist);
 
             RoleMoveToFront();
 
@@ -649,7 +649,7 @@ namespace Game
         /// </summary>
         public void OnBonusFlyEnd(int num)
         {
-            if (false == GuideData.GetGuideEnable("guide_map_contest"))
+            if (false == GuideData.GetGuideEnable(GuideKey.Map_Contest))
             {
                 return;
             }

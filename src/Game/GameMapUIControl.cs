@@ -112,7 +112,7 @@ namespace Game
             {
                 // While the contest guide is still enabled, single-scene activities cannot be
                 // entered.
-                if (GuideData.GetGuideEnable("guide_map_contest"))
+                if (GuideData.GetGuideEnable(GuideKey.Map_Contest))
                 {
                     return;
                 }

@@ -182,7 +182,7 @@ namespace Game
                 m_ButtonParent = m_ScaleParent.transform;
             }
 
-            bool guideEnable = GuideData.GetGuideEnable("guide_map_dressup");
+            bool guideEnable = GuideData.GetGuideEnable(GuideKey.Map_Dressup);
 
             foreach (var item in items)
             {

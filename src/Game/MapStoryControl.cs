@@ -196,7 +196,7 @@ namespace Game
             m_PlayerRole.Animation.Play("standby");
 
             // Marks the story as done before the completion callback runs.
-            GuideData.SetGuideFinished("guide_map_story");
+            GuideData.SetGuideFinished(GuideKey.Map_Story);
             onComplete();
         }
 
