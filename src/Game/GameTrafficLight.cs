@@ -23,11 +23,11 @@ namespace Game
             [SerializeField]
             private Renderer m_LightRenderer;
 
-            public LightData(GameTrafficLightType lightType, float duration, Renderer icon)
+            public LightData(GameTrafficLightType lightType, float duration, Renderer lightRenderer)
             {
                 m_LightType = lightType;
                 m_Duration = duration;
-                m_LightRenderer = icon;
+                m_LightRenderer = lightRenderer;
             }
 
             public GameTrafficLightType LightType { get { return m_LightType; } }
@@ -65,11 +65,11 @@ namespace Game
                 m_Lights = new LightData[3];
                 var lightRenderers = GetComponentsInChildren<Renderer>();
                 Renderer light = null;
-                light = GetLightGoMatchName(lightRenderers, "red");
+                light = GetLightRendererMatchName(lightRenderers, "red");
                 m_Lights[0] = new LightData(GameTrafficLightType.Red, 10f, light);
-                light = GetLightGoMatchName(lightRenderers, "green");
+                light = GetLightRendererMatchName(lightRenderers, "green");
                 m_Lights[1] = new LightData(GameTrafficLightType.Green, 8, light);
-                light = GetLightGoMatchName(lightRenderers, "yellow");
+                light = GetLightRendererMatchName(lightRenderers, "yellow");
                 m_Lights[2] = new LightData(GameTrafficLightType.Yellow, 1, light);
             }
             for (var i = 0; i < m_Lights.Length; i++)
@@ -79,7 +79,7 @@ namespace Game
             }
         }
 
-        private Renderer GetLightGoMatchName(Renderer[] lightRenderers, string nameKey)
+        private Renderer GetLightRendererMatchName(Renderer[] lightRenderers, string nameKey)
         {
             for (var i = 0; i < lightRenderers.Length; i++)
             {
@@ -118,15 +118,15 @@ namespace Game
             }
         }
 
-        private IEnumerator TweenLight(Renderer lightIcon, Color color, float time)
+        private IEnumerator TweenLight(Renderer lightRenderer, Color color, float time)
         {
-            if (lightIcon == null)
+            if (lightRenderer == null)
             {
                 yield break;
             }
             // Cancels any running fade on this lamp so two colour tweens never fight over it.
-            LeanTween.cancel(lightIcon.gameObject);
-            LeanTween.color(lightIcon.gameObject, color, time);
+            LeanTween.cancel(lightRenderer.gameObject);
+            LeanTween.color(lightRenderer.gameObject, color, time);
             yield return new WaitForSeconds(time);
         }
         #endregion
