@@ -15,7 +15,7 @@ namespace Game
     public class GameMapUIStylingMultiSceneButton : TallenorUINormalButton
     {
         GameMapStylingMultiSceneItemConfigData m_ConfigData = null;
-        Coroutine temp;
+        Coroutine m_DispatchCoroutine;
 
         [Inject]
         public GameMapUIStylingMultiSceneButtonClickSignal uiStylingMultiSceneButtonClickSignal { get; set; }
@@ -43,15 +43,15 @@ namespace Game
 
         protected override void OnClick()
         {
-            // Once the coroutine is stored in temp it is never cleared, so only the first tap
+            // Once stored in m_DispatchCoroutine the coroutine is never cleared, so only the first tap
             // dispatches; later taps on this button do nothing.
-            if (temp == null)
+            if (m_DispatchCoroutine == null)
             {
-                temp = StartCoroutine(DalayDispatch());
+                m_DispatchCoroutine = StartCoroutine(DelayDispatch());
             }
         }
 
-        IEnumerator DalayDispatch()
+        IEnumerator DelayDispatch()
         {
             TallenorLoad.Instantiate("contest_entereffect", this.transform, TallenorLoad.TransStayOption.Non);
             TallenorAudio.PlaySound(TallenorAudioID.Open_Fans, false);
@@ -175,14 +175,14 @@ namespace Game
                 return;
             }
 
-            m_PopupKey = "popup_key_styling_multi_scene";
+            m_PopupKey = GameMapConfigData.PopupKey_StylingMultiScene;
 
             if (m_ButtonParent == null)
             {
                 m_ButtonParent = m_ScaleParent.transform;
             }
 
-            bool guideEnable = GuideData.GetGuideEnable("guide_map_dressup");
+            bool guideEnable = GuideData.GetGuideEnable(GuideKey.Map_Dressup);
 
             foreach (var item in items)
             {
