@@ -67,7 +67,7 @@ namespace Game
 				contestData.signalPhotoFactoryCreatePhoto.Dispatch(2,ContestPhotoFactoryType.Random,string.Empty);
 			}
 			
-			contestData.InFirstGuide = GuideData.GetGuideEnable("guide_map_contest");
+			contestData.InFirstGuide = GuideData.GetGuideEnable(GuideKey.Map_Contest);
 			if(contestData.InFirstGuide)
 			{
 				TallenorFlurry.LogEvent("FirstTimeFlow_9_Enter_Contest");
@@ -609,7 +609,7 @@ namespace Game
 			
 			if(contestData.InFirstGuide)
 			{
-				GuideData.SetGuideFinished("guide_map_contest");
+				GuideData.SetGuideFinished(GuideKey.Map_Contest);
 			}
 			SetTimeOnComplete();
 		}
